@@ -1,0 +1,92 @@
+/// <summary>
+/// Event data for one gesture step; the listener writes offsets, which mark the step dirty.
+/// </summary>
+internal class GestureArgs
+{
+    private TouchSettings snapshot;
+    private TransformMatrix transform;
+    private TouchHandler.GestureFlags flags;
+    private float originX;
+    private float originY;
+    private float offsetX;
+    private float offsetY;
+    private bool dirty;
+
+    internal GestureArgs(TouchSettings snapshot, TransformMatrix transform, TouchHandler.GestureFlags flags, float originX, float originY)
+    {
+        this.snapshot = snapshot;
+        this.transform = transform;
+        this.flags = flags;
+        this.originX = originX;
+        this.originY = originY;
+    }
+
+    public TouchSettings Snapshot
+    {
+        get { return this.snapshot; }
+    }
+
+    public TransformMatrix Transform
+    {
+        get { return this.transform; }
+    }
+
+    public float OriginX
+    {
+        get { return this.originX; }
+    }
+
+    public float OriginY
+    {
+        get { return this.originY; }
+    }
+
+    public bool IsStart
+    {
+        get { return (this.flags & TouchHandler.GestureFlags.Start) != 0; }
+    }
+
+    public bool IsMove
+    {
+        get { return (this.flags & TouchHandler.GestureFlags.Move) != 0; }
+    }
+
+    public bool IsEnd
+    {
+        get { return (this.flags & TouchHandler.GestureFlags.End) != 0; }
+    }
+
+    public bool IsDirty
+    {
+        get { return this.dirty; }
+    }
+
+    public float OffsetX
+    {
+        get { return this.offsetX; }
+        set
+        {
+            // Offsets on an end event are ignored, so an ending gesture cannot start a new pan.
+            if (!this.IsEnd)
+            {
+                this.offsetX = value;
+                if (value != 0f)
+                    this.dirty = true;
+            }
+        }
+    }
+
+    public float OffsetY
+    {
+        get { return this.offsetY; }
+        set
+        {
+            if (!this.IsEnd)
+            {
+                this.offsetY = value;
+                if (value != 0f)
+                    this.dirty = true;
+            }
+        }
+    }
+}

@@ -1,0 +1,379 @@
+#region ** class StyleContainer
+
+/// <summary>
+/// Groups the element, navigation and border styles; each part is created once with its owner and
+/// the getters always return that same instance.
+/// </summary>
+internal class StyleContainer
+{
+	private readonly ElementStyles _elements = new ElementStyles();
+	private readonly NavigationStyles _navigation = new NavigationStyles();
+	private readonly BorderStyles _borders = new BorderStyles();
+
+	#region ** object model
+
+	internal ElementStyles Elements
+	{
+		get { return _elements; }
+	}
+
+	internal NavigationStyles Navigation
+	{
+		get { return _navigation; }
+	}
+
+	internal BorderStyles Borders
+	{
+		get { return _borders; }
+	}
+	#endregion
+}
+
+internal class ElementStyles
+{
+	private readonly ColorPair _tileColors = new ColorPair();
+	private readonly ColorPair _groupColors = new ColorPair();
+	private readonly ColorPair _templateColors = new ColorPair();
+	// metrics
+	private C1.Framework.Thickness _tileMargin = new C1.Framework.Thickness(5);
+	private C1.Framework.Thickness _groupMargin = new C1.Framework.Thickness(5);
+
+	/// <summary>
+	/// Defaults are applied in the constructor, so every instance starts from the same colour set
+	/// whatever the field initializers say.
+	/// </summary>
+	internal ElementStyles()
+	{
+		ApplyDefaults();
+	}
+
+	#region ** object model
+	internal ColorPair TileColors
+	{
+		get { return _tileColors; }
+	}
+
+	internal ColorPair GroupColors
+	{
+		get { return _groupColors; }
+	}
+
+	internal ColorPair TemplateColors
+	{
+		get { return _templateColors; }
+	}
+
+	internal C1.Framework.Thickness TileMargin
+	{
+		get
+		{
+			return _tileMargin;
+		}
+		set
+		{
+			_tileMargin = value;
+		}
+	}
+	internal C1.Framework.Thickness GroupMargin
+	{
+		get
+		{
+			return _groupMargin;
+		}
+		set
+		{
+			_groupMargin = value;
+		}
+	}
+	#endregion
+
+	#region ** initialization
+	/// <summary>
+	/// Resets all three colour pairs and both margins in place; the pair objects are kept, so
+	/// callers holding TileColors see the new values.
+	/// </summary>
+	internal void ApplyDefaults()
+	{
+		TileColors.ForeColor = TileResources.ShadowGrayColor;
+		TileColors.BackColor = TileResources.LightBorderColor;
+		this.GroupColors.ForeColor = TileResources.FadedColor;
+		this.GroupColors.BackColor = TileResources.PaleColor;
+		this.TemplateColors.ForeColor = TileResources.DarkOverlayColor;
+		this.TemplateColors.BackColor = TileResources.PressedShadowColor;
+
+		this.TileMargin = new C1.Framework.Thickness(5);
+		this.GroupMargin = new C1.Framework.Thickness(5);
+	}
+	#endregion
+}
+
+internal class NavigationStyles
+{
+	private readonly ArrowStyle _primaryArrows = new ArrowStyle();
+	private readonly ArrowStyle _secondaryArrows = new ArrowStyle();
+	private readonly ArrowStyle _tertiaryArrows = new ArrowStyle();
+
+	internal ArrowStyle PrimaryArrows
+	{
+		get { return _primaryArrows; }
+	}
+
+	internal ArrowStyle SecondaryArrows
+	{
+		get { return _secondaryArrows; }
+	}
+
+	internal ArrowStyle TertiaryArrows
+	{
+		get { return _tertiaryArrows; }
+	}
+
+	/// <summary>
+	/// Does nothing; the arrow styles create their images when they are first read.
+	/// </summary>
+	internal void Initialize()
+	{
+	}
+}
+
+internal class BorderStyles
+{
+	private System.Drawing.Color _borderColor = TileResources.OverlayColor;
+	private System.Drawing.Color _focusBorderColor = TileResources.OverlayColor;
+	private C1.Framework.Thickness _borderWidth = new C1.Framework.Thickness(1,2,1,2);
+	private C1.Framework.Thickness _focusBorderWidth = new C1.Framework.Thickness(2,1,2,1);
+
+
+	internal System.Drawing.Color BorderColor
+	{
+		get { return _borderColor; }
+		set { _borderColor = value; }
+	}
+	internal System.Drawing.Color FocusBorderColor
+	{
+		get { return _focusBorderColor; }
+		set { _focusBorderColor = value; }
+	}
+	internal C1.Framework.Thickness BorderWidth
+	{
+		get
+		{
+			return _borderWidth;
+		}
+		set
+		{
+			_borderWidth = value;
+		}
+	}
+	internal C1.Framework.Thickness FocusBorderWidth
+	{
+		get
+		{
+			return _focusBorderWidth;
+		}
+		set
+		{
+			_focusBorderWidth = value;
+		}
+	}
+
+	/// <summary>
+	/// The focus border width is reset to the same 1,2,1,2 as the plain border, not to the 2,1,2,1
+	/// the field starts with.
+	/// </summary>
+	internal void ResetDefaults()
+	{
+		BorderColor = TileResources.OverlayColor;
+		this.FocusBorderColor = TileResources.OverlayColor;
+
+		this.BorderWidth = new C1.Framework.Thickness(1, 2, 1, 2);
+		this.FocusBorderWidth = new C1.Framework.Thickness(1, 2, 1, 2);
+	}
+}
+
+/// <summary>
+/// Arrow images are built on demand: each getter builds all four when its own image is null, and a
+/// new ArrowColor rebuilds all of them.
+/// </summary>
+internal class ArrowStyle : ColorPair
+{
+	private System.Drawing.Image _leftImage;
+	private System.Drawing.Image _rightImage;
+	private System.Drawing.Image _downImage;
+	private System.Drawing.Image _upImage;
+	private System.Drawing.Color _arrowColor = System.Drawing.Color.Black;
+
+	internal System.Drawing.Color ArrowColor
+	{
+		get { return _arrowColor; }
+		set
+		{
+			// Only a real colour change disposes and rebuilds the four images, so setting the same
+			// colour again costs nothing.
+			if (_arrowColor != value)
+			{
+				_arrowColor = value;
+				this.UpdateImages();
+			}
+		}
+	}
+
+	internal System.Drawing.Image LeftImage
+	{
+		get 
+		{ 
+			if (_leftImage == null)
+				this.UpdateImages();
+			return _leftImage;
+		}
+	}
+	internal System.Drawing.Image RightImage
+	{
+		get
+		{
+			if (_rightImage == null)
+				this.UpdateImages();
+			return _rightImage;
+		}
+	}
+	internal System.Drawing.Image DownImage
+	{
+		get
+		{
+			if (_downImage == null)
+				this.UpdateImages();
+			return _downImage;
+		}
+	}
+	internal System.Drawing.Image UpImage
+	{
+		get
+		{
+			if (_upImage == null)
+				this.UpdateImages();
+			return _upImage;
+		}
+	}
+
+	/// <summary>
+	/// Each old image is disposed before it is replaced, so an Image already handed out by a getter
+	/// is dead after a rebuild.
+	/// </summary>
+	private void UpdateImages()
+	{
+		_leftImage?.Dispose();
+		_leftImage = ArrowStyle.Colorize(this.GetImage(@"ArrowLeft.png"), this.ArrowColor);
+		_rightImage?.Dispose();
+		_rightImage = ArrowStyle.Colorize(this.GetImage(@"ArrowRight.png"), this.ArrowColor);
+		_upImage?.Dispose();
+		_upImage = ArrowStyle.Colorize(this.GetImage(@"ArrowUp.png"), this.ArrowColor);
+		_downImage?.Dispose();
+		_downImage = ArrowStyle.Colorize(this.GetImage(@"ArrowDown.png"), this.ArrowColor);
+	}
+
+
+	/// <summary>
+	/// Keeps the alpha of each pixel and replaces the colour channels with the given colour, so the
+	/// shape of the arrow stays and only its hue changes.
+	/// </summary>
+	private static System.Drawing.Image Colorize(System.Drawing.Image image, System.Drawing.Color color)
+	{
+		if (image == null)
+			return null;
+
+		var width = image.Width;
+		var height = image.Height;
+		// Sized from the source pixel format, not the 32-bit copy; a 16x16 image at 32 bpp needs
+		// 16*16*32/8 = 1024 bytes.
+		int bytes = (width * height) * System.Drawing.Image.GetPixelFormatSize(image.PixelFormat) / 8;
+		var buffer = new byte[bytes];
+
+		// Drawing into a 32bpp premultiplied bitmap gives every pixel the same four-byte B,G,R,A
+		// layout that the loop below expects.
+		System.Drawing.Bitmap tmp = new System.Drawing.Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+		using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(tmp))
+		{
+			g.DrawImage(image, 0, 0, width, height);
+		}
+		var data = tmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height),
+			System.Drawing.Imaging.ImageLockMode.ReadOnly,
+			System.Drawing.Imaging.PixelFormat.Format32bppPArgb
+			);
+		System.Runtime.InteropServices.Marshal.Copy(data.Scan0, buffer, 0, bytes);
+		tmp.UnlockBits(data);
+		tmp.Dispose();
+
+		// Bytes in each group of four run blue, green, red, alpha; the alpha at i+3 is left
+		// untouched.
+		for (int i = 0; i < bytes; i += 4)
+		{
+			buffer[i] = color.B;
+			buffer[i + 1] = color.G;
+			buffer[i + 2] = color.R;
+		}
+
+		tmp = new System.Drawing.Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+		data = tmp.LockBits(new System.Drawing.Rectangle(0, 0, width, height), 
+			System.Drawing.Imaging.ImageLockMode.WriteOnly, 
+			System.Drawing.Imaging.PixelFormat.Format32bppPArgb
+			);
+		System.Runtime.InteropServices.Marshal.Copy(buffer, 0, data.Scan0, bytes);
+		tmp.UnlockBits(data);
+
+		return tmp;
+	}
+
+	/// <summary>
+	/// The stream is disposed when the method returns, while the Image made from it is still
+	/// returned.
+	/// </summary>
+	private System.Drawing.Image GetImage(string resourceName)
+	{
+		var resDotName = GetResourceName(resourceName);
+		using (var stm = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resDotName))
+		{
+			return System.Drawing.Image.FromStream(stm);
+		}
+	}
+
+	/// <summary>
+	/// Matches on a leading dot plus the file name, ignoring case, so "ArrowLeft.png" finds a name
+	/// such as "x.y.ArrowLeft.png" in any namespace; the first match wins.
+	/// </summary>
+	private string GetResourceName(string name)
+	{
+		System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
+
+		name = "." + name;
+
+		string[] resArr = asm.GetManifestResourceNames();
+		string resDotName = string.Empty;
+		for (int i = 0; i < resArr.Length; i++)
+		{
+			resDotName = resArr[i];
+			if (resDotName.EndsWith(name, System.StringComparison.OrdinalIgnoreCase))
+				return resDotName;
+		}
+		// An empty string is returned when no resource name ends with the name.
+		return string.Empty;
+	}
+
+}
+
+internal class ColorPair
+{
+	private System.Drawing.Color _backColor;
+	private System.Drawing.Color _foreColor;
+
+	internal System.Drawing.Color BackColor
+	{
+		get { return _backColor; }
+		set { _backColor = value; }
+	}
+	internal System.Drawing.Color ForeColor
+	{
+		get { return _foreColor; }
+		set { _foreColor = value; }
+	}
+} // end of class ColorPair
+#endregion
