@@ -3,7 +3,7 @@
 /// </summary>
 internal class GestureArgs
 {
-    private TouchSettings snapshot;
+    private ManipulationStartDetector snapshot;
     private TransformMatrix transform;
     private TouchHandler.GestureFlags flags;
     private float originX;
@@ -12,7 +12,7 @@ internal class GestureArgs
     private float offsetY;
     private bool dirty;
 
-    internal GestureArgs(TouchSettings snapshot, TransformMatrix transform, TouchHandler.GestureFlags flags, float originX, float originY)
+    internal GestureArgs(ManipulationStartDetector snapshot, TransformMatrix transform, TouchHandler.GestureFlags flags, float originX, float originY)
     {
         this.snapshot = snapshot;
         this.transform = transform;
@@ -21,7 +21,7 @@ internal class GestureArgs
         this.originY = originY;
     }
 
-    public TouchSettings Snapshot
+    public ManipulationStartDetector Snapshot
     {
         get { return this.snapshot; }
     }

@@ -969,6 +969,47 @@ internal partial class GestureRecognizer
         }
     }
 
+    /// <summary>
+    /// Releases every target, as when touch input stops reaching the window; their hit areas get
+    /// the end of their gestures.
+    /// </summary>
+    private void ResetTargets()
+    {
+        long ticks = GetTimestampTicks();
+        // A copy, since a release may detach its target from the list.
+        TouchHandler[] targets = _targets.ToArray();
+        _targets.Clear();
+        for (int i = targets.Length - 1; i >= 0; i--)
+        {
+            targets[i].Release(ticks);
+        }
+    }
+
+    /// <summary>
+    /// Pointer input runs in the alternate input mode from the gesture query until the last
+    /// contact lifts. Entering it takes the first call; each later call hands the pointer frame to
+    /// the targets, and the mode ends once none of them holds a contact.
+    /// </summary>
+    private void SyncInputMode()
+    {
+        if (!IsAlternateInput)
+        {
+            IsAlternateInput = true;
+            return;
+        }
+        bool anyActive = false;
+        for (int i = _targets.Count - 1; i >= 0; i--)
+        {
+            TouchHandler target = _targets[i];
+            target.ProcessFrame(_lastInputTime);
+            anyActive |= target.ActiveIds.Count > 0;
+        }
+        if (!anyActive)
+        {
+            IsAlternateInput = false;
+        }
+    }
+
     internal void DetachHitArea(HitArea area)
     {
         for (int i = _targets.Count - 1; i >= 0; i--)

@@ -55,4 +55,15 @@ internal class ManipulationStartDetector
         get => _initialManipulatorsCentroidY;
         set => _initialManipulatorsCentroidY = value;
     }
+
+    /// <summary>
+    /// The glide's slowdown for translation after release, in pixels per square millisecond; NaN
+    /// for no glide.
+    /// </summary>
+    public float ScaleX { get; set; } = 0.002f;
+
+    /// <summary>
+    /// The glide's slowdown for rotation after release; NaN, the default, for no glide.
+    /// </summary>
+    public float ScaleY { get; set; } = float.NaN;
 }

@@ -276,7 +276,7 @@ internal class ArrowStyle : ColorPair
 	/// Keeps the alpha of each pixel and replaces the colour channels with the given colour, so the
 	/// shape of the arrow stays and only its hue changes.
 	/// </summary>
-	private static System.Drawing.Image Colorize(System.Drawing.Image image, System.Drawing.Color color)
+	internal static System.Drawing.Image Colorize(System.Drawing.Image image, System.Drawing.Color color)
 	{
 		if (image == null)
 			return null;

@@ -103,7 +103,7 @@ internal class TileScrollBar
 	{
 		var ctl = _ctl;
 		var rcClient = ctl.ClientRectangle;
-		var pdg = TileHelper.MirrorPadding(ctl.Padding, ctl._rtl);
+		var pdg = TileHelper.MirrorPadding(ctl.Padding, ctl.IsRightToLeft);
 		// The Default style uses fixed sizes scaled for DPI. The other styles take the system
 		// scroll bar metrics.
 		var isWindows11Like = ctl.ScrollBarStyle == ScrollBarStyle.Default;
@@ -111,7 +111,7 @@ internal class TileScrollBar
 		int nArrowWidth;
 		int nThumbWidth;
 
-		if (ctl._fHor)
+		if (ctl.IsHorizontalScroll)
 		{
 			nWidthHeight = isWindows11Like ? TileHelper.ScaleInt(17) : SystemInformation.HorizontalScrollBarHeight;
 			rcClient.Y = rcClient.Bottom - nWidthHeight;
@@ -158,7 +158,7 @@ internal class TileScrollBar
 			nWidthHeight = isWindows11Like ? TileHelper.ScaleInt(17) : SystemInformation.VerticalScrollBarWidth;
 			// In right-to-left layout the vertical bar moves to the left edge. It is pulled inside
 			// the left padding only when that padding is thicker than the bar.
-			if (!ctl._rtl)
+			if (!ctl.IsRightToLeft)
 			{
 				rcClient.X = rcClient.Right - nWidthHeight;
 				if (pdg.Right > nWidthHeight)
@@ -206,11 +206,11 @@ internal class TileScrollBar
 		var ctl = _ctl;
 		var rcClient = _rc;
 
-		if (ctl._fHor)
+		if (ctl.IsHorizontalScroll)
 		{
 			var nArrowWidth = _rcPrev.Width;
 			var nThumbLeft = (int) ((double)ctl.ScrollOffset*(rcClient.Width - nArrowWidth - nArrowWidth - _rcThumb.Width)/ctl.OffsetLimit + 0.5);
-			if (!ctl._rtl)
+			if (!ctl.IsRightToLeft)
 				_rcThumb.X = rcClient.X + nArrowWidth + nThumbLeft;
 			else
 				_rcThumb.X = rcClient.Right - nArrowWidth - nThumbLeft - _rcThumb.Width;
@@ -257,7 +257,7 @@ internal class TileScrollBar
 		int blank = TileHelper.ScaleInt(5);
 		int blank2 = blank*2;
 		Brush br;
-		if (ctl._fHor)
+		if (ctl.IsHorizontalScroll)
 		{
 			if (rc.Width < blank2 + thumbWidthHeight)
 				return;
@@ -265,7 +265,7 @@ internal class TileScrollBar
 			rc.X += blank;
 			w = Math.Max(thumbWidthHeight, (int)((double)ctl._cellsWidth * rc.Width / (ctl._cellsWidth - ctl.OffsetLimit) + 0.5/*四捨五入*/));
 			int nThumbOffset = (int)((double)ctl.ScrollOffset * (rc.Width - w) / ctl.OffsetLimit + 0.5/*四捨五入*/);
-			if (!ctl._rtl)
+			if (!ctl.IsRightToLeft)
 				x = rc.X + nThumbOffset;
 			else
 				x = rc.Right - nThumbOffset - w;
@@ -311,7 +311,7 @@ internal class TileScrollBar
 		var rc = _rc;
 		var rcPrev = _rcPrev;
 		var rcNext = _rcNext;
-		var fHor = _ctl._fHor;
+		var fHor = _ctl.IsHorizontalScroll;
 
 		using (var br = new SolidBrush(Theme.Borders.FocusBorderColor))
 			g.FillRectangle(br, rc);
@@ -480,11 +480,11 @@ internal class TileScrollBar
 	private ArrowStyle GetWindows11LikeScrollBarButtonPaintData(ScrollPart p)
 	{
 		if (p == ScrollPart.LeftButton || p == ScrollPart.UpButton)
-			return !_isPointerHoverOnPrev                                     ? Theme.Navigation.Normal :
-			       _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Prev   ? Theme.Navigation.Hot : Theme.Navigation.Pressed;
+			return !_isPointerHoverOnPrev                                     ? Theme.Navigation.PrimaryArrows :
+			       _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Prev   ? Theme.Navigation.SecondaryArrows : Theme.Navigation.TertiaryArrows;
 
-		return !_isPointerHoverOnNext                                     ? Theme.Navigation.Normal :
-		       _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Next   ? Theme.Navigation.Hot : Theme.Navigation.Pressed;
+		return !_isPointerHoverOnNext                                     ? Theme.Navigation.PrimaryArrows :
+		       _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Next   ? Theme.Navigation.SecondaryArrows : Theme.Navigation.TertiaryArrows;
 	}
 
 	/// <summary>
@@ -497,7 +497,7 @@ internal class TileScrollBar
 		var rc = _rc;
 		var rcPrev = _rcPrev;
 		var rcNext = _rcNext;
-		var fHor = _ctl._fHor;
+		var fHor = _ctl.IsHorizontalScroll;
 
 		lock (TileResources.CacheLock)
 		{
@@ -625,7 +625,7 @@ internal class TileScrollBar
 		{
 			IntPtr hTheme = Win32.OpenThemeData(IntPtr.Zero, "SCROLLBAR");
 			Win32.RECT rect;
-			if (_ctl._fHor)
+			if (_ctl.IsHorizontalScroll)
 			{
 				rect = new Win32.RECT(rcPrev);
 				Win32.DrawThemeBackground(hTheme, hdc, SBP_ARROWBTN, GetThemedScrollBarPartState(ScrollPart.LeftButton), ref rect, IntPtr.Zero);
@@ -731,7 +731,7 @@ internal class TileScrollBar
 		var rcPrev = _rcPrev;
 		var rcNext = _rcNext;
 		Brush br = new SolidBrush(TileResources.HoverBorderColor);
-		var fHor = _ctl._fHor;
+		var fHor = _ctl.IsHorizontalScroll;
 
 		if (fHor)
 		{
@@ -797,11 +797,11 @@ internal class TileScrollBar
 			case ScrollRegion.Next:
 				return _rcNext;
 			case ScrollRegion.PagePrev:
-				if (_ctl._fHor)
+				if (_ctl.IsHorizontalScroll)
 					return new Rectangle(_rcPrev.Right, _rcPrev.Top, _rcThumb.Left - _rcPrev.Right, _rcPrev.Height);
 				return new Rectangle(_rcPrev.Left, _rcPrev.Bottom, _rcPrev.Width, _rcThumb.Top - _rcPrev.Bottom);
 			case ScrollRegion.PageNext:
-				if (_ctl._fHor)
+				if (_ctl.IsHorizontalScroll)
 					return new Rectangle(_rcThumb.Right, _rcNext.Top, _rcNext.Left - _rcThumb.Right, _rcNext.Height);
 				return new Rectangle(_rcNext.Left, _rcThumb.Bottom, _rcNext.Width, _rcNext.Top - _rcThumb.Bottom);
 		}
@@ -823,7 +823,7 @@ internal class TileScrollBar
 			var rcPrev = _rcPrev;
 			var rcNext = _rcNext;
 			var nDelta = 0;
-			var fHor = ctl._fHor;
+			var fHor = ctl.IsHorizontalScroll;
 
 			if (rcPrev.Contains(pt))
 			{
@@ -831,7 +831,7 @@ internal class TileScrollBar
 				// horizontal right-to-left layout the arrows swap direction, so the sign is
 				// flipped.
 				nDelta = ctl.CellSpacing + (fHor ? ctl.CellWidth : ctl.CellHeight);
-				if (fHor && ctl._rtl)
+				if (fHor && ctl.IsRightToLeft)
 					nDelta = -nDelta;
 				ctl.BeginStayAtPresentStatusAndPerformJumpManipulationToFirst(nDelta, 600000L);
 				ctl.Go(nDelta, ScrollRegion.Prev);
@@ -845,7 +845,7 @@ internal class TileScrollBar
 				nDelta = ctl.CellSpacing + (fHor ? ctl.CellWidth : ctl.CellHeight);
 				// The next arrow scrolls toward OffsetLimit with a negative delta, except in
 				// horizontal right-to-left layout, where it is positive.
-				if (!fHor || !ctl._rtl)
+				if (!fHor || !ctl.IsRightToLeft)
 					nDelta = -nDelta;
 				ctl.BeginStayAtPresentStatusAndPerformJumpManipulationToFirst(nDelta, 600000L);
 				ctl.Go(nDelta, ScrollRegion.Next);
@@ -891,7 +891,7 @@ internal class TileScrollBar
 					}
 					// In right-to-left layout the page region on the left side of the thumb
 					// scrolls the other way, so the page delta is flipped after it is chosen.
-					if (ctl._rtl)
+					if (ctl.IsRightToLeft)
 						nDelta = -nDelta;
 				}
 				else
@@ -988,10 +988,10 @@ internal class TileScrollBar
 			else if (_thumbVisible && _thumbState == ThumbState.Dragging)
 			{
 				var ctl = _ctl;
-				if (ctl._fHor)
+				if (ctl.IsHorizontalScroll)
 				{
 					int nDelta = e.Location.X - _ptMouseDown.X;
-					if (ctl._rtl)
+					if (ctl.IsRightToLeft)
 						nDelta = -nDelta;
 					int nChangeful = _rcPrev.Width;
 					nChangeful = _rc.Width - nChangeful - nChangeful - _rcThumb.Width;

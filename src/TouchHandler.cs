@@ -11,7 +11,7 @@ internal class TouchHandler
     internal GestureRecognizer Engine;
     internal HitArea Listener;
     private GestureTracker tracker;
-    private TouchSettings settings;
+    private ManipulationStartDetector settings;
     private FlingScroller fling;
     private TransformMatrix transform;
     private float lastX;
@@ -26,7 +26,7 @@ internal class TouchHandler
         this.Engine = engine;
         this.Listener = listener;
         this.tracker = new GestureTracker(this);
-        this.settings = new TouchSettings(this.tracker);
+        this.settings = new ManipulationStartDetector(this.tracker);
         this.startTicks = engine.LastInputTime;
     }
 

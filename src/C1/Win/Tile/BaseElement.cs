@@ -61,7 +61,7 @@ namespace C1.Win.Tile
                     bool removed = false;
 
                     // remove from element collection
-                    ElementCollection collection = _parent.GetElementCollection();
+                    ElementCollection collection = _parent.GetChildren();
                     // Empty collections are skipped, so Remove is never called on them.
                     if (collection.Count > 0)
                         removed = collection.Remove(this);

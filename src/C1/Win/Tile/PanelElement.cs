@@ -262,6 +262,21 @@ namespace C1.Win.Tile
             if (_visible || _visibleSelector != IntValueSelector.Unbound)
                 NotifyOwner();
         }
+        /// <summary>
+        /// A child changed, so the tiles showing the panel's owner render again.
+        /// </summary>
+        void ElementOwner.InvalidateView()
+        {
+            if (Owner != null)
+                Owner.InvalidateView();
+        }
+        /// <summary>
+        /// A child's layout settings changed, which is a layout change of this panel too.
+        /// </summary>
+        void ElementOwner.PerformLayout()
+        {
+            NotifyOwner();
+        }
 
         // Public Methods
 
@@ -414,7 +429,7 @@ namespace C1.Win.Tile
                 var imageElement = child as ImageElement;
                 if (imageElement != null)
                 {
-                    imageElement._UpdateLocationAndSize();
+                    imageElement.NotifyOwner();
                 }
                 else
                 {

@@ -2312,7 +2312,7 @@ namespace C1.Win.Tile
 			var xtile = group.TileControl;
 			if (xtile == null) return;
 
-			if (xtile.fy)
+			if (xtile.IsHorizontalScroll)
 			{
 				int x = group.X + tileX + xtile.ScrollOffset;
 				if (x > xtile.fw) return;
@@ -2611,7 +2611,7 @@ namespace C1.Win.Tile
 			Padding tileControlPadding = xtile.Padding;
 			int cx = this.tileWidth, cy = this.tileHeight;
 			int a = this.group.X + this.tileX, b = this.group.Y + this.tileY;
-			bool mirrored = xtile.ga;
+			bool mirrored = xtile.IsRightToLeft;
 
 			if (this.contentOffset != 0 && !this.Checked && xtile.AllowChecking)
 			{
@@ -2625,7 +2625,7 @@ namespace C1.Win.Tile
 					int cornerGap = TileHelper.ScaleInt(4);
 					int x = tileControlPadding.Left + a + cx - cornerWidth - cornerGap;
 					int y = tileControlPadding.Top + b + cornerGap;
-					if (xtile.fy) x += xtile.ScrollOffset;
+					if (xtile.IsHorizontalScroll) x += xtile.ScrollOffset;
 					else y += xtile.ScrollOffset;
 					if (mirrored)
 					{
@@ -2651,7 +2651,7 @@ namespace C1.Win.Tile
 				if (cx <= 0 || cy <= 0) return;
 			}
 
-			if (xtile.fy)
+			if (xtile.IsHorizontalScroll)
 			{
 				a += xtile.ScrollOffset;
 				b += this.contentOffset;
@@ -2762,7 +2762,7 @@ namespace C1.Win.Tile
                         tileControlPadding = xtile.Padding;
 						controlRect.X += this.group.X + tileControlPadding.Left;
 						controlRect.Y += this.group.Y + tileControlPadding.Top;
-						if (xtile.fy) controlRect.X += xtile.ScrollOffset;
+						if (xtile.IsHorizontalScroll) controlRect.X += xtile.ScrollOffset;
 						else controlRect.Y += xtile.ScrollOffset;
 						controlRect.X -= 2;
 						controlRect.Y -= 2;
@@ -2963,7 +2963,7 @@ namespace C1.Win.Tile
 						{
 							Image img;
 							int w, h, o;
-							bool ltr = xtile.ga;
+							bool ltr = xtile.IsRightToLeft;
 							if (!isCheckColorSet)
 							{
 								img = xtile.cu();
@@ -3109,7 +3109,7 @@ namespace C1.Win.Tile
 		internal TileHitArea HitTest(Point pt)
 		{
 			var tePanel = this.group.TileControl;
-			var padding = TileHelper.MirrorPadding(tePanel.Padding, tePanel.ga);
+			var padding = TileHelper.MirrorPadding(tePanel.Padding, tePanel.IsRightToLeft);
 			Rectangle rect = tePanel.ClientRectangle;
 			rect.X += padding.Left;
 			rect.Y += padding.Top;
@@ -3121,9 +3121,9 @@ namespace C1.Win.Tile
 				pt.Y -= padding.Top;
 				int tw = this.tileWidth, th = this.tileHeight;
 				int x = this.group.X + this.tileX, y = this.group.Y + this.tileY;
-				if (tePanel.fy) x += tePanel.ScrollOffset;
+				if (tePanel.IsHorizontalScroll) x += tePanel.ScrollOffset;
 				else y += tePanel.ScrollOffset;
-				if (tePanel.ga) x = tePanel.bo(x, tw);
+				if (tePanel.IsRightToLeft) x = tePanel.ControlXToDisplayRect(x, tw);
 				tw += 4;
 				th += 4;
 				x -= 5;
