@@ -96,9 +96,12 @@ namespace C1.Win.Tile
 			return ConvertLength(height, image.VerticalResolution, _dpiY);
 		}
 
+		/// <summary>
+		/// An image without a resolution of its own counts as having the screen's.
+		/// </summary>
 		private static int ConvertLength(int length, float toDpi, float fromDpi)
 		{
-			if (fromDpi <= 0f || toDpi == fromDpi) return length;
+			if (fromDpi <= 0f || toDpi <= 0f || toDpi == fromDpi) return length;
 			return (int)Math.Round(length * toDpi / fromDpi);
 		}
 
