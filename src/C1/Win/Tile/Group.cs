@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Xml;
 using C1.Win.Tile.Localization;
 
 namespace C1.Win.Tile
@@ -204,6 +205,54 @@ namespace C1.Win.Tile
 			C1TileControl tileControl = _tileControl;
 			if (tileControl != null && _visible)
 				tileControl.InvalidateGroup(this);
+		}
+
+		#endregion
+
+		#region Xml
+
+		/// <summary>
+		/// Reads the group's name, text and visibility, then adds its tiles. The group must already
+		/// be in its control: each tile finds its template by index in the control's Templates.
+		/// </summary>
+		internal void ReadXml(XmlNode node)
+		{
+			Name = XmlUtil.Read(node, "name", string.Empty);
+			Text = XmlUtil.Read(node, "text", string.Empty);
+			Visible = XmlUtil.Read(node, "visible", true);
+			XmlNode tiles = node["tiles"];
+			if (tiles != null)
+			{
+				foreach (XmlNode child in tiles.ChildNodes)
+				{
+					if (child.NodeType != XmlNodeType.Element) continue;
+					// Tile.ReadFromXml leaves the name, which Tile.WriteToXml writes, to its caller.
+					Tile tile = new Tile();
+					tile.Name = XmlUtil.Read(child, "name", string.Empty);
+					_tiles.Add(tile);
+					tile.ReadFromXml(child);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Writes the group as a "group" element with its tiles; settings at their defaults and no
+		/// tiles are left out.
+		/// </summary>
+		internal void WriteXml(XmlWriter writer)
+		{
+			writer.WriteStartElement("group");
+			XmlUtil.Write(writer, "name", Name, string.Empty);
+			XmlUtil.Write(writer, "text", _text, string.Empty);
+			XmlUtil.Write(writer, "visible", _visible, true);
+			if (_tiles.Count > 0)
+			{
+				writer.WriteStartElement("tiles");
+				for (int i = 0; i < _tiles.Count; i++)
+					_tiles[i].WriteToXml(writer, "tile");
+				writer.WriteEndElement();
+			}
+			writer.WriteEndElement();
 		}
 
 		#endregion

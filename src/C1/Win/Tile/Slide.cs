@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Xml;
 using C1.Win.Tile.Localization;
 
 namespace C1.Win.Tile
@@ -149,5 +150,46 @@ namespace C1.Win.Tile
 		{
 			_template = template;
 		}
+
+		#region Xml
+
+		/// <summary>
+		/// Reads the slide's timing and transition and its elements; missing settings read as their
+		/// defaults.
+		/// </summary>
+		internal void ReadXml(XmlNode node)
+		{
+			AdvanceSlideAfter = XmlUtil.Read(node, "advanceSlideAfter", LayoutDefaults.FiveSecondsMs);
+			AdvanceVariance = XmlUtil.Read(node, "advanceVariance", LayoutDefaults.ShortDelayMs);
+			string value = XmlUtil.Read(node, "transition", string.Empty);
+			if (value.Length > 0)
+				Transition = (SlideTransition)Enum.Parse(typeof(SlideTransition), value);
+			else
+				Transition = LayoutDefaults.SlideEntryTransition;
+			TransitionDuration = XmlUtil.Read(node, "transitionDuration", LayoutDefaults.OneSecondMs);
+			value = XmlUtil.Read(node, "transitionAcceleration", string.Empty);
+			TransitionAcceleration = value.Length > 0 ? XmlConvert.ToDouble(value) : 1d;
+			TileHelper.LoadElements(node, _elements, "elements");
+		}
+
+		/// <summary>
+		/// Writes the slide as a "slide" element; settings at their defaults and no elements are
+		/// left out.
+		/// </summary>
+		internal void WriteXml(XmlWriter writer)
+		{
+			writer.WriteStartElement("slide");
+			XmlUtil.Write(writer, "advanceSlideAfter", _advanceSlideAfter, LayoutDefaults.FiveSecondsMs);
+			XmlUtil.Write(writer, "advanceVariance", _advanceVariance, LayoutDefaults.ShortDelayMs);
+			if (_transition != LayoutDefaults.SlideEntryTransition)
+				writer.WriteAttributeString("transition", _transition.ToString());
+			XmlUtil.Write(writer, "transitionDuration", _transitionDuration, LayoutDefaults.OneSecondMs);
+			if (_transitionAcceleration != 1d)
+				writer.WriteAttributeString("transitionAcceleration", XmlConvert.ToString(_transitionAcceleration));
+			Template.WriteElements(writer, _elements, "elements");
+			writer.WriteEndElement();
+		}
+
+		#endregion
 	}
 }

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using System.Xml;
 using C1.Win.Tile.Localization;
 
 namespace C1.Win.Tile
@@ -333,6 +334,74 @@ namespace C1.Win.Tile
 				if (panel != null)
 					ResetFonts(panel.Children);
 			}
+		}
+
+		#endregion
+
+		#region Xml
+
+		/// <summary>
+		/// Reads the template's settings, elements, topmost elements and slides; missing settings
+		/// read as their defaults.
+		/// </summary>
+		internal void ReadXml(XmlNode node)
+		{
+			Name = XmlUtil.Read(node, "name", string.Empty);
+			Enabled = XmlUtil.Read(node, "enabled", true);
+			string value = XmlUtil.Read(node, "enabledSelector", string.Empty);
+			if (value.Length > 0)
+				EnabledSelector = (IntValueSelector)Enum.Parse(typeof(IntValueSelector), value);
+			else
+				EnabledSelector = IntValueSelector.Unbound;
+			TileHelper.LoadElements(node, _elements, "elements");
+			TileHelper.LoadElements(node, _topmostElements, "topmostElements");
+			XmlNode slides = node["slides"];
+			if (slides != null)
+			{
+				foreach (XmlNode child in slides.ChildNodes)
+				{
+					if (child.NodeType != XmlNodeType.Element) continue;
+					Slide slide = new Slide();
+					slide.ReadXml(child);
+					_slides.Add(slide);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Writes the template as a "template" element; settings at their defaults and empty
+		/// collections are left out.
+		/// </summary>
+		internal void WriteXml(XmlWriter writer)
+		{
+			writer.WriteStartElement("template");
+			XmlUtil.Write(writer, "name", Name, string.Empty);
+			XmlUtil.Write(writer, "enabled", _enabled, true);
+			if (_enabledSelector != IntValueSelector.Unbound)
+				writer.WriteAttributeString("enabledSelector", _enabledSelector.ToString());
+			WriteElements(writer, _elements, "elements");
+			WriteElements(writer, _topmostElements, "topmostElements");
+			if (_slides.Count > 0)
+			{
+				writer.WriteStartElement("slides");
+				for (int n = 0; n < _slides.Count; n++)
+					_slides[n].WriteXml(writer);
+				writer.WriteEndElement();
+			}
+			writer.WriteEndElement();
+		}
+
+		/// <summary>
+		/// Writes the elements inside a child element of the given name, which TileHelper.LoadElements
+		/// reads back; nothing is written for no elements.
+		/// </summary>
+		internal static void WriteElements(XmlWriter writer, ElementCollection elements, string name)
+		{
+			if (elements.Count == 0) return;
+			writer.WriteStartElement(name);
+			foreach (BaseElement element in elements)
+				element.WriteXml(writer);
+			writer.WriteEndElement();
 		}
 
 		#endregion
