@@ -16,6 +16,7 @@ namespace C1.Win.Tile
 		private Color _sbThumbInnerColor = TileResources.PaleColor;
 		private ScrollRegion _scrollRegion = ScrollRegion.None;
 		private int _repeatDelta;
+		private int _repeatInterval;
 		private Timer _repeatTimer;
 
 		#endregion
@@ -154,7 +155,8 @@ namespace C1.Win.Tile
 
 		/// <summary>
 		/// Arms the repeat for a press on a scroll bar part: after the first step, the same step is
-		/// repeated every delay (in 100-nanosecond ticks) while the button is held.
+		/// repeated every delay (in 100-nanosecond ticks) while the button is held. The first repeat
+		/// waits as long as a held key does before it repeats, so a click takes one step only.
 		/// </summary>
 		internal void BeginStayAtPresentStatusAndPerformJumpManipulationToFirst(int delta, long delay)
 		{
@@ -162,9 +164,15 @@ namespace C1.Win.Tile
 			if (_repeatTimer == null)
 			{
 				_repeatTimer = new Timer();
-				_repeatTimer.Tick += delegate { RepeatScroll(); };
+				_repeatTimer.Tick += delegate
+				{
+					_repeatTimer.Interval = _repeatInterval;
+					RepeatScroll();
+				};
 			}
-			_repeatTimer.Interval = Math.Max(1, (int)(delay / TimeSpan.TicksPerMillisecond));
+			_repeatInterval = Math.Max(1, (int)(delay / TimeSpan.TicksPerMillisecond));
+			// SystemInformation.KeyboardDelay runs from 0 (about 250 ms) to 3 (about 1 second).
+			_repeatTimer.Interval = Math.Max(_repeatInterval, (SystemInformation.KeyboardDelay + 1) * 250);
 			_repeatTimer.Enabled = true;
 		}
 
