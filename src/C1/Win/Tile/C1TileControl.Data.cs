@@ -19,12 +19,23 @@ namespace C1.Win.Tile
 		private readonly List<Tile> _generatedTiles = new List<Tile>();
 		private readonly List<Group> _generatedGroups = new List<Group>();
 		private bool _generatorPending;
+		private bool _generating;
 
 		#endregion
 
 		private void InitializeData()
 		{
 			_mappings = new MappingCollection(this);
+		}
+
+		/// <summary>Stops listening to the bound list, so the list does not hold the control.</summary>
+		private void DisposeData()
+		{
+			if (_bindingList != null)
+			{
+				_bindingList.ListChanged -= OnListChanged;
+				_bindingList = null;
+			}
 		}
 
 		#region Object Model
@@ -65,7 +76,9 @@ namespace C1.Win.Tile
 		}
 
 		/// <summary>
-		/// Returns the group with the given caption, making and adding one when there is none.
+		/// Returns the group with the given caption, making and adding one when there is none. A
+		/// group made while tiles are generated is dropped with them when it is left empty; one made
+		/// at other times is kept like any group the user adds.
 		/// </summary>
 		public Group GetGroup(string text)
 		{
@@ -77,7 +90,8 @@ namespace C1.Win.Tile
 			Group group = new Group();
 			group.Text = text;
 			_groups.AddInternal(group);
-			_generatedGroups.Add(group);
+			if (_generating) _generatedGroups.Add(group);
+			else RefreshLayout(true);
 			return group;
 		}
 
@@ -188,25 +202,33 @@ namespace C1.Win.Tile
 			DropGeneratedTiles();
 			if (_list != null)
 			{
-				FilterItemEventArgs filter = new FilterItemEventArgs();
-				for (int i = 0; i < _list.Count; i++)
+				_generating = true;
+				try
 				{
-					object item = _list[i];
-					filter.Item = item;
-					filter.Skip = false;
-					OnFilterItem(filter);
-					if (filter.Skip) continue;
-
-					Tile tile = new Tile();
-					for (int n = 0; n < _mappings.Count; n++)
+					FilterItemEventArgs filter = new FilterItemEventArgs();
+					for (int i = 0; i < _list.Count; i++)
 					{
-						PropertyMapping mapping = _mappings[n];
-						FormatValueEventArgs format = mapping.FormatValue(item);
-						OnFormatValue(format);
-						mapping.ApplyTo(tile, format.Value);
+						object item = _list[i];
+						filter.Item = item;
+						filter.Skip = false;
+						OnFilterItem(filter);
+						if (filter.Skip) continue;
+
+						Tile tile = new Tile();
+						for (int n = 0; n < _mappings.Count; n++)
+						{
+							PropertyMapping mapping = _mappings[n];
+							FormatValueEventArgs format = mapping.FormatValue(item);
+							OnFormatValue(format);
+							mapping.ApplyTo(tile, format.Value);
+						}
+						if (tile.Group == null) GetGroup(string.Empty).Tiles.AddTile(tile);
+						_generatedTiles.Add(tile);
 					}
-					if (tile.Group == null) GetGroup(string.Empty).Tiles.AddTile(tile);
-					_generatedTiles.Add(tile);
+				}
+				finally
+				{
+					_generating = false;
 				}
 				SortGenerated();
 			}

@@ -100,6 +100,7 @@ namespace C1.Win.Tile
 				}
 				_slideTiles.Clear();
 				DisposeInput();
+				DisposeData();
 				ClearImageCache();
 				_defaultTemplate.Dispose();
 			}

@@ -114,6 +114,26 @@ namespace C1.Win.Tile
 			// Attach rebinds the lookup and resolves the data-field descriptor again against this
 			// control's items.
 			pm.Attach(_tileControl);
+			_tileControl.InvalidateView();
+		}
+
+		/// <summary>
+		/// Internal. Removes the property mapping at the specified index.
+		/// </summary>
+		/// <param name="index">The zero-based index of the property mapping to remove.</param>
+		protected override void RemoveItem(int index)
+		{
+			base.RemoveItem(index);
+			_tileControl.InvalidateView();
+		}
+
+		/// <summary>
+		/// Internal. Removes all property mappings from the collection.
+		/// </summary>
+		protected override void ClearItems()
+		{
+			base.ClearItems();
+			_tileControl.InvalidateView();
 		}
 	}
 }

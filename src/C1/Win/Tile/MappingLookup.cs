@@ -132,10 +132,22 @@ namespace C1.Win.Tile
 
 		/// <summary>
 		/// Returns the DisplayMember of the first list item whose ValueMember equals the value, or
-		/// null when no item matches.
+		/// null when no item matches. A value of another type than ValueMember (an int against a
+		/// long key, a string against a number) is converted to the key's type first; a value that
+		/// does not convert, such as DBNull, is compared as it is.
 		/// </summary>
 		internal object ConvertFromLookup(object value)
 		{
+			Type type = _valueDescriptor.PropertyType;
+			type = Nullable.GetUnderlyingType(type) ?? type;
+			if (value is IConvertible && !type.IsInstanceOfType(value))
+			{
+				try
+				{
+					value = Convert.ChangeType(value, type);
+				}
+				catch { }
+			}
 			for (int n = 0; n < _list.Count; n++)
 			{
 				object item = _list[n];
