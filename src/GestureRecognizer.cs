@@ -970,18 +970,21 @@ internal partial class GestureRecognizer
     }
 
     /// <summary>
-    /// Releases every target, as when touch input stops reaching the window; their hit areas get
-    /// the end of their gestures.
+    /// Releases every target that still holds a contact, as when touch input stops reaching the
+    /// window; their hit areas get the end of their gestures. A target whose contacts have all
+    /// lifted is left to finish its glide, since on Windows 8 every lift is followed by a pointer
+    /// leave.
     /// </summary>
     private void ResetTargets()
     {
         long ticks = GetTimestampTicks();
-        // A copy, since a release may detach its target from the list.
-        TouchHandler[] targets = _targets.ToArray();
-        _targets.Clear();
-        for (int i = targets.Length - 1; i >= 0; i--)
+        // Backwards, since a release detaches its target from the list.
+        for (int i = _targets.Count - 1; i >= 0; i--)
         {
-            targets[i].Release(ticks);
+            if (_targets[i].ActiveIds.Count > 0)
+            {
+                _targets[i].Release(ticks);
+            }
         }
     }
 

@@ -24,6 +24,7 @@ namespace C1.Win.Tile
 			_gestures = new GestureRecognizer(this, HitTestTouch);
 			_gestures.IsPanningEnabled = true;
 			_gestures.Tap2 += OnTap;
+			_gestures.DoubleTap2 += OnTap;
 			_gestures.SecondaryTap2 += OnSecondaryTap;
 		}
 
@@ -34,12 +35,13 @@ namespace C1.Win.Tile
 		}
 
 		/// <summary>
-		/// The recognizer's hit test: a point of the view, in logical coordinates, pans the content.
+		/// The recognizer's hit test: a point of the view (the padding mirrored in right-to-left
+		/// layout), in logical coordinates, pans the content.
 		/// </summary>
 		internal HitArea HitTestTouch(float x, float y)
 		{
 			Point p = LogicalToClient(x, y);
-			Padding padding = Padding;
+			Padding padding = TileHelper.MirrorPadding(Padding, IsRightToLeft);
 			Rectangle view = new Rectangle(padding.Left, padding.Top, fw, fx);
 			return view.Contains(p) ? _panArea : null;
 		}
@@ -49,10 +51,17 @@ namespace C1.Win.Tile
 			return new Point((int)Math.Round(x / _touchScaleX), (int)Math.Round(y / _touchScaleY));
 		}
 
-		/// <summary>The window's messages go to the recognizer first; what it handles goes no further.</summary>
+		/// <summary>
+		/// The window's messages go to the recognizer first; what it handles goes no further. A
+		/// button up made by touch has already clicked or checked its tile through the recognizer's
+		/// taps, so the mouse path only lets the pressed tile go.
+		/// </summary>
 		protected override void WndProc(ref Message m)
 		{
 			if (_gestures != null && _gestures.ProcessMessage(ref m)) return;
+			if ((m.Msg == GestureRecognizer.NativeStructs.LeftButtonUpMessage || m.Msg == GestureRecognizer.NativeStructs.RightButtonUpMessage)
+				&& _gestures != null && _gestures.IsRecentTouchPoint(new Point((int)m.LParam.ToInt64())))
+				ReleasePressedTile();
 			base.WndProc(ref m);
 		}
 
@@ -67,7 +76,10 @@ namespace C1.Win.Tile
 			}
 		}
 
-		/// <summary>A tap clicks the tile under it, as a left click does.</summary>
+		/// <summary>
+		/// A tap clicks the tile under it, as a left click does; so does the second tap of a double
+		/// tap, as the second click of a double click does.
+		/// </summary>
 		private void OnTap(object sender, PointerEventArgs e)
 		{
 			Tile tile = GetTileAt(LogicalToClient(e.X, e.Y));
