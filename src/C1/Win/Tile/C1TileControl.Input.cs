@@ -206,43 +206,50 @@ namespace C1.Win.Tile
 		}
 
 		/// <summary>
-		/// The nearest tile in the direction (dx, dy) in content coordinates: the closest along the
-		/// direction, then the closest across it. With PassthroughNavigation, when there is none
-		/// the move goes on to the next (right or down) or previous (left or up) tile in order.
+		/// The nearest tile in the direction (dx, dy) in content coordinates, among the tiles that
+		/// share part of the tile's row (left, right) or column (up, down): the closest along the
+		/// direction, then the one best lined up with it. With PassthroughNavigation the move keeps
+		/// to the tiles' order (only later tiles for right or down, earlier ones for left or up), so
+		/// a walk of Next or Previous ends; when there is none it goes on to the next or previous
+		/// tile in order.
 		/// </summary>
 		private Tile FindNeighbor(Tile tile, int dx, int dy)
 		{
 			if (tile == null || !IsShownTile(tile)) return null;
 			List<Tile> tiles = GetNavigableTiles();
+			int index = tiles.IndexOf(tile);
+			bool forward = dx + dy > 0;
 			Rectangle from = GetContentRectangle(tile);
 			Tile best = null;
 			long bestScore = long.MaxValue;
-			foreach (Tile candidate in tiles)
+			for (int n = 0; n < tiles.Count; n++)
 			{
-				if (ReferenceEquals(candidate, tile)) continue;
-				Rectangle to = GetContentRectangle(candidate);
+				if (n == index || (_passthroughNavigation && (forward ? n < index : n > index))) continue;
+				Rectangle to = GetContentRectangle(tiles[n]);
 				int along, across;
 				if (dx != 0)
 				{
+					if (to.Bottom <= from.Top || to.Top >= from.Bottom) continue;
 					along = dx > 0 ? to.Left - from.Right : from.Left - to.Right;
-					across = Math.Max(0, Math.Max(to.Top - from.Bottom, from.Top - to.Bottom));
+					across = Math.Abs(to.Top - from.Top);
 				}
 				else
 				{
+					if (to.Right <= from.Left || to.Left >= from.Right) continue;
 					along = dy > 0 ? to.Top - from.Bottom : from.Top - to.Bottom;
-					across = Math.Max(0, Math.Max(to.Left - from.Right, from.Left - to.Right));
+					across = Math.Abs(to.Left - from.Left);
 				}
 				if (along < 0) continue;
 				long score = ((long)along << 32) + across;
 				if (score < bestScore)
 				{
 					bestScore = score;
-					best = candidate;
+					best = tiles[n];
 				}
 			}
 			if (best == null && _passthroughNavigation)
 			{
-				int index = tiles.IndexOf(tile) + (dx + dy > 0 ? 1 : -1);
+				index += forward ? 1 : -1;
 				if (index >= 0 && index < tiles.Count) best = tiles[index];
 			}
 			return best;
@@ -435,7 +442,10 @@ namespace C1.Win.Tile
 
 		#region Keyboard
 
-		/// <summary>The arrow keys, Home and End move the focus between tiles.</summary>
+		/// <summary>
+		/// The arrow keys, Home and End move the focus between tiles; Enter clicks the focused tile,
+		/// so it goes to the control rather than to the form's accept button while a tile has the focus.
+		/// </summary>
 		protected override bool IsInputKey(Keys keyData)
 		{
 			switch (keyData & Keys.KeyCode)
@@ -447,6 +457,8 @@ namespace C1.Win.Tile
 				case Keys.Home:
 				case Keys.End:
 					return true;
+				case Keys.Enter:
+					return FocusedTile != null;
 			}
 			return base.IsInputKey(keyData);
 		}
