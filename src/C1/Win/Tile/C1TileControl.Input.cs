@@ -417,11 +417,16 @@ namespace C1.Win.Tile
 			if (OffsetLimit < 0 && _scrollBar.RefreshHoverState()) InvalidateScrollBar();
 		}
 
-		/// <summary>A press under way ends when the control loses the mouse.</summary>
+		/// <summary>A press under way, on a tile or a scroll bar part, ends when the control loses the mouse.</summary>
 		protected override void OnMouseCaptureChanged(EventArgs e)
 		{
 			base.OnMouseCaptureChanged(e);
-			if (!Capture) ReleasePressedTile();
+			if (!Capture)
+			{
+				ReleasePressedTile();
+				if (_scrollRegion != ScrollRegion.None)
+					EndStayAtPresentStatusFreezingDisplayAndStartJumpManipulation();
+			}
 		}
 
 		private void DisposeInput()

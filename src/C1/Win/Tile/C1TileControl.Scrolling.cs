@@ -202,10 +202,12 @@ namespace C1.Win.Tile
 				Go(_repeatDelta, region);
 		}
 
-		/// <summary>Scrolls by one cell and its spacing for each notch of the wheel.</summary>
+		/// <summary>Scrolls by one cell and its spacing for each notch of the wheel; a parent does not scroll too.</summary>
 		protected override void OnMouseWheel(MouseEventArgs e)
 		{
 			base.OnMouseWheel(e);
+			HandledMouseEventArgs handled = e as HandledMouseEventArgs;
+			if (handled != null) handled.Handled = true;
 			int step = _cellSpacing + (IsHorizontalScroll ? _cellWidth : _cellHeight);
 			ScrollOffset = _scrollOffset + e.Delta * step / SystemInformation.MouseWheelScrollDelta;
 		}
