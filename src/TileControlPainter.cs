@@ -304,12 +304,13 @@ internal class ArrowStyle : ColorPair
 		tmp.Dispose();
 
 		// Bytes in each group of four run blue, green, red, alpha; the alpha at i+3 is left
-		// untouched.
+		// untouched and, the format being premultiplied, scales the colour.
 		for (int i = 0; i < bytes; i += 4)
 		{
-			buffer[i] = color.B;
-			buffer[i + 1] = color.G;
-			buffer[i + 2] = color.R;
+			int alpha = buffer[i + 3];
+			buffer[i] = (byte)(color.B * alpha / 255);
+			buffer[i + 1] = (byte)(color.G * alpha / 255);
+			buffer[i + 2] = (byte)(color.R * alpha / 255);
 		}
 
 		tmp = new System.Drawing.Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);

@@ -128,19 +128,23 @@ namespace C1.Win.Tile
 			return _elements;
 		}
 
+		/// <summary>
+		/// The slide's elements changed: the tiles render their slides again and keep their place
+		/// in the slide show.
+		/// </summary>
 		void ElementOwner.OnChildVisibilityChanged()
 		{
-			if (_template != null) _template.OnSlidesChanged();
+			if (_template != null) _template.InvalidateView();
 		}
 
 		void ElementOwner.InvalidateView()
 		{
-			if (_template != null) _template.OnSlidesChanged();
+			if (_template != null) _template.InvalidateView();
 		}
 
 		void ElementOwner.PerformLayout()
 		{
-			if (_template != null) _template.OnSlidesChanged();
+			if (_template != null) _template.InvalidateView();
 		}
 
 		#endregion

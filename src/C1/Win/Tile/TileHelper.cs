@@ -98,7 +98,7 @@ namespace C1.Win.Tile
 
 		private static int ConvertLength(int length, float toDpi, float fromDpi)
 		{
-			if (fromDpi <= 0f || toDpi == fromDpi) return length;
+			if (fromDpi <= 0f || toDpi <= 0f || toDpi == fromDpi) return length;
 			return (int)Math.Round(length * toDpi / fromDpi);
 		}
 
@@ -238,7 +238,8 @@ namespace C1.Win.Tile
 			int w = image.Width / columnCount;
 			int h = image.Height / rowCount;
 			Bitmap bitmap = new Bitmap(w, h, PixelFormat.Format32bppPArgb);
-			bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+			if (image.HorizontalResolution > 0f && image.VerticalResolution > 0f)
+				bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 			using (Graphics g = Graphics.FromImage(bitmap))
 			{
 				g.DrawImage(image, new Rectangle(0, 0, w, h), new Rectangle(columnIndex * w, rowIndex * h, w, h), GraphicsUnit.Pixel);
