@@ -84,6 +84,10 @@ namespace C1.Win.Tile
 			_templates = new TemplateCollection(this);
 			_scrollBar = new TileScrollBar(this);
 			_defaultTemplate = CreateDefaultTemplate();
+			// The common images show cells of their own image, which they cut again when it changes.
+			_commonImage1.ImageSelector = ImageSelector.Unbound;
+			_commonImage2.ImageSelector = ImageSelector.Unbound;
+			_commonImage3.ImageSelector = ImageSelector.Unbound;
 			InitializeData();
 			InitializeTouch();
 		}
@@ -906,23 +910,21 @@ namespace C1.Win.Tile
 		internal Image GetSymbolImage(TileSymbol symbol, SymbolSize size, Color color)
 		{
 			Image strip;
+			int cell;
 			switch (size)
 			{
-				case SymbolSize.Image16x16: strip = TileResources.GetSymbols16Image(); break;
-				case SymbolSize.Image24x24: strip = TileResources.GetSymbols24Image(); break;
-				case SymbolSize.Image40x40: strip = TileResources.GetSymbols40Image(); break;
-				case SymbolSize.Image48x48: strip = TileResources.GetSymbols48Image(); break;
-				case SymbolSize.Image56x56: strip = TileResources.GetSymbols56Image(); break;
-				case SymbolSize.Image64x64: strip = TileResources.GetSymbols64Image(); break;
-				case SymbolSize.Image80x80: strip = TileResources.GetSymbols80Image(); break;
-				case SymbolSize.Image96x96: strip = TileResources.GetSymbols96Image(); break;
-				default: strip = TileResources.GetSymbols32Image(); break;
+				case SymbolSize.Image16x16: strip = TileResources.GetSymbols16Image(); cell = 16; break;
+				case SymbolSize.Image24x24: strip = TileResources.GetSymbols24Image(); cell = 24; break;
+				case SymbolSize.Image40x40: strip = TileResources.GetSymbols40Image(); cell = 40; break;
+				case SymbolSize.Image48x48: strip = TileResources.GetSymbols48Image(); cell = 48; break;
+				case SymbolSize.Image56x56: strip = TileResources.GetSymbols56Image(); cell = 56; break;
+				case SymbolSize.Image64x64: strip = TileResources.GetSymbols64Image(); cell = 64; break;
+				case SymbolSize.Image80x80: strip = TileResources.GetSymbols80Image(); cell = 80; break;
+				case SymbolSize.Image96x96: strip = TileResources.GetSymbols96Image(); cell = 96; break;
+				default: strip = TileResources.GetSymbols32Image(); cell = 32; break;
 			}
-			if (strip == null) return null;
-			int cell = strip.Height > 0 ? Math.Min(strip.Height, strip.Width) : 0;
-			if (cell == 0) return null;
-			int columns = strip.Width / cell;
-			return GetStripCell("s" + size, strip, (int)symbol, columns, strip.Height / cell, color);
+			if (strip == null || strip.Width < cell || strip.Height < cell) return null;
+			return GetStripCell("s" + size, strip, (int)symbol, strip.Width / cell, strip.Height / cell, color);
 		}
 
 		/// <summary>

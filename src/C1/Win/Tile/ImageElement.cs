@@ -682,6 +682,7 @@ namespace C1.Win.Tile
 			{
 				case ForeImageLayout.Clip:
 				case ForeImageLayout.ClipNoPadding:
+				case ForeImageLayout.NoFit:
 					// Clip shrinks the box to the image size, so a small image is not stretched.
 					// Left and top alignments leave both offsets at 0.
 					boxWidth = Math.Min(boxWidth, compoundImageWidth);
