@@ -6,24 +6,6 @@ using Xunit;
 
 public class LayoutTests
 {
-	private static Form Show(C1TileControl control, int width, int height)
-	{
-		Form form = new Form();
-		form.ClientSize = new Size(width, height);
-		control.Dock = DockStyle.Fill;
-		form.Controls.Add(control);
-		form.Show();
-		Application.DoEvents();
-		return form;
-	}
-
-	private static Bitmap Render(C1TileControl control)
-	{
-		Bitmap bitmap = new Bitmap(control.Width, control.Height);
-		control.DrawToBitmap(bitmap, new Rectangle(Point.Empty, control.Size));
-		return bitmap;
-	}
-
 	private static Tile AddTile(Group group, Color color, int columns = 1, int rows = 1)
 	{
 		Tile tile = new Tile();
@@ -51,7 +33,7 @@ public class LayoutTests
 		C1TileControl control = TestControls.Create();
 		control.BackColor = Color.Black;
 		control.ForeColor = Color.White;
-		using (Form form = Show(control, 600, 400))
+		using (Form form = TestControls.Show(control, 600, 400))
 		{
 			Group first = AddGroup(control, "First");
 			Tile red = AddTile(first, Color.Red);
@@ -64,7 +46,7 @@ public class LayoutTests
 			Assert.Equal(new Rectangle(0, 165, 250, 120), new Rectangle(wide.X, wide.Y, wide.Width, wide.Height));
 			Assert.Equal(250 + control.GroupSpacing, second.X);
 
-			using (Bitmap bitmap = Render(control))
+			using (Bitmap bitmap = TestControls.Render(control))
 			{
 				Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(60, 95).ToArgb());
 				Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(240, 225).ToArgb());
@@ -86,7 +68,7 @@ public class LayoutTests
 	public void AutomaticLayoutFlowsTilesIntoTheFirstFreeCells()
 	{
 		C1TileControl control = TestControls.Create();
-		using (Show(control, 600, 400))
+		using (TestControls.Show(control, 600, 400))
 		{
 			Group group = AddGroup(control, string.Empty);
 			Tile big = AddTile(group, Color.Red, 2, 2);
@@ -110,7 +92,7 @@ public class LayoutTests
 	public void WithoutAutomaticLayoutTilesSitAtTheirCells()
 	{
 		C1TileControl control = TestControls.Create();
-		using (Show(control, 600, 400))
+		using (TestControls.Show(control, 600, 400))
 		{
 			control.AutomaticLayout = false;
 			Group group = AddGroup(control, string.Empty);
@@ -128,7 +110,7 @@ public class LayoutTests
 	public void VerticalOrientationStacksGroupsAndFlowsTilesAlongRows()
 	{
 		C1TileControl control = TestControls.Create();
-		using (Show(control, 400, 600))
+		using (TestControls.Show(control, 400, 600))
 		{
 			control.Orientation = LayoutOrientation.Vertical;
 			Group first = AddGroup(control, "A");
@@ -148,13 +130,13 @@ public class LayoutTests
 	{
 		C1TileControl control = TestControls.Create();
 		control.BackColor = Color.Black;
-		using (Show(control, 600, 400))
+		using (TestControls.Show(control, 600, 400))
 		{
 			control.Padding = new Padding(30, 0, 10, 0);
 			control.RightToLeft = RightToLeft.Yes;
 			Group group = AddGroup(control, string.Empty);
 			AddTile(group, Color.Red);
-			using (Bitmap bitmap = Render(control))
+			using (Bitmap bitmap = TestControls.Render(control))
 			{
 				// The content starts at the right, inside the right padding, which becomes the left one.
 				Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(600 - 30 - 5, 100).ToArgb());
@@ -168,7 +150,7 @@ public class LayoutTests
 	public void HiddenTilesAndGroupsTakeNoRoomAndRemovedGroupsLeaveNoGap()
 	{
 		C1TileControl control = TestControls.Create();
-		using (Show(control, 600, 400))
+		using (TestControls.Show(control, 600, 400))
 		{
 			Group first = AddGroup(control, string.Empty);
 			Tile hidden = AddTile(first, Color.Red);
@@ -191,7 +173,7 @@ public class LayoutTests
 	{
 		C1TileControl control = TestControls.Create();
 		control.TileForeColor = Color.White;
-		using (Show(control, 600, 400))
+		using (TestControls.Show(control, 600, 400))
 		using (ImageList images = new ImageList())
 		{
 			Bitmap yellow = new Bitmap(16, 16);
@@ -204,7 +186,7 @@ public class LayoutTests
 			Tile byIndex = AddTile(group, Color.Black);
 			byIndex.ImageIndex = 0;
 			byIndex.Text = "Text";
-			using (Bitmap bitmap = Render(control))
+			using (Bitmap bitmap = TestControls.Render(control))
 			{
 				// The default template centres the image and writes the text at the bottom left.
 				Assert.Equal(Color.Yellow.ToArgb(), bitmap.GetPixel(60, 35 + 60).ToArgb());

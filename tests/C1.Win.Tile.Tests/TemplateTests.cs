@@ -34,13 +34,6 @@ public class TemplateTests
 		return control;
 	}
 
-	private static Bitmap Render(C1TileControl control)
-	{
-		Bitmap bitmap = new Bitmap(control.Width, control.Height);
-		control.DrawToBitmap(bitmap, new Rectangle(0, 0, control.Width, control.Height));
-		return bitmap;
-	}
-
 	/// <summary>Where the tile shows in the control (no padding, no scrolling).</summary>
 	private static Rectangle TileRect(C1TileControl control, Tile tile)
 	{
@@ -100,7 +93,7 @@ public class TemplateTests
 		using (Form form = new Form())
 		{
 			C1TileControl control = Show(form, template, first, second);
-			using (Bitmap bitmap = Render(control))
+			using (Bitmap bitmap = TestControls.Render(control))
 			{
 				Rectangle one = TileRect(control, first), two = TileRect(control, second);
 				Assert.Equal(new Rectangle(106, 109, 10, 8), Find(bitmap, one, Color.Red));
@@ -116,7 +109,7 @@ public class TemplateTests
 
 			// A changed setting renders the tiles again.
 			image.Alignment = ContentAlignment.TopRight;
-			using (Bitmap bitmap = Render(control))
+			using (Bitmap bitmap = TestControls.Render(control))
 				Assert.Equal(new Rectangle(106, 0, 10, 8), Find(bitmap, TileRect(control, first), Color.Red));
 		}
 	}
@@ -160,7 +153,7 @@ public class TemplateTests
 				control.CommonImage2.Image = Compound();
 				control.CommonImage2.ImageRows = 2;
 				control.CommonImage2.ImageColumns = 3;
-				using (Bitmap bitmap = Render(control))
+				using (Bitmap bitmap = TestControls.Render(control))
 				{
 					Rectangle found = Find(bitmap, TileRect(control, tile), Color.FromName(color));
 					Assert.Equal(0, found.X);
@@ -220,7 +213,7 @@ public class TemplateTests
 				{ Color.Fuchsia, new Rectangle(25, 102, 8, 6) },
 				{ Color.Cyan, new Rectangle(25, 111, 8, 5) },
 			};
-			using (Bitmap bitmap = Render(control))
+			using (Bitmap bitmap = TestControls.Render(control))
 			{
 				Rectangle rect = TileRect(control, tile);
 				foreach (var pair in expected)
@@ -248,7 +241,7 @@ public class TemplateTests
 		using (Form form = new Form())
 		{
 			C1TileControl control = Show(form, template, first, second);
-			using (Bitmap bitmap = Render(control))
+			using (Bitmap bitmap = TestControls.Render(control))
 			{
 				Assert.Equal(new[] { first, second }, seen.ConvertAll(e => e.Tile));
 				Assert.All(seen, e => Assert.Null(e.Slide));
@@ -278,7 +271,7 @@ public class TemplateTests
 		using (Form form = new Form())
 		{
 			C1TileControl control = Show(form, template, tile);
-			Func<Color, Rectangle> find = color => { using (Bitmap bitmap = Render(control)) return Find(bitmap, TileRect(control, tile), color); };
+			Func<Color, Rectangle> find = color => { using (Bitmap bitmap = TestControls.Render(control)) return Find(bitmap, TileRect(control, tile), color); };
 			Assert.Equal(new Rectangle(0, 0, 120, 120), find(Color.Blue));
 			Assert.Equal(-1, tile.SlideIndex);
 

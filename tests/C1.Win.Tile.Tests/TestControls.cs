@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Drawing;
 using System.Windows.Forms;
 using C1.Win.Tile;
 using Xunit;
@@ -30,6 +31,26 @@ internal static class TestControls
 			}
 		}
 		return new C1TileControl();
+	}
+
+	/// <summary>Shows the control, filling a form of the given client size.</summary>
+	internal static Form Show(C1TileControl control, int width, int height)
+	{
+		Form form = new Form();
+		form.ClientSize = new Size(width, height);
+		control.Dock = DockStyle.Fill;
+		form.Controls.Add(control);
+		form.Show();
+		Application.DoEvents();
+		return form;
+	}
+
+	/// <summary>Paints the control into a new bitmap of its size.</summary>
+	internal static Bitmap Render(C1TileControl control)
+	{
+		Bitmap bitmap = new Bitmap(control.Width, control.Height);
+		control.DrawToBitmap(bitmap, new Rectangle(Point.Empty, control.Size));
+		return bitmap;
 	}
 }
 

@@ -47,14 +47,10 @@ public class TouchTests
 		control.Orientation = orientation;
 		control.RightToLeft = rtl ? RightToLeft.Yes : RightToLeft.No;
 		control.Padding = padding;
-		Form form = new Form { ClientSize = new Size(400, 300) };
-		form.Controls.Add(control);
-		control.Dock = DockStyle.Fill;
 		Group group = new Group();
 		control.Groups.Add(group);
 		for (int n = 0; n < 30; n++) group.Tiles.Add(new Tile());
-		form.Show();
-		Application.DoEvents();
+		TestControls.Show(control, 400, 300);
 		return control;
 	}
 
