@@ -851,6 +851,12 @@ internal partial class GestureRecognizer
             }
         }
 
+        // As for touch messages, every target handles the frame before its touches are cleared.
+        for (int i = _targets.Count - 1; i >= 0; i--)
+        {
+            _targets[i].ProcessFrame(_lastInputTime);
+        }
+
         if (IsAlternateInput)
         {
             SyncInputMode();
@@ -990,8 +996,8 @@ internal partial class GestureRecognizer
 
     /// <summary>
     /// Pointer input runs in the alternate input mode from the gesture query until the last
-    /// contact lifts. Entering it takes the first call; each later call hands the pointer frame to
-    /// the targets, and the mode ends once none of them holds a contact.
+    /// contact lifts. Entering it takes the first call; each later call, after a pointer frame,
+    /// ends the mode once no target holds a contact.
     /// </summary>
     private void SyncInputMode()
     {
@@ -1003,9 +1009,7 @@ internal partial class GestureRecognizer
         bool anyActive = false;
         for (int i = _targets.Count - 1; i >= 0; i--)
         {
-            TouchHandler target = _targets[i];
-            target.ProcessFrame(_lastInputTime);
-            anyActive |= target.ActiveIds.Count > 0;
+            anyActive |= _targets[i].ActiveIds.Count > 0;
         }
         if (!anyActive)
         {

@@ -262,13 +262,17 @@ internal class ArrowStyle : ColorPair
 	private void UpdateImages()
 	{
 		_leftImage?.Dispose();
-		_leftImage = ArrowStyle.Colorize(this.GetImage(@"ArrowLeft.png"), this.ArrowColor);
+		using (var image = this.GetImage(@"ArrowLeft.png"))
+			_leftImage = ArrowStyle.Colorize(image, this.ArrowColor);
 		_rightImage?.Dispose();
-		_rightImage = ArrowStyle.Colorize(this.GetImage(@"ArrowRight.png"), this.ArrowColor);
+		using (var image = this.GetImage(@"ArrowRight.png"))
+			_rightImage = ArrowStyle.Colorize(image, this.ArrowColor);
 		_upImage?.Dispose();
-		_upImage = ArrowStyle.Colorize(this.GetImage(@"ArrowUp.png"), this.ArrowColor);
+		using (var image = this.GetImage(@"ArrowUp.png"))
+			_upImage = ArrowStyle.Colorize(image, this.ArrowColor);
 		_downImage?.Dispose();
-		_downImage = ArrowStyle.Colorize(this.GetImage(@"ArrowDown.png"), this.ArrowColor);
+		using (var image = this.GetImage(@"ArrowDown.png"))
+			_downImage = ArrowStyle.Colorize(image, this.ArrowColor);
 	}
 
 
@@ -283,9 +287,9 @@ internal class ArrowStyle : ColorPair
 
 		var width = image.Width;
 		var height = image.Height;
-		// Sized from the source pixel format, not the 32-bit copy; a 16x16 image at 32 bpp needs
-		// 16*16*32/8 = 1024 bytes.
-		int bytes = (width * height) * System.Drawing.Image.GetPixelFormatSize(image.PixelFormat) / 8;
+		// Sized for the 32-bit copy below, whatever the source pixel format; a 16x16 image needs
+		// 16*16*4 = 1024 bytes.
+		int bytes = (width * height) * 4;
 		var buffer = new byte[bytes];
 
 		// Drawing into a 32bpp premultiplied bitmap gives every pixel the same four-byte B,G,R,A
@@ -325,15 +329,16 @@ internal class ArrowStyle : ColorPair
 	}
 
 	/// <summary>
-	/// The stream is disposed when the method returns, while the Image made from it is still
+	/// The stream is disposed when the method returns, so a copy that does not need it is
 	/// returned.
 	/// </summary>
 	private System.Drawing.Image GetImage(string resourceName)
 	{
 		var resDotName = GetResourceName(resourceName);
 		using (var stm = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resDotName))
+		using (var image = System.Drawing.Image.FromStream(stm))
 		{
-			return System.Drawing.Image.FromStream(stm);
+			return new System.Drawing.Bitmap(image);
 		}
 	}
 

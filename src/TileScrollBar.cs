@@ -368,50 +368,50 @@ internal class TileScrollBar
 			}
 		}
 
-		// Without a thumb, only the track is drawn here. The arrow buttons are also skipped,
-		// because they are painted after the thumb.
-		if (!_thumbVisible)
-			return;
+		// Without a thumb, only the track and the arrow buttons are drawn.
+		if (_thumbVisible)
+		{
+			var rcThumb = _rcThumb;
+			if (fHor)
+			{
+				var margin = elements.GroupMargin;
+				rcThumb.Y += margin.Top;
+				rcThumb.Height -= margin.Height;
+			}
+			else
+			{
+				var margin = elements.TileMargin;
+				rcThumb.X += margin.Left;
+				rcThumb.Width -= margin.Width;
+			}
 
-		var rcThumb = _rcThumb;
-		if (fHor)
-		{
-			var margin = elements.GroupMargin;
-			rcThumb.Y += margin.Top;
-			rcThumb.Height -= margin.Height;
-		}
-		else
-		{
-			var margin = elements.TileMargin;
-			rcThumb.X += margin.Left;
-			rcThumb.Width -= margin.Width;
-		}
+			Color color1, color2;
+			// Hot uses the group colours, dragging uses the template colours, and any other state
+			// uses the tile colours. Each pair gives the border (ForeColor) and the fill
+			// (BackColor).
+			if (_thumbState == ThumbState.Hot)
+			{
+				color1 = elements.GroupColors.ForeColor;
+				color2 = elements.GroupColors.BackColor;
+			}
+			else if (_thumbState == ThumbState.Dragging)
+			{
+				color1 = elements.TemplateColors.ForeColor;
+				color2 = elements.TemplateColors.BackColor;
+			}
+			else
+			{
+				color1 = elements.TileColors.ForeColor;
+				color2 = elements.TileColors.BackColor;
+			}
 
-		Color color1, color2;
-		// Hot uses the group colours, dragging uses the template colours, and any other state uses
-		// the tile colours. Each pair gives the border (ForeColor) and the fill (BackColor).
-		if (_thumbState == ThumbState.Hot)
-		{
-			color1 = elements.GroupColors.ForeColor;
-			color2 = elements.GroupColors.BackColor;
+			using (var br = new SolidBrush(color2))
+			using (var gp = DrawUtil.CreatePath((Corners)2, false, rcThumb))
+				g.FillPath(br, gp);
+			using (var br = new SolidBrush(color1))
+			using (var gp = DrawUtil.CreateBorderPath((Corners)2, false, rcThumb, (Thickness)1))
+				g.FillPath(br, gp);
 		}
-		else if (_thumbState == ThumbState.Dragging)
-		{
-			color1 = elements.TemplateColors.ForeColor;
-			color2 = elements.TemplateColors.BackColor;
-		}
-		else
-		{
-			color1 = elements.TileColors.ForeColor;
-			color2 = elements.TileColors.BackColor;
-		}
-
-		using (var br = new SolidBrush(color2))
-		using (var gp = DrawUtil.CreatePath((Corners)2, false, rcThumb))
-			g.FillPath(br, gp);
-		using (var br = new SolidBrush(color1))
-		using (var gp = DrawUtil.CreateBorderPath((Corners)2, false, rcThumb, (Thickness)1))
-			g.FillPath(br, gp);
 
 		if (fHor)
 		{

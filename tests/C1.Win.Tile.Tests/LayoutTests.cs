@@ -208,4 +208,16 @@ public class LayoutTests
 		Assert.Null(group.TileControl);
 		Assert.False(tile.IsDisposed);
 	}
+
+	[Fact]
+	public void ATileOfAnotherGroupIsRefusedAndStaysInItsGroup()
+	{
+		C1TileControl control = TestControls.Create();
+		Group first = AddGroup(control, string.Empty);
+		Group second = AddGroup(control, string.Empty);
+		Tile tile = AddTile(first, Color.Red);
+		Assert.Throws<InvalidOperationException>(() => second.Tiles.Add(tile));
+		Assert.Empty(second.Tiles);
+		Assert.Same(first, tile.Group);
+	}
 }

@@ -343,4 +343,15 @@ public class ScrollingTests
 			}
 		}
 	}
+
+	[Fact]
+	public void ArrowColouringCoversEveryPixelOfAnImageWithoutAlpha()
+	{
+		using (Bitmap source = new Bitmap(4, 4, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+		{
+			using (Graphics g = Graphics.FromImage(source)) g.Clear(Color.White);
+			using (Bitmap arrow = (Bitmap)ArrowStyle.Colorize(source, Color.Red))
+				Assert.Equal(Color.Red.ToArgb(), arrow.GetPixel(3, 3).ToArgb());
+		}
+	}
 }

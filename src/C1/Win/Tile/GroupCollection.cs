@@ -59,7 +59,7 @@ namespace C1.Win.Tile
 			if (name != null)
 			{
 				IList<Group> items = Items;
-				for (int i = 0; i < items.Count; i++)
+				for (int i = items.Count - 1; i >= 0; i--)
 					if (name.Equals(items[i].Name)) return i;
 			}
 			return -1;
@@ -148,6 +148,9 @@ namespace C1.Win.Tile
 		protected override void InsertItem(int index, Group group)
 		{
 			if (group == null) throw new ArgumentNullException("group");
+			// A group owned by a different control throws before the list changes. Re-adding a
+			// group that already belongs to this control is allowed.
+			if (group.TileControl != null && group.TileControl != _tileControl) TileHelper.ThrowAlreadyAddedException("Group");
 
 			// The check runs before the insert, so a visible checked tile in the incoming group
 			// resets the tile generator even if the insert then fails on its index.
@@ -168,6 +171,7 @@ namespace C1.Win.Tile
 			Group oldGroup = Items[index];
 			if (group != oldGroup)
 			{
+				if (group.TileControl != null && group.TileControl != _tileControl) TileHelper.ThrowAlreadyAddedException("Group");
 				MakeSureNoSelectedTile(group, false);
 				// The outgoing group is checked with find=true, so every visible tile in it also
 				// has its slide show reset.
@@ -205,11 +209,6 @@ namespace C1.Win.Tile
 
 		void SetGroupParent(Group group)
 		{
-			C1TileControl tileControl = group.TileControl;
-			// Re-adding a group that already belongs to this control is allowed. A group owned by
-			// a different control throws.
-			if (tileControl != null && tileControl != _tileControl) TileHelper.ThrowAlreadyAddedException("Group");
-
 			group.SetTileControl(_tileControl);
 
 			// Designer naming happens only when the control is sited and the group is not. The

@@ -771,10 +771,11 @@ namespace C1.Win.Tile
 						imageX, imageY, imageWidth, imageHeight), GraphicsUnit.Pixel);
 					break;
 				case ForeImageLayout.Tile:
-					// The texture pattern is anchored to the Graphics origin, not to the box
-					// corner. The brush is disposed after each fill.
+					// The texture pattern is moved to start at the box corner. The brush is
+					// disposed after each fill.
 					using (TextureBrush brush = new TextureBrush(image, WrapMode.Tile))
 					{
+						brush.TranslateTransform(boxX, boxY);
 						g.FillRectangle(brush, boxX, boxY, boxWidth, boxHeight);
 					}
 					break;

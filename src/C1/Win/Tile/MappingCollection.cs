@@ -57,7 +57,7 @@ namespace C1.Win.Tile
 			if (tileProperty != TileProperty.None)
 			{
 				IList<PropertyMapping> items = Items;
-				for (int i = 0; i < items.Count; i++)
+				for (int i = items.Count - 1; i >= 0; i--)
 					if (tileProperty == items[i].TileProperty) return i;
 			}
 			return -1;
@@ -86,6 +86,9 @@ namespace C1.Win.Tile
 		protected override void InsertItem(int index, PropertyMapping pm)
 		{
 			if (pm == null) throw new ArgumentNullException("pm");
+			// A mapping already attached to another control throws before the list changes.
+			// Re-adding to this control is allowed.
+			if (pm.TileControl != null && pm.TileControl != _tileControl) TileHelper.ThrowAlreadyAddedException("PropertyMapping");
 
 			base.InsertItem(index, pm);
 			SetTemplateParent(pm);
@@ -99,6 +102,7 @@ namespace C1.Win.Tile
 		protected override void SetItem(int index, PropertyMapping pm)
 		{
 			if (pm == null) throw new ArgumentNullException("pm");
+			if (pm.TileControl != null && pm.TileControl != _tileControl) TileHelper.ThrowAlreadyAddedException("PropertyMapping");
 
 			base.SetItem(index, pm);
 			SetTemplateParent(pm);
@@ -106,11 +110,6 @@ namespace C1.Win.Tile
 
 		void SetTemplateParent(PropertyMapping pm)
 		{
-			C1TileControl tileControl = pm.TileControl;
-			// A mapping already attached to another control throws. Re-adding to this control is
-			// allowed.
-			if (tileControl != null && tileControl != _tileControl) TileHelper.ThrowAlreadyAddedException("PropertyMapping");
-
 			// Attach rebinds the lookup and resolves the data-field descriptor again against this
 			// control's items.
 			pm.Attach(_tileControl);

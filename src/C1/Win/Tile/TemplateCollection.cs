@@ -59,7 +59,7 @@ namespace C1.Win.Tile
 			if (name != null)
 			{
 				IList<Template> items = Items;
-				for (int i = 0; i < items.Count; i++)
+				for (int i = items.Count - 1; i >= 0; i--)
 					if (name.Equals(items[i].Name)) return i;
 			}
 			return -1;
@@ -125,6 +125,9 @@ namespace C1.Win.Tile
 		protected override void InsertItem(int index, Template template)
 		{
 			if (template == null) throw new ArgumentNullException("template");
+			// A template owned by another control throws before the list changes. The same
+			// control is allowed.
+			if (template.TileControl != null && template.TileControl != _tileControl) TileHelper.ThrowAlreadyAddedException("Template");
 
 			base.InsertItem(index, template);
 			SetTemplateParent(template);
@@ -138,6 +141,7 @@ namespace C1.Win.Tile
 		protected override void SetItem(int index, Template template)
 		{
 			if (template == null) throw new ArgumentNullException("template");
+			if (template.TileControl != null && template.TileControl != _tileControl) TileHelper.ThrowAlreadyAddedException("Template");
 
 			// There is no check that the template differs from the one already in the slot, and
 			// the outgoing template is not detached here.
@@ -147,10 +151,6 @@ namespace C1.Win.Tile
 
 		void SetTemplateParent(Template template)
 		{
-			C1TileControl tileControl = template.TileControl;
-			// A template owned by another control throws. The same control is allowed.
-			if (tileControl != null && tileControl != _tileControl) TileHelper.ThrowAlreadyAddedException("Template");
-
 			template._SetTileControl(_tileControl);
 
 			// Designer naming happens only when the control is sited and the template is not yet

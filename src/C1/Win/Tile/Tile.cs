@@ -2918,7 +2918,10 @@ namespace C1.Win.Tile
 			using (Graphics g = Graphics.FromImage(this.tileBitmap))
 			{
 				g.Clear(xtile.BackColor);
-				if (xtile.TileRoundedCorners) g.Clip = new Region(DrawUtil.CreatePath(Corners.All, false, new Rectangle(0, 0, this.tileWidth, this.tileHeight)));
+				if (xtile.TileRoundedCorners)
+					using (GraphicsPath path = DrawUtil.CreatePath(Corners.All, false, new Rectangle(0, 0, this.tileWidth, this.tileHeight)))
+					using (Region region = new Region(path))
+						g.Clip = region;
 
 				if (!this.IsShowingSlide)
 				{

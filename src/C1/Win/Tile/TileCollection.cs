@@ -59,7 +59,7 @@ namespace C1.Win.Tile
 			if (name != null)
 			{
 				IList<Tile> items = Items;
-				for (int i = 0; i < items.Count; i++)
+				for (int i = items.Count - 1; i >= 0; i--)
 					if (name.Equals(items[i].Name)) return i;
 			}
 			return -1;
@@ -139,6 +139,8 @@ namespace C1.Win.Tile
 		protected override void InsertItem(int index, Tile tile)
 		{
 			if (tile == null) throw new ArgumentNullException("tile");
+			// A tile that already has a group, this one included, throws before the list changes.
+			if (tile.Group != null) TileHelper.ThrowAlreadyAddedException("Tile");
 
 			MakeSureNoSelectedTile(tile, false);
 			base.InsertItem(index, tile);
@@ -157,12 +159,13 @@ namespace C1.Win.Tile
 			Tile oldTile = Items[index];
 			if (tile != oldTile)
 			{
+				if (tile.Group != null) TileHelper.ThrowAlreadyAddedException("Tile");
 				MakeSureNoSelectedTile(tile, false);
 				// The outgoing tile also gets its slide show reset through find=true.
 				MakeSureNoSelectedTile(oldTile, true);
 				base.SetItem(index, tile);
 				// The old tile is detached only after it has left the list. The new tile is then
-				// parented, which throws if it already has a group.
+				// parented.
 				oldTile.SetOwnerGroup(null);
 				SetTileParent(tile);
 			}
@@ -208,9 +211,7 @@ namespace C1.Win.Tile
 
 		void SetTileParent(Tile tile)
 		{
-			// A tile that already has a group, this one included, throws. It is parented before
-			// naming and RefreshLayout.
-			if (tile.Group != null) TileHelper.ThrowAlreadyAddedException("Tile");
+			// The tile is parented before naming and RefreshLayout.
 			tile.SetOwnerGroup(_group);
 
 			if (tile.Site == null && _group.Site != null)
