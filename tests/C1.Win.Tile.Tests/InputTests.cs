@@ -32,8 +32,7 @@ public class InputTests : IDisposable
 			for (int n = 0; n < (name == "a" ? 4 : 5); n++)
 				group.Tiles.Add(new Tile { Name = name + n, Text = name + n });
 		}
-		_form.Show();
-		Application.DoEvents();
+		TestControls.ShowAwayFromPointer(_form);
 	}
 
 	public void Dispose()

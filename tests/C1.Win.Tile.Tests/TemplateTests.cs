@@ -21,8 +21,7 @@ public class TemplateTests
 		form.ClientSize = new Size(400, 300);
 		form.Controls.Add(control);
 		control.Dock = DockStyle.Fill;
-		form.Show();
-		Application.DoEvents();
+		TestControls.ShowAwayFromPointer(form);
 		control.Templates.Add(template);
 		Group group = new Group();
 		control.Groups.Add(group);

@@ -40,9 +40,21 @@ internal static class TestControls
 		form.ClientSize = new Size(width, height);
 		control.Dock = DockStyle.Fill;
 		form.Controls.Add(control);
+		ShowAwayFromPointer(form);
+		return form;
+	}
+
+	/// <summary>
+	/// Shows the form at the screen's corner with the pointer just beyond it, wherever an earlier
+	/// test left the pointer, so that no tile is drawn hot.
+	/// </summary>
+	internal static void ShowAwayFromPointer(Form form)
+	{
+		form.StartPosition = FormStartPosition.Manual;
+		form.Location = Point.Empty;
+		Cursor.Position = new Point(form.Right, form.Bottom);
 		form.Show();
 		Application.DoEvents();
-		return form;
 	}
 
 	/// <summary>Paints the control into a new bitmap of its size.</summary>

@@ -66,14 +66,9 @@ public class XmlTests
 
 	private static Bitmap Draw(C1TileControl control)
 	{
-		using (Form form = new Form { ClientSize = new Size(600, 400) })
+		using (Form form = TestControls.Show(control, 600, 400))
 		{
-			form.Controls.Add(control);
-			control.Dock = DockStyle.Fill;
-			form.Show();
-			Application.DoEvents();
-			Bitmap bitmap = new Bitmap(600, 400);
-			control.DrawToBitmap(bitmap, new Rectangle(0, 0, 600, 400));
+			Bitmap bitmap = TestControls.Render(control);
 			form.Controls.Remove(control);
 			return bitmap;
 		}
