@@ -59,19 +59,19 @@ namespace C1.Win.Tile
 		}
 
 		/// <summary>A tile was clicked.</summary>
-		internal void p(Tile tile)
+		internal void RaiseTileClicked(Tile tile)
 		{
 			OnTileClicked(new TileEventArgs(tile));
 		}
 
 		/// <summary>A tile was checked.</summary>
-		internal void r(Tile tile)
+		internal void RaiseTileChecked(Tile tile)
 		{
 			OnTileChecked(new TileEventArgs(tile));
 		}
 
 		/// <summary>A tile was unchecked.</summary>
-		internal void s(Tile tile)
+		internal void RaiseTileUnchecked(Tile tile)
 		{
 			OnTileUnchecked(new TileEventArgs(tile));
 		}
@@ -130,7 +130,7 @@ namespace C1.Win.Tile
 		{
 			Padding padding = TileHelper.MirrorPadding(Padding, IsRightToLeft);
 			int x = point.X - padding.Left, y = point.Y - padding.Top;
-			if (x < 0 || y < 0 || x >= fw || y >= fx) return null;
+			if (x < 0 || y < 0 || x >= ViewWidth || y >= ViewHeight) return null;
 			if (IsRightToLeft) x = ControlXToDisplayRect(x, 1);
 			if (IsHorizontalScroll) x -= _scrollOffset;
 			else y -= _scrollOffset;
@@ -307,7 +307,7 @@ namespace C1.Win.Tile
 		/// A tile's checked state changed, so a check gesture under way is over: the pressed tile's
 		/// content goes back in place.
 		/// </summary>
-		internal void cb()
+		internal void EndCheckGesture()
 		{
 			if (_pressedButton == MouseButtons.Right)
 				ReleasePressedTile();
@@ -388,7 +388,7 @@ namespace C1.Win.Tile
 				bool over = ReferenceEquals(GetTileAt(e.Location), tile);
 				if (over && e.Button == MouseButtons.Right)
 				{
-					// The check change ends the gesture through cb.
+					// The check change ends the gesture through EndCheckGesture.
 					tile.Checked = !tile.Checked;
 					ReleasePressedTile();
 				}

@@ -42,7 +42,7 @@ namespace C1.Win.Tile
 		{
 			Point p = LogicalToClient(x, y);
 			Padding padding = TileHelper.MirrorPadding(Padding, IsRightToLeft);
-			Rectangle view = new Rectangle(padding.Left, padding.Top, fw, fx);
+			Rectangle view = new Rectangle(padding.Left, padding.Top, ViewWidth, ViewHeight);
 			return view.Contains(p) ? _panArea : null;
 		}
 

@@ -64,12 +64,12 @@ namespace C1.Win.Tile
 		/// A margin by which every tile is drawn larger (or smaller when negative); 0 lets each tile
 		/// use its own BorderThickness.
 		/// </summary>
-		internal int fv;
+		internal int TileOutset;
 
 		/// <summary>
 		/// The outline, relative to its group, that a designer shows for a tile being sized.
 		/// </summary>
-		internal Rectangle fz;
+		internal Rectangle SizingOutline;
 
 		#endregion
 
@@ -512,19 +512,19 @@ namespace C1.Win.Tile
 		/// The same mirror as ControlXToDisplayRect for an x coordinate of the client area, padding
 		/// included.
 		/// </summary>
-		internal int bn(int x, int width)
+		internal int MirrorClientX(int x, int width)
 		{
 			return ControlXToDisplayRect(x - Padding.Left, width) + Padding.Right;
 		}
 
 		/// <summary>The width of the view, the client area less the padding.</summary>
-		internal int fw
+		internal int ViewWidth
 		{
 			get { return Math.Max(0, ClientSize.Width - Padding.Horizontal); }
 		}
 
 		/// <summary>The height of the view, the client area less the padding.</summary>
-		internal int fx
+		internal int ViewHeight
 		{
 			get { return Math.Max(0, ClientSize.Height - Padding.Vertical); }
 		}
@@ -558,7 +558,7 @@ namespace C1.Win.Tile
 		/// </summary>
 		private void PerformTileLayout()
 		{
-			int viewWidth = fw, viewHeight = fx;
+			int viewWidth = ViewWidth, viewHeight = ViewHeight;
 			_cellsWidth = viewWidth;
 			_cellsHeight = viewHeight;
 			bool horizontal = IsHorizontalScroll;
@@ -837,7 +837,7 @@ namespace C1.Win.Tile
 		#region Slide show
 
 		/// <summary>Adds a tile that shows slides; the slide timer runs while there is one.</summary>
-		internal void by(Tile tile)
+		internal void AddSlideTile(Tile tile)
 		{
 			if (!_slideTiles.Contains(tile)) _slideTiles.Add(tile);
 			if (_slideTimer == null)
@@ -850,7 +850,7 @@ namespace C1.Win.Tile
 		}
 
 		/// <summary>Removes a tile that no longer shows slides; the timer stops with the last one.</summary>
-		internal void bz(Tile tile)
+		internal void RemoveSlideTile(Tile tile)
 		{
 			_slideTiles.Remove(tile);
 			if (_slideTiles.Count == 0 && _slideTimer != null)
@@ -858,7 +858,7 @@ namespace C1.Win.Tile
 		}
 
 		/// <summary>The random part, from 0 to variance milliseconds, of a slide's delay.</summary>
-		internal int ca(int variance)
+		internal int RandomSlideDelay(int variance)
 		{
 			return variance > 0 ? _random.Next(variance + 1) : 0;
 		}
@@ -885,19 +885,19 @@ namespace C1.Win.Tile
 		#region Images
 
 		/// <summary>The check corner drawn at a checked tile's corner.</summary>
-		internal Image cu()
+		internal Image GetCheckCornerImage()
 		{
 			return TileResources.CheckCornerImage;
 		}
 
 		/// <summary>The check corner drawn on a tile that is pressed for checking.</summary>
-		internal Image cx()
+		internal Image GetPressedCheckCornerImage()
 		{
 			return TileResources.CheckCornerImage;
 		}
 
 		/// <summary>The check mark of a checked tile.</summary>
-		internal Image cz()
+		internal Image GetCheckMarkImage()
 		{
 			return TileResources.CheckMarkImage;
 		}
@@ -981,13 +981,13 @@ namespace C1.Win.Tile
 		#region Designer services
 
 		/// <summary>The designer's change service, or null at run time.</summary>
-		internal IComponentChangeService ck()
+		internal IComponentChangeService GetChangeService()
 		{
 			return (IComponentChangeService)GetService(typeof(IComponentChangeService));
 		}
 
 		/// <summary>The designer host, or null at run time.</summary>
-		internal IDesignerHost cl()
+		internal IDesignerHost GetDesignerHost()
 		{
 			return (IDesignerHost)GetService(typeof(IDesignerHost));
 		}

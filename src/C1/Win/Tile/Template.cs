@@ -226,7 +226,7 @@ namespace C1.Win.Tile
 		/// <summary>
 		/// Draws one slide of the tile: the tile's background and the slide's elements.
 		/// </summary>
-		internal void h(Graphics g, Tile tile, Slide slide)
+		internal void DrawSlide(Graphics g, Tile tile, Slide slide)
 		{
 			Rectangle bounds = new Rectangle(0, 0, tile.Width, tile.Height);
 			FillBackground(g, tile, bounds);
@@ -237,7 +237,7 @@ namespace C1.Win.Tile
 		/// <summary>
 		/// Draws the tile when it shows no slide: its background, the elements, then the topmost elements.
 		/// </summary>
-		internal void i(Graphics g, Tile tile)
+		internal void DrawWithoutSlides(Graphics g, Tile tile)
 		{
 			Rectangle bounds = new Rectangle(0, 0, tile.Width, tile.Height);
 			FillBackground(g, tile, bounds);
@@ -249,7 +249,7 @@ namespace C1.Win.Tile
 		/// <summary>
 		/// Draws the bitmap of the current slide with the topmost elements over it.
 		/// </summary>
-		internal void j(Graphics g, Tile tile, Bitmap slide)
+		internal void DrawSlideBitmap(Graphics g, Tile tile, Bitmap slide)
 		{
 			Rectangle bounds = new Rectangle(0, 0, tile.Width, tile.Height);
 			if (slide != null)
@@ -261,7 +261,7 @@ namespace C1.Win.Tile
 		/// Draws the step alpha, from 0 to 1, of the transition from the previous slide's bitmap to
 		/// the next one, with the topmost elements over it.
 		/// </summary>
-		internal void k(Graphics g, Tile tile, Bitmap prev, Bitmap next, SlideTransition transition, double alpha)
+		internal void DrawTransition(Graphics g, Tile tile, Bitmap prev, Bitmap next, SlideTransition transition, double alpha)
 		{
 			Rectangle bounds = new Rectangle(0, 0, tile.Width, tile.Height);
 			switch (transition)

@@ -316,7 +316,7 @@ namespace C1.Win.Tile
 				var tcival = oldValue.TileControl;
 				if (tcival == null || !ReferenceEquals(tcival, value.TileControl)) return;
 
-				IComponentChangeService cc = tcival.ck();
+				IComponentChangeService cc = tcival.GetChangeService();
 				if (cc == null)
 				{
 					oldValue.Tiles.Remove(this);
@@ -325,7 +325,7 @@ namespace C1.Win.Tile
 				else
 				{
 					Exception exception = null;
-					DesignerTransaction t = tcival.cl().CreateTransaction(string.Format(Strings.MoveItemTransaction, this.Name, oldValue.Name, value.Name));
+					DesignerTransaction t = tcival.GetDesignerHost().CreateTransaction(string.Format(Strings.MoveItemTransaction, this.Name, oldValue.Name, value.Name));
 					try
 					{
 						PropertyDescriptor pd = TypeDescriptor.GetProperties(oldValue).Find("Tiles", false);
@@ -373,7 +373,7 @@ namespace C1.Win.Tile
 				if (value >= tiles.Count) value = tiles.Count - 1;
 				if (tcival == null || oldIndex == value || oldIndex < 0) return;
 
-				IComponentChangeService cc = tcival.ck();
+				IComponentChangeService cc = tcival.GetChangeService();
 				if (cc == null)
 				{
 					tiles.RemoveAt(oldIndex);
@@ -382,7 +382,7 @@ namespace C1.Win.Tile
 				else
 				{
 					Exception exception = null;
-					DesignerTransaction t = tcival.cl().CreateTransaction(Strings.SetIndexPropertyTransaction);
+					DesignerTransaction t = tcival.GetDesignerHost().CreateTransaction(Strings.SetIndexPropertyTransaction);
 					try
 					{
 						PropertyDescriptor pd = TypeDescriptor.GetProperties(group).Find("Tiles", false);
@@ -632,7 +632,7 @@ namespace C1.Win.Tile
 				{
 					if (group != null)
 					{
-						if (Checked && group.TileControl != null) group.TileControl.cb();
+						if (Checked && group.TileControl != null) group.TileControl.EndCheckGesture();
 						group.UpdateLayout(true, false);
 					}
 					if (!value)
@@ -2247,7 +2247,7 @@ namespace C1.Win.Tile
 			if (group != null)
 			{
 				var tcival = group.TileControl;
-				if (tcival != null) tcival.p(this);
+				if (tcival != null) tcival.RaiseTileClicked(this);
 			}
 		}
 
@@ -2268,7 +2268,7 @@ namespace C1.Win.Tile
 			if (IsDisposed) return;
 
 			var tcival = TileControl;
-			if (Visible && tcival != null) tcival.cb();
+			if (Visible && tcival != null) tcival.EndCheckGesture();
 
 			OnCheckedChanged(EventArgs.Empty);
 
@@ -2276,11 +2276,11 @@ namespace C1.Win.Tile
 			{
 				if (Checked)
 				{
-					tcival.r(this);
+					tcival.RaiseTileChecked(this);
 				}
 				else
 				{
-					tcival.s(this);
+					tcival.RaiseTileUnchecked(this);
 				}
 			}
 		}
@@ -2315,14 +2315,14 @@ namespace C1.Win.Tile
 			if (xtile.IsHorizontalScroll)
 			{
 				int x = group.X + tileX + xtile.ScrollOffset;
-				if (x > xtile.fw) return;
+				if (x > xtile.ViewWidth) return;
 				x += tileWidth;
 				if (x < 0) return;
 			}
 			else
 			{
 				int y = group.Y + tileY + xtile.ScrollOffset;
-				if (y > xtile.fx) return;
+				if (y > xtile.ViewHeight) return;
 				y += tileHeight;
 				if (y < 0) return;
 			}
@@ -2619,7 +2619,7 @@ namespace C1.Win.Tile
 
 				lock (TileResources.CacheLock)
 				{
-					Image corner = this.IsCheckInverted ? xtile.cz() : xtile.cx();
+					Image corner = this.IsCheckInverted ? xtile.GetCheckMarkImage() : xtile.GetPressedCheckCornerImage();
 					int cornerWidth = TileHelper.ScaleInt(corner.Width);
 					int cornerHeight = TileHelper.ScaleInt(corner.Height);
 					int cornerGap = TileHelper.ScaleInt(4);
@@ -2629,7 +2629,7 @@ namespace C1.Win.Tile
 					else y += xtile.ScrollOffset;
 					if (mirrored)
 					{
-						x = xtile.bn(x, cornerWidth);
+						x = xtile.MirrorClientX(x, cornerWidth);
 					}
 					g.DrawImage(corner, x, y, cornerWidth, cornerHeight);
 				}
@@ -2639,7 +2639,7 @@ namespace C1.Win.Tile
 
 			#region Offsets
 
-			int os = xtile.fv;
+			int os = xtile.TileOutset;
 			if (os == 0) os = this.borderThickness;
 			if (os != 0)
 			{
@@ -2655,13 +2655,13 @@ namespace C1.Win.Tile
 			{
 				a += xtile.ScrollOffset;
 				b += this.contentOffset;
-				if (a > xtile.fw || a + cx < 0) return;
+				if (a > xtile.ViewWidth || a + cx < 0) return;
 			}
 			else
 			{
 				b += xtile.ScrollOffset;
 				a += this.contentOffset;
-				if (b > xtile.fx || b + cy < 0) return;
+				if (b > xtile.ViewHeight || b + cy < 0) return;
 			}
 
 			#endregion
@@ -2685,7 +2685,7 @@ namespace C1.Win.Tile
 				int swap = tileControlPadding.Left;
 				tileControlPadding.Left = tileControlPadding.Right;
 				tileControlPadding.Right = swap;
-				a = xtile.bn(a, cx);
+				a = xtile.MirrorClientX(a, cx);
 			}
 
 			#endregion
@@ -2756,7 +2756,7 @@ namespace C1.Win.Tile
 				{
 					TileHelper.DrawHandles(g, borderRectangle);
 
-                    controlRect = xtile.fz;
+                    controlRect = xtile.SizingOutline;
                     if (controlRect.Width > 0 && controlRect.Height > 0)
 					{
                         tileControlPadding = xtile.Padding;
@@ -2768,7 +2768,7 @@ namespace C1.Win.Tile
 						controlRect.Y -= 2;
 						controlRect.Width += 3;
 						controlRect.Height += 3;
-						if (mirrored) controlRect.X = xtile.bn(controlRect.X, controlRect.Width);
+						if (mirrored) controlRect.X = xtile.MirrorClientX(controlRect.X, controlRect.Width);
 						Pen pen = new Pen(TileResources.RedColor);
 						pen.DashStyle = DashStyle.Dot;
 						g.DrawRectangle(pen, controlRect);
@@ -2788,7 +2788,7 @@ namespace C1.Win.Tile
 		private void ScheduleNextSlide(C1TileControl xtile, Slide slide, long time)
 		{
 			int advance = slide.AdvanceSlideAfter;
-			advance += xtile.ca(slide.AdvanceVariance);
+			advance += xtile.RandomSlideDelay(slide.AdvanceVariance);
 			nextSlideTime = Math.Max(0, advance) * TimeSpan.TicksPerMillisecond + time;
 		}
 
@@ -2809,7 +2809,7 @@ namespace C1.Win.Tile
 					this.IsShowingSlide = true;
 					Slide slide = template.Slides[this.slideIndex];
 					this.ScheduleNextSlide(xtile, slide, time);
-					xtile.by(this);
+					xtile.AddSlideTile(this);
 				}
 			}
 
@@ -2840,7 +2840,7 @@ namespace C1.Win.Tile
 						Bitmap bitmap = new Bitmap(tileWidth, tileHeight, PixelFormat.Format32bppPArgb);
 						using (Graphics g = Graphics.FromImage(bitmap))
 						{
-							template.h(g, this, slide);
+							template.DrawSlide(g, this, slide);
 						}
 						cache[currIndex] = bitmap;
 					}
@@ -2887,7 +2887,7 @@ namespace C1.Win.Tile
 					Bitmap bitmap = new Bitmap(tileWidth, tileHeight, PixelFormat.Format32bppPArgb);
 					using (Graphics g = Graphics.FromImage(bitmap))
 					{
-						template.h(g, this, template.Slides[this.slideIndex]);
+						template.DrawSlide(g, this, template.Slides[this.slideIndex]);
 					}
 					cache[this.slideIndex] = bitmap;
 				}
@@ -2925,20 +2925,20 @@ namespace C1.Win.Tile
 
 				if (!this.IsShowingSlide)
 				{
-					template.i(g, this);
+					template.DrawWithoutSlides(g, this);
 				}
 				else
 				{
 					if (!IsTransitioning)
 					{
 						Bitmap current = cache[this.slideIndex];
-						template.j(g, this, current);
+						template.DrawSlideBitmap(g, this, current);
 					}
 					else
 					{
 						Bitmap prev = cache[this.slideIndex];
 						Bitmap next = cache[currIndex];
-						template.k(g, this, prev, next, trans, alpha);
+						template.DrawTransition(g, this, prev, next, trans, alpha);
 					}
 				}
 
@@ -2969,7 +2969,7 @@ namespace C1.Win.Tile
 							bool ltr = xtile.IsRightToLeft;
 							if (!isCheckColorSet)
 							{
-								img = xtile.cu();
+								img = xtile.GetCheckCornerImage();
 								w = TileHelper.ScaleInt(img.Width);
 								h = TileHelper.ScaleInt(img.Height);
 								if (!ltr)
@@ -2982,7 +2982,7 @@ namespace C1.Win.Tile
 								}
 							}
 
-							img = xtile.cz();
+							img = xtile.GetCheckMarkImage();
 							w = TileHelper.ScaleInt(img.Width);
 							h = TileHelper.ScaleInt(img.Height);
 							o = TileHelper.ScaleInt(4);
@@ -3054,7 +3054,7 @@ namespace C1.Win.Tile
 				this.DisposeSlideBitmaps(true);
 
 				var xtile = this.TileControl;
-				if (xtile != null) xtile.bz(this);
+				if (xtile != null) xtile.RemoveSlideTile(this);
 			}
 			this.IsSlideRestartPending = true;
 		}
