@@ -115,12 +115,13 @@ namespace C1.Win.Tile
         }
                 
         /// <summary>
-        /// The grid position and spans are neither written to nor read from XML by this class.
+        /// The element's width, height, X and Y at the last layout; they are neither written to nor
+        /// read from XML by this class.
         /// </summary>
-        internal int Row { get; set; }
-        internal int Column { get; set; }
-        internal int RowSpan { get; set; }
-        internal int ColumnSpan { get; set; }
+        internal int LayoutWidth { get; set; }
+        internal int LayoutHeight { get; set; }
+        internal int LayoutX { get; set; }
+        internal int LayoutY { get; set; }
 
         /// <summary>
         /// Scales margin and fixed size for screen density. Padding is a struct, so each side is
@@ -253,8 +254,8 @@ namespace C1.Win.Tile
         /// <returns>Copy of the element</returns>
         public object Clone()
         {
-            // Only the settings are copied. The clone has no owner, and its Row, Column and span
-            // values stay at zero.
+            // Only the settings are copied. The clone has no owner, and its layout size and position
+            // stay at zero.
             BaseElement elem = CreateInstance();
             elem.CopySettingsFrom(this);
             return elem;

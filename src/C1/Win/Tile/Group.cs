@@ -157,9 +157,9 @@ namespace C1.Win.Tile
 
 		/// <summary>
 		/// The right-to-left flag of the control showing the group; the elements read it through
-		/// Tile.GroupVisibleState.
+		/// Tile.IsRightToLeft.
 		/// </summary>
-		internal bool HostActive
+		internal bool IsRightToLeft
 		{
 			get { return _tileControl != null && _tileControl.IsRightToLeft; }
 		}

@@ -663,10 +663,8 @@ namespace C1.Win.Tile
 			{
 				return;
 			}
-			// Here Row and Column hold the box width and height, and RowSpan and ColumnSpan hold
-			// its left and top edge. DrawElement sets all four.
-			int boxWidth = Row;
-			int boxHeight = Column;
+			int boxWidth = LayoutWidth;
+			int boxHeight = LayoutHeight;
 			int padWidth = TileHelper.ToLogicalWidth(image, boxWidth);
 			int padHeight = TileHelper.ToLogicalHeight(image, boxHeight);
 			int imageWidth = image.Width;
@@ -675,8 +673,8 @@ namespace C1.Win.Tile
 			int compoundImageHeight = TileHelper.ToImageHeight(image, imageHeight);
 			int imageX = 0;
 			int imageY = 0;
-			int boxX = RowSpan;
-			int boxY = ColumnSpan;
+			int boxX = LayoutX;
+			int boxY = LayoutY;
 			ForeImageLayout layout = ImageLayout;
 			switch (layout)
 			{
@@ -689,23 +687,22 @@ namespace C1.Win.Tile
 					boxHeight = Math.Min(boxHeight, compoundImageHeight);
 					padWidth = Math.Min(padWidth, imageWidth);
 					padHeight = Math.Min(padHeight, imageHeight);
-					// The alignment is mirrored using the same tile flag that DrawElement treats
-					// as right-to-left.
+					// The alignment is mirrored in right-to-left layout.
 					ContentAlignment alignment = TileHelper.MirrorAlignment(
-						AlignmentOfContents, tile.GroupVisibleState);
+						AlignmentOfContents, tile.IsRightToLeft);
 					switch (alignment)
 					{
 						case ContentAlignment.TopRight:
 						case ContentAlignment.MiddleRight:
 						case ContentAlignment.BottomRight:
 							imageX = imageWidth - padWidth;
-							boxX += Row - boxWidth;
+							boxX += LayoutWidth - boxWidth;
 							break;
 						case ContentAlignment.TopCenter:
 						case ContentAlignment.MiddleCenter:
 						case ContentAlignment.BottomCenter:
 							imageX = (imageWidth - padWidth) / 2;
-							boxX += (Row - boxWidth) / 2;
+							boxX += (LayoutWidth - boxWidth) / 2;
 							break;
 					}
 					switch (alignment)
@@ -714,20 +711,20 @@ namespace C1.Win.Tile
 						case ContentAlignment.BottomCenter:
 						case ContentAlignment.BottomRight:
 							imageY = imageHeight - padHeight;
-							boxY += Column - boxHeight;
+							boxY += LayoutHeight - boxHeight;
 							break;
 						case ContentAlignment.MiddleLeft:
 						case ContentAlignment.MiddleCenter:
 						case ContentAlignment.MiddleRight:
 							imageY = (imageHeight - padHeight) / 2;
-							boxY += (Column - boxHeight) / 2;
+							boxY += (LayoutHeight - boxHeight) / 2;
 							break;
 					}
 					g.DrawImage(image, boxX, boxY, new Rectangle(imageX, imageY, padWidth, padHeight), GraphicsUnit.Pixel);
 					break;
 				case ForeImageLayout.Stretch:
 					// Stretch ignores the aspect ratio and fills the whole box.
-					g.DrawImage(image, new Rectangle(boxX, boxY, Row, Column),
+					g.DrawImage(image, new Rectangle(boxX, boxY, LayoutWidth, LayoutHeight),
 						new Rectangle(0, 0, imageWidth, imageHeight), GraphicsUnit.Pixel);
 					break;
 				case ForeImageLayout.ScaleInner:
@@ -799,21 +796,21 @@ namespace C1.Win.Tile
 			// was.
 			if (rect.Width <= 0 || rect.Height <= 0)
 			{
-				Row = 0;
-				Column = 0;
+				LayoutWidth = 0;
+				LayoutHeight = 0;
 				return;
 			}
 
-			Row = FixedWidth;
-			Column = FixedHeight;
+			LayoutWidth = FixedWidth;
+			LayoutHeight = FixedHeight;
 			ForeImageLayout layout = ImageLayout;
 			Image image = GetImage(tile);
-			bool isRightToLeft = tile.GroupVisibleState;
+			bool isRightToLeft = tile.IsRightToLeft;
 			// Without an image, the element only takes room when both fixed sizes are set and the
 			// layout is not ClipNoPadding.
 			if (image == null)
 			{
-				if (Row == 0 || Column == 0 || layout == ForeImageLayout.ClipNoPadding)
+				if (LayoutWidth == 0 || LayoutHeight == 0 || layout == ForeImageLayout.ClipNoPadding)
 				{
 					return;
 				}
@@ -824,14 +821,14 @@ namespace C1.Win.Tile
 			if (layout == ForeImageLayout.Clip)
 			{
 				// Clip takes any unfixed dimension from the image's own size.
-				if (Row == 0)
+				if (LayoutWidth == 0)
 				{
-					Row = TileHelper.ToImageWidth(image, image.Width);
+					LayoutWidth = TileHelper.ToImageWidth(image, image.Width);
 				}
 				TileHelper.ArrangeHorizontal(this, isRightToLeft, rect, margin);
-				if (Column == 0)
+				if (LayoutHeight == 0)
 				{
-					Column = TileHelper.ToImageHeight(image, image.Height);
+					LayoutHeight = TileHelper.ToImageHeight(image, image.Height);
 				}
 				TileHelper.ArrangeVertical(this, rect, margin);
 				return;
@@ -846,13 +843,13 @@ namespace C1.Win.Tile
 					if (FixedWidth > 0)
 					{
 						TileHelper.ArrangeHorizontal(this, isRightToLeft, rect, margin);
-						Column = Row * image.Height / image.Width;
+						LayoutHeight = LayoutWidth * image.Height / image.Width;
 						TileHelper.ArrangeVertical(this, rect, margin);
 					}
 					else
 					{
 						TileHelper.ArrangeVertical(this, rect, margin);
-						Row = Column * image.Width / image.Height;
+						LayoutWidth = LayoutHeight * image.Width / image.Height;
 						TileHelper.ArrangeHorizontal(this, isRightToLeft, rect, margin);
 					}
 					return;
@@ -865,25 +862,25 @@ namespace C1.Win.Tile
 				margin = Padding.Empty;
 			}
 			Padding imageMargin = TileHelper.MirrorPadding(Margin, isRightToLeft);
-			if (Row > 0)
+			if (LayoutWidth > 0)
 			{
 				TileHelper.ArrangeHorizontal(this, isRightToLeft, rect, margin);
 			}
 			else
 			{
 				// An unfixed width fills the rect less the element's margin. A rect at X 10 with
-				// width 200 and margins of 5 and 15 gives Row 180 and RowSpan 15.
-				Row = rect.Width - imageMargin.Horizontal;
-				RowSpan = rect.X + imageMargin.Left;
+				// width 200 and margins of 5 and 15 gives LayoutWidth 180 and LayoutX 15.
+				LayoutWidth = rect.Width - imageMargin.Horizontal;
+				LayoutX = rect.X + imageMargin.Left;
 			}
-			if (Column > 0)
+			if (LayoutHeight > 0)
 			{
 				TileHelper.ArrangeVertical(this, rect, margin);
 			}
 			else
 			{
-				Column = rect.Height - imageMargin.Vertical;
-				ColumnSpan = rect.Y + imageMargin.Top;
+				LayoutHeight = rect.Height - imageMargin.Vertical;
+				LayoutY = rect.Y + imageMargin.Top;
 			}
 		}
 

@@ -450,14 +450,14 @@ namespace C1.Win.Tile
             if (!bc.IsEmpty)
             {
                 Brush b = new SolidBrush(bc);
-                graphics.FillRectangle(b, RowSpan, ColumnSpan, Row, Column);
+                graphics.FillRectangle(b, LayoutX, LayoutY, LayoutWidth, LayoutHeight);
                 b.Dispose();
             }
 
             foreach (BaseElement item in _children)
             {
                 // Children collapsed to zero during layout are skipped.
-                if (item.Row > 0 && item.Column > 0)
+                if (item.LayoutWidth > 0 && item.LayoutHeight > 0)
                     item.PaintElement(graphics, tile);
             }
         }
@@ -470,8 +470,8 @@ namespace C1.Win.Tile
         {
             if (rect.Width <= 0 || rect.Height <= 0 || !IsVisible(tile))
             {
-                Row = 0;
-                Column = 0;
+                LayoutWidth = 0;
+                LayoutHeight = 0;
                 return;
             }
             List<BaseElement> undockedChildren = new List<BaseElement>();
@@ -479,14 +479,13 @@ namespace C1.Win.Tile
             _SeparateChildren(tile, undockedChildren, dockedChildren);
 
             bool stretchableWidth = false, stretchableHeight = false;
-            Row = rect.Width;
-            Column = rect.Height;
-            RowSpan = rect.X;
-            ColumnSpan = rect.Y;
+            LayoutWidth = rect.Width;
+            LayoutHeight = rect.Height;
+            LayoutX = rect.X;
+            LayoutY = rect.Y;
             DockStyle dock = Dock;
-            // GroupVisibleState is treated as right-to-left here, so Left and Right docking are
-            // swapped.
-            if (tile.GroupVisibleState)
+            // Left and Right docking are swapped in right-to-left layout.
+            if (tile.IsRightToLeft)
             {
                 if (dock == DockStyle.Left)
                     dock = DockStyle.Right;
@@ -502,13 +501,13 @@ namespace C1.Win.Tile
                     // unchanged.
                     if (FixedWidth > 0)
                     {
-                        Row = Math.Min(Row, FixedWidth);
+                        LayoutWidth = Math.Min(LayoutWidth, FixedWidth);
                     }
                     else
                     {
                         if (undockedChildren.Count == 0)
                         {
-                            Row = 0;
+                            LayoutWidth = 0;
                             return;
                         }
                         stretchableWidth = true;
@@ -520,15 +519,15 @@ namespace C1.Win.Tile
                         // Right docking keeps the strip's right edge fixed. X is moved to the
                         // right edge and then back by the final width. Example: rect X 0, width
                         // 200, FixedWidth 50 gives X 150, width 50.
-                        RowSpan += Row;
-                        Row = Math.Min(Row, FixedWidth);
-                        RowSpan -= Row;
+                        LayoutX += LayoutWidth;
+                        LayoutWidth = Math.Min(LayoutWidth, FixedWidth);
+                        LayoutX -= LayoutWidth;
                     }
                     else
                     {
                         if (undockedChildren.Count == 0)
                         {
-                            Row = 0;
+                            LayoutWidth = 0;
                             return;
                         }
                         stretchableWidth = true;
@@ -537,13 +536,13 @@ namespace C1.Win.Tile
                 case DockStyle.Top:
                     if (FixedHeight > 0)
                     {
-                        Column = Math.Min(Column, FixedHeight);
+                        LayoutHeight = Math.Min(LayoutHeight, FixedHeight);
                     }
                     else
                     {
                         if (undockedChildren.Count == 0)
                         {
-                            Column = 0;
+                            LayoutHeight = 0;
                             return;
                         }
                         stretchableHeight = true;
@@ -554,22 +553,22 @@ namespace C1.Win.Tile
                     {
                         // Bottom docking keeps the bottom edge fixed in the same way that Right
                         // docking keeps the right edge.
-                        ColumnSpan += Column;
-                        Column = Math.Min(Column, FixedHeight);
-                        ColumnSpan -= Column;
+                        LayoutY += LayoutHeight;
+                        LayoutHeight = Math.Min(LayoutHeight, FixedHeight);
+                        LayoutY -= LayoutHeight;
                     }
                     else
                     {
                         if (undockedChildren.Count == 0)
                         {
-                            Column = 0;
+                            LayoutHeight = 0;
                             return;
                         }
                         stretchableHeight = true;
                     }
                     break;
             }
-            Rectangle rc0 = new Rectangle(RowSpan, ColumnSpan, Row, Column);
+            Rectangle rc0 = new Rectangle(LayoutX, LayoutY, LayoutWidth, LayoutHeight);
             // This first pass measures how much room the children leave. A second pass lays them
             // out again after the leftover is removed or moved into padding.
             Size size = _UpdateUndockedChildrenSizes(graphics, tile, rc0, undockedChildren);
@@ -586,9 +585,9 @@ namespace C1.Win.Tile
                     // put.
                     if (stretchableWidth)
                     {
-                        Row -= size.Width;
+                        LayoutWidth -= size.Width;
                         if (dock == DockStyle.Right)
-                            RowSpan += size.Width;
+                            LayoutX += size.Width;
                     }
                     else
                     {
@@ -621,9 +620,9 @@ namespace C1.Win.Tile
                 {
                     if (stretchableHeight)
                     {
-                        Column -= size.Height;
+                        LayoutHeight -= size.Height;
                         if (dock == DockStyle.Bottom)
-                            ColumnSpan += size.Height;
+                            LayoutY += size.Height;
                     }
                     else
                     {
@@ -648,7 +647,7 @@ namespace C1.Win.Tile
                         }
                     }
                 }
-                rc0 = new Rectangle(RowSpan, ColumnSpan, Row, Column);
+                rc0 = new Rectangle(LayoutX, LayoutY, LayoutWidth, LayoutHeight);
                 // The widened padding is applied only for the second pass and then restored.
                 // SetPaddingSilently does not notify the owner, so this temporary change triggers
                 // no relayout.
@@ -661,18 +660,18 @@ namespace C1.Win.Tile
             switch (dock)
             {
                 case DockStyle.Left:
-                    rect.Width -= Row;
-                    rect.X += Row;
+                    rect.Width -= LayoutWidth;
+                    rect.X += LayoutWidth;
                     break;
                 case DockStyle.Right:
-                    rect.Width -= Row;
+                    rect.Width -= LayoutWidth;
                     break;
                 case DockStyle.Top:
-                    rect.Height -= Column;
-                    rect.Y += Column;
+                    rect.Height -= LayoutHeight;
+                    rect.Y += LayoutHeight;
                     break;
                 case DockStyle.Bottom:
-                    rect.Height -= Column;
+                    rect.Height -= LayoutHeight;
                     break;
             }
             // Docked children are arranged within this panel's final bounds.
@@ -687,13 +686,13 @@ namespace C1.Win.Tile
         {
             if (rect.Width <= 0 || rect.Height <= 0 || !IsVisible(tile))
             {
-                Row = 0;
-                Column = 0;
+                LayoutWidth = 0;
+                LayoutHeight = 0;
                 return;
             }
 
-            Row = FixedWidth;
-            Column = FixedHeight;
+            LayoutWidth = FixedWidth;
+            LayoutHeight = FixedHeight;
             List<BaseElement> undockedChildren = new List<BaseElement>();
             List<BaseElement> dockedChildren = new List<BaseElement>();
             _SeparateChildren(tile, undockedChildren, dockedChildren);
@@ -701,15 +700,15 @@ namespace C1.Win.Tile
             // and draws nothing.
             if (undockedChildren.Count == 0)
             {
-                if (Row == 0 || Column == 0)
+                if (LayoutWidth == 0 || LayoutHeight == 0)
                     return;
             }
             bool stretchableWidth = false, stretchableHeight = false;
 
-            bool rtl = tile.GroupVisibleState;
+            bool rtl = tile.IsRightToLeft;
             var tileMargin = TileHelper.MirrorPadding(Margin, rtl);
 
-            if (Row > 0)
+            if (LayoutWidth > 0)
             {
                 // With a fixed width, horizontal placement is left to
                 // TileHelper.ArrangeHorizontal, which takes right-to-left layout and margins into
@@ -718,27 +717,27 @@ namespace C1.Win.Tile
             }
             else
             {
-                RowSpan = rect.X + tileMargin.Left + parentMargin.Left;
-                Row = rect.Width - tileMargin.Horizontal - parentMargin.Horizontal;
+                LayoutX = rect.X + tileMargin.Left + parentMargin.Left;
+                LayoutWidth = rect.Width - tileMargin.Horizontal - parentMargin.Horizontal;
                 // If the margins use up all the width, layout stops here and the panel keeps a
                 // non-positive width, so it is not painted.
-                if (Row <= 0)
+                if (LayoutWidth <= 0)
                     return;
                 stretchableWidth = true;
             }
-            if (Column > 0)
+            if (LayoutHeight > 0)
             {
                 TileHelper.ArrangeVertical(this, rect, parentMargin);
             }
             else
             {
-                ColumnSpan = rect.Y + tileMargin.Top + parentMargin.Top;
-                Column = rect.Height - tileMargin.Vertical - parentMargin.Vertical;
-                if (Column <= 0)
+                LayoutY = rect.Y + tileMargin.Top + parentMargin.Top;
+                LayoutHeight = rect.Height - tileMargin.Vertical - parentMargin.Vertical;
+                if (LayoutHeight <= 0)
                     return;
                 stretchableHeight = true;
             }
-            Rectangle rc0 = new Rectangle(RowSpan, ColumnSpan, Row, Column);
+            Rectangle rc0 = new Rectangle(LayoutX, LayoutY, LayoutWidth, LayoutHeight);
             Size size = _UpdateUndockedChildrenSizes(graphics, tile, rc0, undockedChildren);
 
             if (size.Width > 0 || size.Height > 0)
@@ -752,7 +751,7 @@ namespace C1.Win.Tile
                     {
                         // After shrinking a stretchable width, the panel is placed again so that
                         // its alignment applies to the new size.
-                        Row -= size.Width;
+                        LayoutWidth -= size.Width;
                         TileHelper.ArrangeHorizontal(this, rtl, rect, parentMargin);
                     }
                     else
@@ -782,7 +781,7 @@ namespace C1.Win.Tile
                 {
                     if (stretchableHeight)
                     {
-                        Column -= size.Height;
+                        LayoutHeight -= size.Height;
                         TileHelper.ArrangeVertical(this, rect, parentMargin);
                     }
                     else
@@ -808,9 +807,9 @@ namespace C1.Win.Tile
                         }
                     }
                 }
-                // The rectangle is rebuilt because RowSpan, ColumnSpan, Row and Column may have
+                // The rectangle is rebuilt because LayoutX, LayoutY, LayoutWidth and LayoutHeight may have
                 // changed above.
-                rc0 = new Rectangle(RowSpan, ColumnSpan, Row, Column);
+                rc0 = new Rectangle(LayoutX, LayoutY, LayoutWidth, LayoutHeight);
                 SetPaddingSilently(paddingWorking);
                 _UpdateUndockedChildrenSizes(graphics, tile, rc0, undockedChildren);
                 SetPaddingSilently(paddingSaved);
@@ -836,8 +835,8 @@ namespace C1.Win.Tile
                         undockedChildren.Add(item);
                     else
                     {
-                        item.Row = 0;
-                        item.Column = 0;
+                        item.LayoutWidth = 0;
+                        item.LayoutHeight = 0;
                     }
                     continue;
                 }
@@ -853,8 +852,8 @@ namespace C1.Win.Tile
                             dockedChildren.Add(item);
                         else
                         {
-                            item.Row = 0;
-                            item.Column = 0;
+                            item.LayoutWidth = 0;
+                            item.LayoutHeight = 0;
                         }
                         continue;
                     }
@@ -864,8 +863,8 @@ namespace C1.Win.Tile
                     // from.
                     if ((!fixedWidth || !fixedHeight) && imageElement.GetImage(tile) == null)
                     {
-                        item.Row = 0;
-                        item.Column = 0;
+                        item.LayoutWidth = 0;
+                        item.LayoutHeight = 0;
                     }
                     else if (fixedWidth && fixedHeight ||
                       layout == ForeImageLayout.NoFit ||
@@ -882,8 +881,8 @@ namespace C1.Win.Tile
                 {
                     if (!panelElement.IsVisible(tile))
                     {
-                        item.Row = 0;
-                        item.Column = 0;
+                        item.LayoutWidth = 0;
+                        item.LayoutHeight = 0;
                     }
                     else if (panelElement.Dock == DockStyle.None)
                         undockedChildren.Add(item);
@@ -901,9 +900,8 @@ namespace C1.Win.Tile
         /// </summary>
         private Size _UpdateUndockedChildrenSizes(Graphics graphics, Tile tile, Rectangle rect, List<BaseElement> children)
         {
-            bool rtl = tile.GroupVisibleState;
-            // Padding is mirrored when the tile's GroupVisibleState is set, so left and right
-            // padding swap in right-to-left layout.
+            bool rtl = tile.IsRightToLeft;
+            // Padding is mirrored, so left and right padding swap in right-to-left layout.
             var tileMargin = TileHelper.MirrorPadding(Padding, rtl);
             rect.Width -= tileMargin.Horizontal;
             rect.X += tileMargin.Left;
@@ -949,7 +947,7 @@ namespace C1.Win.Tile
                     child.SetAlignment(origAlignment);
                     // A child that drew at zero size takes no room, so the spacing reserved for it
                     // is given back. Otherwise an empty child would leave a gap.
-                    if (child.Row <= 0 || child.Column <= 0)
+                    if (child.LayoutWidth <= 0 || child.LayoutHeight <= 0)
                     {
                         if (i > 0)
                         {
@@ -959,9 +957,7 @@ namespace C1.Win.Tile
                         }
                         continue;
                     }
-                    // In this layout code Row holds an element's width and Column its height.
-                    // RowSpan and ColumnSpan hold its X and Y.
-                    int colWidth = child.Row + child.Margin.Horizontal;
+                    int colWidth = child.LayoutWidth + child.Margin.Horizontal;
                     if (!rtl)
                         rect.X += colWidth;
                     rect.Width -= colWidth;
@@ -977,7 +973,7 @@ namespace C1.Win.Tile
                           child.FixedHeight == 0 && (child.FixedWidth == 0 || layout != ForeImageLayout.ScaleInner && layout != ForeImageLayout.ScaleOuter))
                             continue;
                     }
-                    maxBottom = Math.Max(maxBottom, child.Column + child.Margin.Vertical);
+                    maxBottom = Math.Max(maxBottom, child.LayoutHeight + child.Margin.Vertical);
                 }
                 // A positive width here is unused space that the caller folds back into padding or
                 // subtracts from a stretchable size.
@@ -1014,7 +1010,7 @@ namespace C1.Win.Tile
                 }
                 child.DrawElement(graphics, tile, rect, Padding.Empty);
                 child.SetAlignment(origAlignment);
-                if (child.Row <= 0 || child.Column <= 0)
+                if (child.LayoutWidth <= 0 || child.LayoutHeight <= 0)
                 {
                     if (i > 0)
                     {
@@ -1023,7 +1019,7 @@ namespace C1.Win.Tile
                     }
                     continue;
                 }
-                int rowHeight = child.Column + child.Margin.Vertical;
+                int rowHeight = child.LayoutHeight + child.Margin.Vertical;
                 rect.Y += rowHeight;
                 rect.Height -= rowHeight;
 
@@ -1035,7 +1031,7 @@ namespace C1.Win.Tile
                       child.FixedWidth == 0 && (child.FixedHeight == 0 || layout != ForeImageLayout.ScaleInner && layout != ForeImageLayout.ScaleOuter))
                         continue;
                 }
-                maxRight = Math.Max(maxRight, child.Row + child.Margin.Horizontal);
+                maxRight = Math.Max(maxRight, child.LayoutWidth + child.Margin.Horizontal);
             }
             // The mirror case of the horizontal result: unused height along the run, and the width
             // left beside the widest counted child.
@@ -1048,7 +1044,7 @@ namespace C1.Win.Tile
         /// </summary>
         private void _UpdateDockedChildrenSizes(Graphics graphics, Tile tile, Rectangle rect, List<BaseElement> children)
         {
-            var tileMargin = TileHelper.MirrorPadding(Padding, tile.GroupVisibleState);
+            var tileMargin = TileHelper.MirrorPadding(Padding, tile.IsRightToLeft);
             Rectangle rectInner = rect;
             rectInner.X += tileMargin.Left;
             rectInner.Width -= tileMargin.Horizontal;

@@ -307,7 +307,7 @@ namespace C1.Win.Tile
 			for (int n = 0; n < elements.Count; n++)
 			{
 				BaseElement element = elements[n];
-				if (element.Row > 0 && element.Column > 0)
+				if (element.LayoutWidth > 0 && element.LayoutHeight > 0)
 					element.PaintElement(g, tile);
 			}
 		}

@@ -763,7 +763,7 @@ namespace C1.Win.Tile
                     if (backColor.A < 255 || DirectionVertical)
                     {
                         // draw using StringFormat
-                        var sf = GetStringFormat(AlignmentOfContents, owner.GroupVisibleState);
+                        var sf = GetStringFormat(AlignmentOfContents, owner.IsRightToLeft);
                         using (Brush brush = new SolidBrush(foreColor))
                         {
                             // The starting value is only a placeholder. The hint is read and
@@ -779,7 +779,7 @@ namespace C1.Win.Tile
                             }
 
                             graphics.DrawString(_displayText, font, brush,
-                                new RectangleF(RowSpan, ColumnSpan, Row, Column), sf);
+                                new RectangleF(LayoutX, LayoutY, LayoutWidth, LayoutHeight), sf);
 
                             if (backColor.A < 255)
                             {
@@ -791,9 +791,9 @@ namespace C1.Win.Tile
                     else
                     {
                         // draw using FormatFlags (much faster in most cases)
-                        TextFormatFlags flags = GetTextFormatFlags(AlignmentOfContents, owner.GroupVisibleState);
+                        TextFormatFlags flags = GetTextFormatFlags(AlignmentOfContents, owner.IsRightToLeft);
                         TextRenderer.DrawText(graphics, _displayText, font,
-                            new Rectangle(RowSpan, ColumnSpan, Row, Column),
+                            new Rectangle(LayoutX, LayoutY, LayoutWidth, LayoutHeight),
                             foreColor, backColor, flags);
                     }
                 }
@@ -820,16 +820,16 @@ namespace C1.Win.Tile
             // No space: both sizes are zeroed and no text is set.
             if (bounds.Width <= 0 || bounds.Height <= 0)
             {
-                Row = 0;
-                Column = 0;
+                LayoutWidth = 0;
+                LayoutHeight = 0;
                 return;
             }
 
             // handle all possible cases
-            Row = FixedWidth;
-            Column = FixedHeight;
+            LayoutWidth = FixedWidth;
+            LayoutHeight = FixedHeight;
             string s = GetText(owner);
-            bool rtl = owner.GroupVisibleState;
+            bool rtl = owner.IsRightToLeft;
             // Both sizes fixed: the position does not depend on the text, so the element is
             // arranged before measuring. PathEllipsis is not trimmed here; the format flags apply
             // it when drawing.
@@ -857,23 +857,23 @@ namespace C1.Win.Tile
             {
                 // size == 0: combine min(contentsSize, sizeInParent) for element WidthOrHeight;
                 // sizeInParent is max size (for zero size)
-                if (Row > 0)
+                if (LayoutWidth > 0)
                     TileHelper.ArrangeHorizontal(this, rtl, bounds, parentContentPadding);
                 else
                 {
                     // An unset width takes all the space left after margin and parent padding. For
                     // example, width 200 − margin 10 − padding 8 = 182. If nothing is left, the
                     // element is skipped.
-                    Row = bounds.Width - Margin.Horizontal - parentContentPadding.Horizontal;
-                    if (Row <= 0) return;
+                    LayoutWidth = bounds.Width - Margin.Horizontal - parentContentPadding.Horizontal;
+                    if (LayoutWidth <= 0) return;
                 }
 
-                if (Column > 0)
+                if (LayoutHeight > 0)
                     TileHelper.ArrangeVertical(this, bounds, parentContentPadding);
                 else
                 {
-                    Column = bounds.Height - Margin.Vertical - parentContentPadding.Vertical;
-                    if (Column <= 0) return;
+                    LayoutHeight = bounds.Height - Margin.Vertical - parentContentPadding.Vertical;
+                    if (LayoutHeight <= 0) return;
                 }
 
                 // get required size (try to fit if needed)
@@ -884,21 +884,21 @@ namespace C1.Win.Tile
                 Size size = TryFit(graphics, owner);
                 if (FixedWidth == 0)
                 {
-                    if (size.Width < Row)
-                        Row = size.Width;
+                    if (size.Width < LayoutWidth)
+                        LayoutWidth = size.Width;
                     TileHelper.ArrangeHorizontal(this, rtl, bounds, parentContentPadding);
                 }
                 if (FixedHeight == 0)
                 {
-                    if (size.Height < Column)
-                        Column = size.Height;
+                    if (size.Height < LayoutHeight)
+                        LayoutHeight = size.Height;
                     TileHelper.ArrangeVertical(this, bounds, parentContentPadding);
                 }
             }
         }
 
         /// <summary>
-        /// Measures _displayText in the current Row × Column space. For EndEllipsis and
+        /// Measures _displayText in the current LayoutWidth × LayoutHeight space. For EndEllipsis and
         /// WordEllipsis, it replaces _displayText with the longest trimmed form that fits. Returns
         /// the measured size of the final text, which can be larger than the space when even "…"
         /// does not fit.
@@ -907,7 +907,7 @@ namespace C1.Win.Tile
         {
             // try to fit
             Font font = GetFont();
-            Size sz = new Size(Row, Column);
+            Size sz = new Size(LayoutWidth, LayoutHeight);
             // Despite its name, this marks the axis along which the text grows. A single line
             // grows in width, so width is left open and checked. Wrapped text grows in height, so
             // height is left open and checked.
@@ -927,12 +927,12 @@ namespace C1.Win.Tile
                         large.Width += 10000;
                     else
                         large.Height += 10000;
-                    TextFormatFlags flags = GetTextFormatFlags(ContentAlignment.TopLeft, owner.GroupVisibleState);
+                    TextFormatFlags flags = GetTextFormatFlags(ContentAlignment.TopLeft, owner.IsRightToLeft);
                     sz = TextRenderer.MeasureText(graphics, _displayText, font, large, flags);
                     if (trim1 || trimMany)
                     {
-                        if ((vertical && (sz.Width > Row)) ||
-                            (!vertical && (sz.Height > Column)))
+                        if ((vertical && (sz.Width > LayoutWidth)) ||
+                            (!vertical && (sz.Height > LayoutHeight)))
                         {
                             // Set when the tile's own text does not fit. DrawElement clears the
                             // flag first, so after a layout pass it reports whether that text had
@@ -975,8 +975,8 @@ namespace C1.Win.Tile
                                 {
                                     i = (a + b) >> 1;
                                     sz = TextRenderer.MeasureText(graphics, items[i], font, large, flags);
-                                    if ((vertical && (sz.Width <= Row)) ||
-                                        (!vertical && (sz.Height <= Column)))
+                                    if ((vertical && (sz.Width <= LayoutWidth)) ||
+                                        (!vertical && (sz.Height <= LayoutHeight)))
                                     {
                                         // result fits: try a longer one
                                         b = i;
@@ -1010,17 +1010,17 @@ namespace C1.Win.Tile
                 // using StringFormat
                 if (DirectionVertical)
                     vertical = !vertical;
-                var large = new SizeF(Row, Column);
+                var large = new SizeF(LayoutWidth, LayoutHeight);
                 if (vertical)
                     large.Width += 10000;
                 else
                     large.Height += 10000;
-                StringFormat sf = GetStringFormat(ContentAlignment.TopLeft, owner.GroupVisibleState);
+                StringFormat sf = GetStringFormat(ContentAlignment.TopLeft, owner.IsRightToLeft);
                 sz = Size.Ceiling(graphics.MeasureString(_displayText, font, large, sf));
                 if (trim1 || trimMany)
                 {
-                    if ((vertical && (sz.Width > Row)) ||
-                        (!vertical && (sz.Height > Column)))
+                    if ((vertical && (sz.Width > LayoutWidth)) ||
+                        (!vertical && (sz.Height > LayoutHeight)))
                     {
                         // need to trim
                         if (_textSelector == TextSelector.Default)
@@ -1050,8 +1050,8 @@ namespace C1.Win.Tile
                             {
                                 i = (a + b) >> 1;
                                 sz = Size.Ceiling(graphics.MeasureString(items[i], font, large, sf));
-                                if ((vertical && (sz.Width <= Row)) ||
-                                    (!vertical && (sz.Height <= Column)))
+                                if ((vertical && (sz.Width <= LayoutWidth)) ||
+                                    (!vertical && (sz.Height <= LayoutHeight)))
                                 {
                                     // result fits: try a longer one
                                     b = i;

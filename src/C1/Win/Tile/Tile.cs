@@ -2452,12 +2452,12 @@ namespace C1.Win.Tile
 
 		// --------------------------------------
 
-		internal bool GroupVisibleState
+		internal bool IsRightToLeft
 		{
 			get
 			{
 				if (group == null) return false;
-				return group.HostActive;
+				return group.IsRightToLeft;
 			}
 		}
 
@@ -2966,13 +2966,13 @@ namespace C1.Win.Tile
 						{
 							Image img;
 							int w, h, o;
-							bool ltr = xtile.IsRightToLeft;
+							bool rtl = xtile.IsRightToLeft;
 							if (!isCheckColorSet)
 							{
 								img = xtile.GetCheckCornerImage();
 								w = TileHelper.ScaleInt(img.Width);
 								h = TileHelper.ScaleInt(img.Height);
-								if (!ltr)
+								if (!rtl)
 								{
 									g.DrawImage(img, this.Width - w, 0, w, h);
 								}
@@ -2986,7 +2986,7 @@ namespace C1.Win.Tile
 							w = TileHelper.ScaleInt(img.Width);
 							h = TileHelper.ScaleInt(img.Height);
 							o = TileHelper.ScaleInt(4);
-							if (!ltr)
+							if (!rtl)
 							{
 								g.DrawImage(img, this.Width - w - o, o, w, h);
 							}

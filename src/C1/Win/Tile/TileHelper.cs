@@ -180,14 +180,14 @@ namespace C1.Win.Tile
 		#region Element arrangement
 
 		/// <summary>
-		/// Sets the element's X (RowSpan) for its width (Row) inside rect, less the parent margin and
-		/// the element's own margin, after its horizontal alignment; both are mirrored for rtl.
+		/// Sets the element's LayoutX for its LayoutWidth inside rect, less the parent margin and the
+		/// element's own margin, after its horizontal alignment; both are mirrored for rtl.
 		/// </summary>
 		internal static void ArrangeHorizontal(BaseElement element, bool rtl, Rectangle rect, Padding parentMargin)
 		{
 			Padding margin = MirrorPadding(element.Margin, rtl);
 			int x = rect.X + margin.Left + parentMargin.Left;
-			int free = rect.Width - margin.Horizontal - parentMargin.Horizontal - element.Row;
+			int free = rect.Width - margin.Horizontal - parentMargin.Horizontal - element.LayoutWidth;
 			switch (MirrorAlignment(element.Alignment, rtl))
 			{
 				case ContentAlignment.TopCenter:
@@ -201,18 +201,18 @@ namespace C1.Win.Tile
 					x += free;
 					break;
 			}
-			element.RowSpan = x;
+			element.LayoutX = x;
 		}
 
 		/// <summary>
-		/// Sets the element's Y (ColumnSpan) for its height (Column) inside rect, less the parent
-		/// margin and the element's own margin, after its vertical alignment.
+		/// Sets the element's LayoutY for its LayoutHeight inside rect, less the parent margin and the
+		/// element's own margin, after its vertical alignment.
 		/// </summary>
 		internal static void ArrangeVertical(BaseElement element, Rectangle rect, Padding parentMargin)
 		{
 			Padding margin = element.Margin;
 			int y = rect.Y + margin.Top + parentMargin.Top;
-			int free = rect.Height - margin.Vertical - parentMargin.Vertical - element.Column;
+			int free = rect.Height - margin.Vertical - parentMargin.Vertical - element.LayoutHeight;
 			switch (element.Alignment)
 			{
 				case ContentAlignment.MiddleLeft:
@@ -226,7 +226,7 @@ namespace C1.Win.Tile
 					y += free;
 					break;
 			}
-			element.ColumnSpan = y;
+			element.LayoutY = y;
 		}
 
 		#endregion
