@@ -5,34 +5,34 @@ internal partial class GestureRecognizer
 {
     internal static class NativeStructs
     {
-        internal const int DoubleTapCount = 2;
+        internal const int CursorSuppressed = 2;
         /// <summary>
         /// Both the masked bits and the touch flag must match for a mouse message to count as
         /// touch-generated.
         /// </summary>
         internal const int SignatureMask = unchecked((int)0xFF515700);
-        internal const int SingleTapCount = 1;
-        internal const int ShiftKeyFlag = 8;
-        internal const int ControlKeyFlag = 16;
-        internal const int AltKeyFlag = 65536;
+        internal const int TabletDisablePressAndHold = 1;
+        internal const int TabletDisablePenTapFeedback = 8;
+        internal const int TabletDisablePenBarrelFeedback = 16;
+        internal const int TabletDisableFlicks = 65536;
 
         // Window messages
         internal const int LeftButtonDownMessage = 0x0201;
         internal const int LeftButtonUpMessage = 0x0202;
         internal const int RightButtonUpMessage = 0x0205;
-        internal const int GestureMessage = 0x02CC;
+        internal const int QuerySystemGestureStatusMessage = 0x02CC;
         internal const int TouchMessage = 0x0240;
-        internal const int PointerDownMessage = 0x0245;
-        internal const int PointerUpMessage = 0x0246;
-        internal const int PointerUpdateMessage = 0x0247;
+        internal const int PointerUpdateMessage = 0x0245;
+        internal const int PointerDownMessage = 0x0246;
+        internal const int PointerUpMessage = 0x0247;
         internal const int PointerLeaveMessage = 0x024C;
 
-        internal const int PointerFlagOne = 1;
-        internal const int PointerFlagTwo = 2;
-        internal const int PointerFlagFour = 4;
-        internal const int PointerFlagSixteen = 16;
-        internal const int TouchFlagOne = 1;
-        internal const int TouchFlagTwo = 2;
+        internal const int PointerFlagNew = 1;
+        internal const int PointerFlagInRange = 2;
+        internal const int PointerFlagInContact = 4;
+        internal const int PointerFlagFirstButton = 16;
+        internal const int TouchWindowFineTouch = 1;
+        internal const int TouchWindowWantPalm = 2;
 
         internal static readonly int CursorInfoSize = Marshal.SizeOf<CursorInfo>();
         internal static readonly int TouchInputSize = Marshal.SizeOf<TouchInput>();
@@ -64,23 +64,23 @@ internal partial class GestureRecognizer
         internal enum PointerFlags : int
         {
             None = 0,
-            Down = 1,
-            Tap3 = 2,
-            Up = 4,
-            Update = 16,
-            Captured = 32,
-            Cancelled = 64,
-            Hovering = 128,
-            Released = 256,
-            Moved = 8192,
-            Changed = 16384,
-            Pressed = 32768,
-            Pressing = 65536,
-            Added = 131072,
-            Removed = 262144,
-            Focused = 524288,
-            Repeated = 1048576,
-            Inverted = 2097152,
+            New = 1,
+            InRange = 2,
+            InContact = 4,
+            FirstButton = 16,
+            SecondButton = 32,
+            ThirdButton = 64,
+            FourthButton = 128,
+            FifthButton = 256,
+            Primary = 8192,
+            Confidence = 16384,
+            Canceled = 32768,
+            Down = 65536,
+            Update = 131072,
+            Up = 262144,
+            Wheel = 524288,
+            HWheel = 1048576,
+            CaptureChanged = 2097152,
         }
 
         internal enum PointerKind : int
@@ -152,12 +152,12 @@ internal partial class GestureRecognizer
             [MarshalAs(UnmanagedType.Struct)] public NativePoint HimetricLocation;
             [MarshalAs(UnmanagedType.Struct)] public NativePoint PixelLocationRaw;
             [MarshalAs(UnmanagedType.Struct)] public NativePoint HimetricLocationRaw;
-            public uint PerformanceCount;
-            public uint Ticks;
-            public uint Reserved;
-            public InputModifiers ButtonChange;
-            public long Timestamp;
-            public int FrameCount;
+            public uint Time;
+            public uint HistoryCount;
+            public uint InputData;
+            public InputModifiers KeyStates;
+            public long PerformanceCount;
+            public int ButtonChangeType;
         }
 
         /// <summary>

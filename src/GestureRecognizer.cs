@@ -18,7 +18,7 @@ internal partial class GestureRecognizer
     /// 200 ms as ticks, which is 2,000,000; a mouse point at the last touch position within this
     /// window counts as touch-made.
     /// </summary>
-    private const long DoubleTapDelayInTicks = 200 * TicksPerMillisecond;
+    private const long RecentTouchDelayInTicks = 200 * TicksPerMillisecond;
 
     /// <summary>
     /// Bit values tested against the flags of each raw touch input in the Windows 7 path.
@@ -34,7 +34,7 @@ internal partial class GestureRecognizer
     private const int TouchSignatureFlag = 0x80;
 
     private System.Windows.Forms.Control? _control;
-    private Timer? _holdTimer;
+    private Timer? _pollTimer;
     private IntPtr _hwnd;
     private long _lastInputTime;
     private int _lastX;
@@ -59,7 +59,7 @@ internal partial class GestureRecognizer
     /// </summary>
     private const uint FHoverEnabled = 1u;
     private const uint FPanningEnabled = 2u;
-    private const uint FCursorVisible = 4u;
+    private const uint FPanFeedbackAnimatedBack = 4u;
     private const uint FPanActive = 8u;
     private const uint FLeftButtonDown = 16u;
     private const uint FAlternateInput = 32u;
@@ -105,7 +105,7 @@ internal partial class GestureRecognizer
     public static readonly bool IsWindows8OrLater;
 
     /// <summary>Gets a flag indicating whether the system reports the cursor as suppressed.</summary>
-    public static bool IsCursorShowing
+    public static bool IsCursorSuppressed
     {
         get
         {
@@ -114,8 +114,8 @@ internal partial class GestureRecognizer
                 Size = NativeStructs.CursorInfoSize
             };
 
-            // Only a flags value of exactly 2 returns true; a failed call returns false.
-            if (NativeMethods.GetCursorInfo(ref ci) && ci.Flags == 2)
+            // Only a flags value of exactly CursorSuppressed returns true; a failed call returns false.
+            if (NativeMethods.GetCursorInfo(ref ci) && ci.Flags == NativeStructs.CursorSuppressed)
             {
                 return true;
             }
@@ -157,7 +157,7 @@ internal partial class GestureRecognizer
     /// <summary>
     /// Stored and returned only; nothing in this class reads it.
     /// </summary>
-    private float _pressDelay = 20;
+    private float _minimumDistance = 20;
     private float _contactWidth = 8;
     private float _tapTolerance = 5;
     private int _tapTimeout = 1000;
@@ -209,10 +209,10 @@ internal partial class GestureRecognizer
     }
 
     /// <summary>Gets or sets a Boolean indicating whether the panning feedback animates back when it ends.</summary>
-    public bool IsCursorVisible
+    public bool IsPanFeedbackAnimatedBack
     {
-        get => GetFlags(FCursorVisible);
-        set => SetFlags(FCursorVisible, value);
+        get => GetFlags(FPanFeedbackAnimatedBack);
+        set => SetFlags(FPanFeedbackAnimatedBack, value);
     }
 
     /// <summary>Gets or sets the contact width in pixels.</summary>
@@ -240,11 +240,14 @@ internal partial class GestureRecognizer
         set => _tapTimeout = value;
     }
 
-    /// <summary>Gets or sets the press delay.</summary>
-    public float PressDelay
+    /// <summary>
+    /// Gets or sets the distance in pixels from the centroid or pivot within which a point is left
+    /// out of angles and scales.
+    /// </summary>
+    public float MinimumDistance
     {
-        get => _pressDelay;
-        set => _pressDelay = value;
+        get => _minimumDistance;
+        set => _minimumDistance = value;
     }
 
     /// <summary>Gets or sets a Boolean indicating whether active targets are polled by a timer.</summary>
@@ -254,10 +257,10 @@ internal partial class GestureRecognizer
         set
         {
             // The timer is torn down only when the flag actually goes from set to clear.
-            if (SetFlags(FPollingEnabled, value) && !value && _holdTimer != null)
+            if (SetFlags(FPollingEnabled, value) && !value && _pollTimer != null)
             {
-                _holdTimer.Dispose();
-                _holdTimer = null;
+                _pollTimer.Dispose();
+                _pollTimer = null;
             }
         }
     }
@@ -297,34 +300,34 @@ internal partial class GestureRecognizer
     }
 
     /// <summary>Fired when the system queries the gesture status at a point.</summary>
-    public event EventHandler<PointerEventArgs>? QueryStatus2;
+    public event EventHandler<PointerEventArgs>? QueryStatus;
 
-    private void OnQueryStatus(PointerEventArgs e) => QueryStatus2?.Invoke(this, e);
+    private void OnQueryStatus(PointerEventArgs e) => QueryStatus?.Invoke(this, e);
 
     /// <summary>Fired when a primary touch goes down while no target is active.</summary>
-    public event EventHandler<PointerEventArgs>? Touch2;
+    public event EventHandler<PointerEventArgs>? Touch;
 
-    private void OnTouch(PointerEventArgs e) => Touch2?.Invoke(this, e);
+    private void OnTouch(PointerEventArgs e) => Touch?.Invoke(this, e);
 
     /// <summary>Fired when the touch down up pair is found within the threshold distance and time.</summary>
-    public event EventHandler<PointerEventArgs>? Tap2;
+    public event EventHandler<PointerEventArgs>? Tap;
 
-    private void OnTap(PointerEventArgs e) => Tap2?.Invoke(this, e);
+    private void OnTap(PointerEventArgs e) => Tap?.Invoke(this, e);
 
     /// <summary>Fired when the touch does not finish within the threshold distance and time.</summary>
-    public event EventHandler<PointerEventArgs>? MissedTap2;
+    public event EventHandler<PointerEventArgs>? MissedTap;
 
-    private void OnMissedTap(PointerEventArgs e) => MissedTap2?.Invoke(this, e);
+    private void OnMissedTap(PointerEventArgs e) => MissedTap?.Invoke(this, e);
 
     /// <summary>Fired when a touch goes up without a preceding button down.</summary>
-    public event EventHandler<PointerEventArgs>? DoubleTap2;
+    public event EventHandler<PointerEventArgs>? DoubleTap;
 
-    private void OnDoubleTap(PointerEventArgs e) => DoubleTap2?.Invoke(this, e);
+    private void OnDoubleTap(PointerEventArgs e) => DoubleTap?.Invoke(this, e);
 
     /// <summary>Fired when a right button up is generated by touch.</summary>
-    public event EventHandler<PointerEventArgs>? SecondaryTap2;
+    public event EventHandler<PointerEventArgs>? SecondaryTap;
 
-    private void OnSecondaryTap(PointerEventArgs e) => SecondaryTap2?.Invoke(this, e);
+    private void OnSecondaryTap(PointerEventArgs e) => SecondaryTap?.Invoke(this, e);
 
     /// <summary>Provides a method for setting the device DPI used to convert to logical units.</summary>
     /// <param name="dpiX">The x-axis DPI.</param>
@@ -363,7 +366,7 @@ internal partial class GestureRecognizer
         switch (message.Msg)
         {
             // The gesture query is always handled here and never passed on to the control.
-            case NativeStructs.GestureMessage:
+            case NativeStructs.QuerySystemGestureStatusMessage:
                 HandleGestureQuery(ref message);
                 return true;
 
@@ -400,9 +403,9 @@ internal partial class GestureRecognizer
                 }
                 break;
 
+            case NativeStructs.PointerUpdateMessage:
             case NativeStructs.PointerDownMessage:
             case NativeStructs.PointerUpMessage:
-            case NativeStructs.PointerUpdateMessage:
                 if (IsWindows8OrLater)
                 {
                     HandlePointerMessage(ref message);
@@ -443,9 +446,9 @@ internal partial class GestureRecognizer
                 return true;
             }
 
-            // Exact position match within the double-tap delay also counts, covering synthesized
+            // Exact position match within the recent-touch delay also counts, covering synthesized
             // messages without the signature.
-            if (p.X == _lastX && p.Y == _lastY && GetTimestampTicks() - _lastInputTime < DoubleTapDelayInTicks)
+            if (p.X == _lastX && p.Y == _lastY && GetTimestampTicks() - _lastInputTime < RecentTouchDelayInTicks)
             {
                 return true;
             }
@@ -536,7 +539,7 @@ internal partial class GestureRecognizer
     {
         if (_hwnd != IntPtr.Zero && IsPanActive)
         {
-            NativeMethods.EndPanningFeedback(_hwnd, IsCursorVisible);
+            NativeMethods.EndPanningFeedback(_hwnd, IsPanFeedbackAnimatedBack);
         }
         // Cleared even without a window so a later BeginPan can start again.
         IsPanActive = false;
@@ -550,7 +553,7 @@ internal partial class GestureRecognizer
     {
         // A null state means no synchronization context was current when the timer was made, so
         // ticks are dropped.
-        if (o != null && _holdTimer != null)
+        if (o != null && _pollTimer != null)
         {
             try
             {
@@ -571,15 +574,15 @@ internal partial class GestureRecognizer
         // 5 ms.
         if (GetFlags(FPollingEnabled) && _tickingTargets.Count == 1)
         {
-            if (_holdTimer != null)
+            if (_pollTimer != null)
             {
-                _holdTimer.Change(5, 5);
+                _pollTimer.Change(5, 5);
             }
             else if (_control != null && !_control.IsDisposed)
             {
                 // Captures the current context, so AddTarget must run on the UI thread for ticks
                 // to land there.
-                _holdTimer = new Timer(OnTimer, SynchronizationContext.Current, 5, 5);
+                _pollTimer = new Timer(OnTimer, SynchronizationContext.Current, 5, 5);
             }
         }
     }
@@ -592,11 +595,11 @@ internal partial class GestureRecognizer
             {
                 _tickingTargets.RemoveAt(i);
 
-                if (_holdTimer != null && _tickingTargets.Count == 0)
+                if (_pollTimer != null && _tickingTargets.Count == 0)
                 {
                     // Infinite due time pauses the timer without disposing it, so the next
                     // AddTarget can restart it.
-                    _holdTimer.Change(-1, -1);
+                    _pollTimer.Change(-1, -1);
                 }
 
                 return;
@@ -630,10 +633,10 @@ internal partial class GestureRecognizer
     private void OnDisposed(object? sender, EventArgs e)
     {
         _isDisposed = true;
-        if (_holdTimer != null)
+        if (_pollTimer != null)
         {
-            _holdTimer.Dispose();
-            _holdTimer = null;
+            _pollTimer.Dispose();
+            _pollTimer = null;
         }
     }
 
@@ -687,11 +690,11 @@ internal partial class GestureRecognizer
 
         // Result bits returned for the gesture query; the two extra bits are added only when hover
         // is off.
-        int returnVal = 0x10010;
+        int returnVal = NativeStructs.TabletDisablePenBarrelFeedback | NativeStructs.TabletDisableFlicks;
         if (!IsHoverEnabled)
         {
-            returnVal |= 0x8;
-            returnVal |= 0x1;
+            returnVal |= NativeStructs.TabletDisablePenTapFeedback;
+            returnVal |= NativeStructs.TabletDisablePressAndHold;
         }
         m.Result = new System.IntPtr(returnVal);
 
@@ -844,10 +847,10 @@ internal partial class GestureRecognizer
                 // These flags fill the primary, down, move and up slots of ProcessContact in that
                 // order.
                 ProcessContact(source.PointerId, p, noTargetActive,
-                    (flags & NativeStructs.PointerFlags.Moved) != 0,
-                    (flags & NativeStructs.PointerFlags.Pressing) != 0,
-                    (flags & NativeStructs.PointerFlags.Added) != 0,
-                    (flags & NativeStructs.PointerFlags.Removed) != 0);
+                    (flags & NativeStructs.PointerFlags.Primary) != 0,
+                    (flags & NativeStructs.PointerFlags.Down) != 0,
+                    (flags & NativeStructs.PointerFlags.Update) != 0,
+                    (flags & NativeStructs.PointerFlags.Up) != 0);
             }
         }
 

@@ -562,7 +562,7 @@ internal class GestureTracker
     }
 
     /// <summary>
-    /// Points closer to the centroid than the engine's PressDelay are skipped, since angles and
+    /// Points closer to the centroid than the engine's MinimumDistance are skipped, since angles and
     /// ratios from tiny spreads jump around.
     /// </summary>
     private float ComputeMultiTouch(float x, float y)
@@ -572,7 +572,7 @@ internal class GestureTracker
         float oldDistanceSum = 0f;
         float newDistanceSum = 0f;
         int distanceCount = 0;
-        float minDistance = this.owner.Engine.PressDelay;
+        float minDistance = this.owner.Engine.MinimumDistance;
 
         foreach (TrackedPoint item in this.trackedItems)
         {
@@ -648,7 +648,7 @@ internal class GestureTracker
         float newDx = x - this.PivotX;
         float newDy = y - this.PivotY;
         float newDistance = (float)Math.Sqrt(newDx * newDx + newDy * newDy);
-        float minDistance = this.owner.Engine.PressDelay;
+        float minDistance = this.owner.Engine.MinimumDistance;
 
         if (oldDistance >= minDistance && newDistance >= minDistance)
         {

@@ -265,18 +265,18 @@ public class TouchTests
 			Tile clicked = null;
 			control.TileClicked += (sender, e) => clicked = e.Tile;
 
-			Raise(control, "Tap2", point);
+			Raise(control, "Tap", point);
 			Assert.Same(tile, clicked);
 			clicked = null;
-			Raise(control, "DoubleTap2", point);
+			Raise(control, "DoubleTap", point);
 			Assert.Same(tile, clicked);
 
-			Raise(control, "SecondaryTap2", point);
+			Raise(control, "SecondaryTap", point);
 			Assert.False(tile.Checked);
 			control.AllowChecking = true;
-			Raise(control, "SecondaryTap2", point);
+			Raise(control, "SecondaryTap", point);
 			Assert.True(tile.Checked);
-			Raise(control, "SecondaryTap2", point);
+			Raise(control, "SecondaryTap", point);
 			Assert.False(tile.Checked);
 		}
 		finally

@@ -23,9 +23,9 @@ namespace C1.Win.Tile
 			_panArea = new PanArea(this);
 			_gestures = new GestureRecognizer(this, HitTestTouch);
 			_gestures.IsPanningEnabled = true;
-			_gestures.Tap2 += OnTap;
-			_gestures.DoubleTap2 += OnTap;
-			_gestures.SecondaryTap2 += OnSecondaryTap;
+			_gestures.Tap += OnTap;
+			_gestures.DoubleTap += OnTap;
+			_gestures.SecondaryTap += OnSecondaryTap;
 		}
 
 		/// <summary>The recognizer that turns the window's touch messages into gestures.</summary>
