@@ -138,11 +138,11 @@ internal class TileScrollBar
 			// size. Otherwise it becomes Rectangle.Empty, so hit tests on it never succeed.
 			if (rcClient.Width >= nThumbWidth)
 			{
-				// The thumb length is the visible share of the content. _cellsWidth - OffsetLimit
-				// is the full extent, because OffsetLimit is negative. For example, 600 visible,
+				// The thumb length is the visible share of the content. _layoutViewWidth -
+				// OffsetLimit is the full extent, because OffsetLimit is negative. For example, 600 visible,
 				// limit -400 and a 200 px track give 600*200/1000 = 120 px. The result is never
 				// below the system minimum, and the + 0.5 rounds to the nearest pixel.
-				rcClient.Width = Math.Max(nThumbWidth, (int)((((double)ctl._cellsWidth)*rcClient.Width/(ctl._cellsWidth - ctl.OffsetLimit)) + 0.5));
+				rcClient.Width = Math.Max(nThumbWidth, (int)((((double)ctl._layoutViewWidth)*rcClient.Width/(ctl._layoutViewWidth - ctl.OffsetLimit)) + 0.5));
 				_rcThumb = rcClient;
 				_thumbVisible = true;
 				PositionThumb();
@@ -181,8 +181,8 @@ internal class TileScrollBar
 			nThumbWidth = SystemInformation.VerticalScrollBarThumbHeight;
 			if (rcClient.Height >= nThumbWidth)
 			{
-				// Same proportion as the horizontal case, using the cell height.
-				rcClient.Height = Math.Max(nThumbWidth, (int)((((double)ctl._cellsHeight)*rcClient.Height/(ctl._cellsHeight - ctl.OffsetLimit)) + 0.5));
+				// Same proportion as the horizontal case, using the view height.
+				rcClient.Height = Math.Max(nThumbWidth, (int)((((double)ctl._layoutViewHeight)*rcClient.Height/(ctl._layoutViewHeight - ctl.OffsetLimit)) + 0.5));
 				_rcThumb = rcClient;
 				_thumbVisible = true;
 				PositionThumb();
@@ -263,7 +263,7 @@ internal class TileScrollBar
 				return;
 			rc.Width -= blank2;
 			rc.X += blank;
-			w = Math.Max(thumbWidthHeight, (int)((double)ctl._cellsWidth * rc.Width / (ctl._cellsWidth - ctl.OffsetLimit) + 0.5/*四捨五入*/));
+			w = Math.Max(thumbWidthHeight, (int)((double)ctl._layoutViewWidth * rc.Width / (ctl._layoutViewWidth - ctl.OffsetLimit) + 0.5/*四捨五入*/));
 			int nThumbOffset = (int)((double)ctl.ScrollOffset * (rc.Width - w) / ctl.OffsetLimit + 0.5/*四捨五入*/);
 			if (!ctl.IsRightToLeft)
 				x = rc.X + nThumbOffset;
@@ -277,7 +277,7 @@ internal class TileScrollBar
 			if (rc.Height < blank2 + thumbWidthHeight)
 				return;
 			rc.Height -= blank2;
-			h = Math.Max(thumbWidthHeight, (int)((double)ctl._cellsHeight * rc.Height / (ctl._cellsHeight - ctl.OffsetLimit) + 0.5/*四捨五入*/));
+			h = Math.Max(thumbWidthHeight, (int)((double)ctl._layoutViewHeight * rc.Height / (ctl._layoutViewHeight - ctl.OffsetLimit) + 0.5/*四捨五入*/));
 			int nThumbOffset = (int)((double)ctl.ScrollOffset * (rc.Height - h) / ctl.OffsetLimit + 0.5/*四捨五入*/);
 			y = rc.Y + nThumbOffset + blank;
 			w = thumbWidthHeight;
@@ -481,10 +481,10 @@ internal class TileScrollBar
 	{
 		if (p == ScrollPart.LeftButton || p == ScrollPart.UpButton)
 			return !_isPointerHoverOnPrev                                     ? Theme.Navigation.PrimaryArrows :
-			       _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Prev   ? Theme.Navigation.SecondaryArrows : Theme.Navigation.TertiaryArrows;
+			       _ctl.HeldScrollRegion != ScrollRegion.Prev   ? Theme.Navigation.SecondaryArrows : Theme.Navigation.TertiaryArrows;
 
 		return !_isPointerHoverOnNext                                     ? Theme.Navigation.PrimaryArrows :
-		       _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Next   ? Theme.Navigation.SecondaryArrows : Theme.Navigation.TertiaryArrows;
+		       _ctl.HeldScrollRegion != ScrollRegion.Next   ? Theme.Navigation.SecondaryArrows : Theme.Navigation.TertiaryArrows;
 	}
 
 	/// <summary>
@@ -600,13 +600,13 @@ internal class TileScrollBar
 		switch(p)
 		{
 			case ScrollPart.LeftButton:
-				return !_isPointerHoverOnPrev ? TileResources.ArrowLeftNormalImage : _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Prev ? TileResources.ArrowLeftHotImage : TileResources.ArrowLeftPressedImage;
+				return !_isPointerHoverOnPrev ? TileResources.ArrowLeftNormalImage : _ctl.HeldScrollRegion != ScrollRegion.Prev ? TileResources.ArrowLeftHotImage : TileResources.ArrowLeftPressedImage;
 			case ScrollPart.RightButton:
-				return !_isPointerHoverOnNext ? TileResources.ArrowRightNormalImage : _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Next ? TileResources.ArrowRightHotImage : TileResources.ArrowRightPressedImage;
+				return !_isPointerHoverOnNext ? TileResources.ArrowRightNormalImage : _ctl.HeldScrollRegion != ScrollRegion.Next ? TileResources.ArrowRightHotImage : TileResources.ArrowRightPressedImage;
 			case ScrollPart.UpButton:
-				return !_isPointerHoverOnPrev ? TileResources.ArrowUpNormalImage : _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Prev ? TileResources.ArrowUpHotImage : TileResources.ArrowUpPressedImage;
+				return !_isPointerHoverOnPrev ? TileResources.ArrowUpNormalImage : _ctl.HeldScrollRegion != ScrollRegion.Prev ? TileResources.ArrowUpHotImage : TileResources.ArrowUpPressedImage;
 			case ScrollPart.DownButton:
-				return !_isPointerHoverOnNext ? TileResources.ArrowDownNormalImage : _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Next ? TileResources.ArrowDownHotImage : TileResources.ArrowDownPressedImage;
+				return !_isPointerHoverOnNext ? TileResources.ArrowDownNormalImage : _ctl.HeldScrollRegion != ScrollRegion.Next ? TileResources.ArrowDownHotImage : TileResources.ArrowDownPressedImage;
 		}
 		return null;
 	}
@@ -710,13 +710,13 @@ internal class TileScrollBar
 			case ScrollPart.Thumb:
 				return _thumbState == ThumbState.Hot ? SCRBS_HOT : _thumbState == ThumbState.Dragging ? SCRBS_PRESSED : SCRBS_HOVER;
 			case ScrollPart.LeftButton:
-				return !_isPointerHoverOnPrev ? 19 : _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Prev ? 10 : 11;
+				return !_isPointerHoverOnPrev ? 19 : _ctl.HeldScrollRegion != ScrollRegion.Prev ? 10 : 11;
 			case ScrollPart.RightButton:
-				return !_isPointerHoverOnNext ? 20 : _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Next ? 14 : 15;
+				return !_isPointerHoverOnNext ? 20 : _ctl.HeldScrollRegion != ScrollRegion.Next ? 14 : 15;
 			case ScrollPart.UpButton:
-				return !_isPointerHoverOnPrev ? 17 : _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Prev ? 2 : 3;
+				return !_isPointerHoverOnPrev ? 17 : _ctl.HeldScrollRegion != ScrollRegion.Prev ? 2 : 3;
 			case ScrollPart.DownButton:
-				return !_isPointerHoverOnNext ? 18 : _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Next ? 6 : 7;
+				return !_isPointerHoverOnNext ? 18 : _ctl.HeldScrollRegion != ScrollRegion.Next ? 6 : 7;
 		}
 		return 0;
 	}
@@ -776,10 +776,10 @@ internal class TileScrollBar
 				return _thumbState != ThumbState.Dragging ? ButtonState.Flat : ButtonState.Pushed;
 			case ScrollPart.LeftButton:
 			case ScrollPart.UpButton:
-				return _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Prev ? ButtonState.Flat : ButtonState.Pushed;
+				return _ctl.HeldScrollRegion != ScrollRegion.Prev ? ButtonState.Flat : ButtonState.Pushed;
 			case ScrollPart.RightButton:
 			case ScrollPart.DownButton:
-				return _ctl.WhichScrollBtnToMouseFocus != ScrollRegion.Next ? ButtonState.Flat : ButtonState.Pushed;
+				return _ctl.HeldScrollRegion != ScrollRegion.Next ? ButtonState.Flat : ButtonState.Pushed;
 		}
 		return ButtonState.Inactive;
 	}
@@ -833,7 +833,7 @@ internal class TileScrollBar
 				nDelta = ctl.CellSpacing + (fHor ? ctl.CellWidth : ctl.CellHeight);
 				if (fHor && ctl.IsRightToLeft)
 					nDelta = -nDelta;
-				ctl.BeginStayAtPresentStatusAndPerformJumpManipulationToFirst(nDelta, 600000L);
+				ctl.BeginScrollRepeat(nDelta, 600000L);
 				ctl.Go(nDelta, ScrollRegion.Prev);
 				_isPointerHoverOnPrev = true;
 				_isPointerHoverOnControl = true;
@@ -847,7 +847,7 @@ internal class TileScrollBar
 				// horizontal right-to-left layout, where it is positive.
 				if (!fHor || !ctl.IsRightToLeft)
 					nDelta = -nDelta;
-				ctl.BeginStayAtPresentStatusAndPerformJumpManipulationToFirst(nDelta, 600000L);
+				ctl.BeginScrollRepeat(nDelta, 600000L);
 				ctl.Go(nDelta, ScrollRegion.Next);
 				_isPointerHoverOnNext = true;
 				_isPointerHoverOnControl = true;
@@ -878,7 +878,7 @@ internal class TileScrollBar
 					if (rcPage.Contains(pt))
 					{
 						part = ScrollRegion.PagePrev;
-						nDelta = ctl._cellsWidth;
+						nDelta = ctl._layoutViewWidth;
 					}
 					else
 					{
@@ -886,7 +886,7 @@ internal class TileScrollBar
 						if (rcPage.Contains(pt))
 						{
 							part = ScrollRegion.PageNext;
-							nDelta = -ctl._cellsWidth;
+							nDelta = -ctl._layoutViewWidth;
 						}
 					}
 					// In right-to-left layout the page region on the left side of the thumb
@@ -900,7 +900,7 @@ internal class TileScrollBar
 					if (rcPage.Contains(pt))
 					{
 						part = ScrollRegion.PagePrev;
-						nDelta = ctl._cellsHeight;
+						nDelta = ctl._layoutViewHeight;
 					}
 					else
 					{
@@ -908,13 +908,13 @@ internal class TileScrollBar
 						if (rcPage.Contains(pt))
 						{
 							part = ScrollRegion.PageNext;
-							nDelta = -ctl._cellsHeight;
+							nDelta = -ctl._layoutViewHeight;
 						}
 					}
 				}
 				if (part != ScrollRegion.None)
 				{
-					ctl.BeginStayAtPresentStatusAndPerformJumpManipulationToFirst(nDelta, 2000000L);
+					ctl.BeginScrollRepeat(nDelta, 2000000L);
 					ctl.Go(nDelta, part);
 					_isPointerHoverOnControl = true;
 					ctl.InvalidateScrollBar();
@@ -940,10 +940,10 @@ internal class TileScrollBar
 	{
 		if (e.Button == MouseButtons.Left)
 		{
-			var spr = _ctl.WhichScrollBtnToMouseFocus;
+			var spr = _ctl.HeldScrollRegion;
 			if (spr != ScrollRegion.None || _thumbState == ThumbState.Dragging)
 			{
-				_ctl.EndStayAtPresentStatusFreezingDisplayAndStartJumpManipulation();
+				_ctl.EndScrollRepeat();
 				if (spr != ScrollRegion.PagePrev && spr != ScrollRegion.PageNext)
 				{
 					UpdateHoverState(e.Location);
@@ -966,7 +966,7 @@ internal class TileScrollBar
 		{
 			// While an arrow is held, only its pressed look follows the pointer in and out. The
 			// scrolling itself keeps running.
-			var spr = _ctl.WhichScrollBtnToMouseFocus;
+			var spr = _ctl.HeldScrollRegion;
 			if (spr == ScrollRegion.Prev)
 			{
 				var fHot = _rcPrev.Contains(e.Location);

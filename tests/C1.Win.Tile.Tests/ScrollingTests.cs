@@ -46,7 +46,7 @@ public class ScrollingTests
 		internal int Offset { get { return Control.ScrollOffset; } }
 		internal int Limit { get { return Control.OffsetLimit; } }
 		internal int Step { get { return Control.CellSpacing + (Vertical ? Control.CellHeight : Control.CellWidth); } }
-		internal int Page { get { return Vertical ? Control._cellsHeight : Control._cellsWidth; } }
+		internal int Page { get { return Vertical ? Control._layoutViewHeight : Control._layoutViewWidth; } }
 
 		/// <summary>The parts that move toward the end and the start of the content.</summary>
 		internal ScrollRegion ArrowToEnd { get { return Mirrored ? ScrollRegion.Prev : ScrollRegion.Next; } }
@@ -248,7 +248,7 @@ public class ScrollingTests
 			Point arrow = shown.Center(ScrollRegion.Next);
 			shown.PointerAt(arrow);
 			shown.Down(arrow);
-			Assert.Equal(ScrollRegion.Next, shown.Control.WhichScrollBtnToMouseFocus);
+			Assert.Equal(ScrollRegion.Next, shown.Control.HeldScrollRegion);
 			Pump(100);
 			Assert.Equal(-step, shown.Offset);
 			shown.Control.RepeatScroll();
@@ -261,7 +261,7 @@ public class ScrollingTests
 			int held = shown.Offset;
 			Assert.True(held < -3 * step, "the timer repeats the step while the arrow is held");
 			shown.Up(arrow);
-			Assert.Equal(ScrollRegion.None, shown.Control.WhichScrollBtnToMouseFocus);
+			Assert.Equal(ScrollRegion.None, shown.Control.HeldScrollRegion);
 			shown.Control.RepeatScroll();
 			Pump(200);
 			Assert.Equal(held, shown.Offset);

@@ -295,12 +295,12 @@ namespace C1.Win.Tile
 		/// Ends the mouse handling that was under way: the pressed tile is released without a click,
 		/// the hot tile cools down and a held scroll bar button stops repeating.
 		/// </summary>
-		internal void ResetForceHandledEvents()
+		internal void CancelMouseActions()
 		{
 			ReleasePressedTile();
 			SetHotTile(null);
 			if (_scrollRegion != ScrollRegion.None)
-				EndStayAtPresentStatusFreezingDisplayAndStartJumpManipulation();
+				EndScrollRepeat();
 		}
 
 		/// <summary>
@@ -425,7 +425,7 @@ namespace C1.Win.Tile
 			{
 				ReleasePressedTile();
 				if (_scrollRegion != ScrollRegion.None)
-					EndStayAtPresentStatusFreezingDisplayAndStartJumpManipulation();
+					EndScrollRepeat();
 			}
 		}
 

@@ -106,13 +106,13 @@ namespace C1.Win.Tile
 			{
 				start = group.X + tile.X;
 				length = tile.Width;
-				view = _cellsWidth;
+				view = _layoutViewWidth;
 			}
 			else
 			{
 				start = group.Y + tile.Y;
 				length = tile.Height;
-				view = _cellsHeight;
+				view = _layoutViewHeight;
 			}
 			int shown = start + _scrollOffset;
 			bool visible = entirely
@@ -132,7 +132,7 @@ namespace C1.Win.Tile
 		/// <summary>
 		/// The scroll bar part that a held mouse button repeats, or None.
 		/// </summary>
-		internal ScrollRegion WhichScrollBtnToMouseFocus
+		internal ScrollRegion HeldScrollRegion
 		{
 			get { return _scrollRegion; }
 		}
@@ -158,7 +158,7 @@ namespace C1.Win.Tile
 		/// repeated every delay (in 100-nanosecond ticks) while the button is held. The first repeat
 		/// waits as long as a held key does before it repeats, so a click takes one step only.
 		/// </summary>
-		internal void BeginStayAtPresentStatusAndPerformJumpManipulationToFirst(int delta, long delay)
+		internal void BeginScrollRepeat(int delta, long delay)
 		{
 			_repeatDelta = delta;
 			if (_repeatTimer == null)
@@ -179,7 +179,7 @@ namespace C1.Win.Tile
 		/// <summary>
 		/// Ends the repeat when the mouse button is released; the content stays where it is.
 		/// </summary>
-		internal void EndStayAtPresentStatusFreezingDisplayAndStartJumpManipulation()
+		internal void EndScrollRepeat()
 		{
 			if (_repeatTimer != null) _repeatTimer.Enabled = false;
 			_scrollRegion = ScrollRegion.None;

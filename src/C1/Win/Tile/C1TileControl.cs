@@ -56,7 +56,7 @@ namespace C1.Win.Tile
 		private Color _focusedBorderColor = TileResources.SelectionBlueColor;
 
 		/// <summary>The width and height of the view, the client area less the padding, at the last layout.</summary>
-		internal int _cellsWidth, _cellsHeight;
+		internal int _layoutViewWidth, _layoutViewHeight;
 		private int _contentExtent;
 		private bool _inLayout;
 
@@ -559,8 +559,8 @@ namespace C1.Win.Tile
 		private void PerformTileLayout()
 		{
 			int viewWidth = ViewWidth, viewHeight = ViewHeight;
-			_cellsWidth = viewWidth;
-			_cellsHeight = viewHeight;
+			_layoutViewWidth = viewWidth;
+			_layoutViewHeight = viewHeight;
 			bool horizontal = IsHorizontalScroll;
 			int stepX = _cellWidth + _cellSpacing, stepY = _cellHeight + _cellSpacing;
 			// The number of rows (horizontal) or columns (vertical) that the view holds.
@@ -603,7 +603,7 @@ namespace C1.Win.Tile
 		/// </summary>
 		internal int OffsetLimit
 		{
-			get { return Math.Min(0, (IsHorizontalScroll ? _cellsWidth : _cellsHeight) - _contentExtent); }
+			get { return Math.Min(0, (IsHorizontalScroll ? _layoutViewWidth : _layoutViewHeight) - _contentExtent); }
 		}
 
 		/// <summary>

@@ -199,9 +199,10 @@ namespace C1.Win.Tile
 		/// </summary>
 		protected override void ClearItems()
 		{
-			// Forced events and the tile generator are reset before the groups are cleared. The
-			// current tile is updated after. Groups removed this way keep their TileControl link.
-			_tileControl.ResetForceHandledEvents();
+			// Mouse actions under way and the tile generator are reset before the groups are
+			// cleared. The current tile is updated after. Groups removed this way keep their
+			// TileControl link.
+			_tileControl.CancelMouseActions();
 			_tileControl.ResetTileGenerator();
 			base.ClearItems();
 			_tileControl._UpdateCurrentTile(false, false);
