@@ -10,11 +10,11 @@ namespace C1.Win.Tile
 	/// </summary>
 	public class ElementCollection : Collection<BaseElement>
 	{
-		ElementOwner _element;
+		ElementOwner _owner;
 
-		internal ElementCollection(ElementOwner element)
+		internal ElementCollection(ElementOwner owner)
 		{
-			_element = element;
+			_owner = owner;
 		}
 
 		/// <summary>
@@ -54,8 +54,8 @@ namespace C1.Win.Tile
 			base.InsertItem(index, element);
 			// Owner is set only after the base insert succeeds, so a bad index leaves the element
 			// unattached.
-			element.Owner = _element;
-			_element.InvalidateView();
+			element.Owner = _owner;
+			_owner.InvalidateView();
 		}
 
 		/// <summary>
@@ -75,8 +75,8 @@ namespace C1.Win.Tile
 				oldItem.Owner = null;
 
 				base.SetItem(index, element);
-				element.Owner = _element;
-				_element.InvalidateView();
+				element.Owner = _owner;
+				_owner.InvalidateView();
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace C1.Win.Tile
 
 			base.RemoveItem(index);
 			item.Owner = null;
-			_element.InvalidateView();
+			_owner.InvalidateView();
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace C1.Win.Tile
 				base.ClearItems();
 
 				for (int i = 0; i < count; i++) items[i].Owner = null;
-				_element.InvalidateView();
+				_owner.InvalidateView();
 			}
 		}
 	}

@@ -31,8 +31,8 @@ namespace C1.Win.Tile
 
 		private TileSymbol _symbol = TileSymbol.Power;
 		private SymbolSize _symbolSize = SymbolSize.Image32x32;
-		private IntValueSelector _intValueSelector1 = IntValueSelector.Default;
-		private IntValueSelector _intValueSelector2 = IntValueSelector.IntValue1;
+		private IntValueSelector _rowIndexSelector = IntValueSelector.Default;
+		private IntValueSelector _columnIndexSelector = IntValueSelector.IntValue1;
 		private ImageSelector _imageSelector;
 
 		private Image[] _images;
@@ -64,7 +64,7 @@ namespace C1.Win.Tile
 			base.Dispose(disposing);
 			if (disposing)
 			{
-				NotifyOwner();
+				ClearImageCache();
 			}
 		}
 
@@ -257,9 +257,9 @@ namespace C1.Win.Tile
 			_compoundImageRows = element1._compoundImageRows;
 			_compoundImageColumns = element1._compoundImageColumns;
 			_rowIndex = element1._rowIndex;
-			_intValueSelector1 = element1._intValueSelector1;
+			_rowIndexSelector = element1._rowIndexSelector;
 			_columnIndex = element1._columnIndex;
-			_intValueSelector2 = element1._intValueSelector2;
+			_columnIndexSelector = element1._columnIndexSelector;
 			_foreColor = element1._foreColor;
 			_foreColorSelector = element1._foreColorSelector;
 		}
@@ -291,7 +291,7 @@ namespace C1.Win.Tile
 					// cache, so a change made in another mode is picked up then.
 					if (_imageSelector == ImageSelector.Unbound)
 					{
-						NotifyOwner();
+						ClearImageCache();
 						base.NotifyOwner();
 					}
 				}
@@ -342,7 +342,7 @@ namespace C1.Win.Tile
 				if (_imageSelector != value)
 				{
 					_imageSelector = value;
-					NotifyOwner();
+					ClearImageCache();
 					base.NotifyOwner();
 				}
 			}
@@ -403,7 +403,7 @@ namespace C1.Win.Tile
 					// Redraw and cache clearing happen only when there is an image to cut.
 					if (_image != null)
 					{
-						NotifyOwner();
+						ClearImageCache();
 						base.NotifyOwner();
 					}
 				}
@@ -437,7 +437,7 @@ namespace C1.Win.Tile
 					_compoundImageColumns = value;
 					if (_image != null)
 					{
-						NotifyOwner();
+						ClearImageCache();
 						base.NotifyOwner();
 					}
 				}
@@ -466,7 +466,7 @@ namespace C1.Win.Tile
 				{
 					_rowIndex = value;
 					// RowIndex is only read when the row selector is Unbound.
-					if (_intValueSelector1 == IntValueSelector.Unbound)
+					if (_rowIndexSelector == IntValueSelector.Unbound)
 					{
 						base.NotifyOwner();
 					}
@@ -484,13 +484,13 @@ namespace C1.Win.Tile
 		{
 			get
 			{
-				return _intValueSelector1;
+				return _rowIndexSelector;
 			}
 			set
 			{
-				if (_intValueSelector1 != value)
+				if (_rowIndexSelector != value)
 				{
-					_intValueSelector1 = value;
+					_rowIndexSelector = value;
 					base.NotifyOwner();
 				}
 			}
@@ -518,7 +518,7 @@ namespace C1.Win.Tile
 				{
 					_columnIndex = value;
 					// ColumnIndex is only read when the column selector is Unbound.
-					if (_intValueSelector2 == IntValueSelector.Unbound)
+					if (_columnIndexSelector == IntValueSelector.Unbound)
 					{
 						base.NotifyOwner();
 					}
@@ -536,13 +536,13 @@ namespace C1.Win.Tile
 		{
 			get
 			{
-				return _intValueSelector2;
+				return _columnIndexSelector;
 			}
 			set
 			{
-				if (_intValueSelector2 != value)
+				if (_columnIndexSelector != value)
 				{
-					_intValueSelector2 = value;
+					_columnIndexSelector = value;
 					base.NotifyOwner();
 				}
 			}
@@ -900,7 +900,7 @@ namespace C1.Win.Tile
 					image = tile.GetImage();
 					break;
 				case ImageSelector.Unbound:
-					image = GetImage(GetIntValue1(tile), GetIntValue2(tile));
+					image = GetImage(GetRowIndex(tile), GetColumnIndex(tile));
 					break;
 				case ImageSelector.Symbol:
 					// Modes that depend on the tile control yield null while the tile has none,
@@ -940,7 +940,7 @@ namespace C1.Win.Tile
 					{
 						// Number and Stars use only the row value; the column selector is ignored.
 						image = tileControl.GetNumberImage(
-							GetIntValue1(tile), GetColor(tile));
+							GetRowIndex(tile), GetColor(tile));
 					}
 					break;
 				case ImageSelector.Stars:
@@ -948,7 +948,7 @@ namespace C1.Win.Tile
 					if (tileControl != null)
 					{
 						image = tileControl.GetStarsImage(
-							GetIntValue1(tile), GetColor(tile));
+							GetRowIndex(tile), GetColor(tile));
 					}
 					break;
 				case ImageSelector.CommonImage1:
@@ -956,7 +956,7 @@ namespace C1.Win.Tile
 					if (tileControl != null)
 					{
 						image = tileControl.CommonImage1.GetImage(
-							GetIntValue1(tile), GetIntValue2(tile));
+							GetRowIndex(tile), GetColumnIndex(tile));
 					}
 					break;
 				case ImageSelector.CommonImage2:
@@ -964,7 +964,7 @@ namespace C1.Win.Tile
 					if (tileControl != null)
 					{
 						image = tileControl.CommonImage2.GetImage(
-							GetIntValue1(tile), GetIntValue2(tile));
+							GetRowIndex(tile), GetColumnIndex(tile));
 					}
 					break;
 				case ImageSelector.CommonImage3:
@@ -972,7 +972,7 @@ namespace C1.Win.Tile
 					if (tileControl != null)
 					{
 						image = tileControl.CommonImage3.GetImage(
-							GetIntValue1(tile), GetIntValue2(tile));
+							GetRowIndex(tile), GetColumnIndex(tile));
 					}
 					break;
 				case ImageSelector.Image1:
@@ -1003,7 +1003,7 @@ namespace C1.Win.Tile
 		/// </summary>
 		/// <param name="tile"></param>
 		/// <returns></returns>
-		private int GetIntValue1(Tile tile)
+		private int GetRowIndex(Tile tile)
 		{
 			switch (RowIndexSelector)
 			{
@@ -1032,7 +1032,7 @@ namespace C1.Win.Tile
 		/// </summary>
 		/// <param name="tile"></param>
 		/// <returns></returns>
-		private int GetIntValue2(Tile tile)
+		private int GetColumnIndex(Tile tile)
 		{
 			switch (ColumnIndexSelector)
 			{
@@ -1097,7 +1097,7 @@ namespace C1.Win.Tile
 			int compoundImageColumns = _compoundImageColumns;
 
 			// A 1 x 1 grid or a missing image returns the image itself. It is never cut or cached,
-			// so NotifyOwner will not dispose it.
+			// so ClearImageCache will not dispose it.
 			if ((compoundImageRows == 1 && compoundImageColumns == 1) || image == null)
 			{
 				return image;
@@ -1147,7 +1147,7 @@ namespace C1.Win.Tile
 				// reverse of this method's parameter order.
 				retImage = TileHelper.ExtractImageTile(image, columnIndex, compoundImageColumns,
 					rowIndex, compoundImageRows);
-				// The cache owns this cell image. NotifyOwner disposes it the next time the cache
+				// The cache owns this cell image. ClearImageCache disposes it the next time the cache
 				// is cleared, so callers must not dispose it or keep it past that point.
 				_images[imageIndex] = retImage;
 			}
@@ -1157,11 +1157,11 @@ namespace C1.Win.Tile
 		/// <summary>
 		/// Clears the cached parts of the compound image.
 		/// </summary>
-		internal new void NotifyOwner()
+		internal void ClearImageCache()
 		{
-			// This hides the base NotifyOwner and only drops the cut cells. Setters that change
-			// what the cells depend on call it and then base.NotifyOwner. Setters that do not
-			// change the cells call only the base one.
+			// This only drops the cut cells. Setters that change what the cells depend on call it
+			// and then base.NotifyOwner. Setters that do not change the cells call only the base
+			// one.
 			if (_images != null)
 			{
 				// The field is cleared before the cells are disposed. The next GetImage(int, int)

@@ -91,7 +91,7 @@ namespace C1.Win.Tile
 			if (pm.TileControl != null && pm.TileControl != _tileControl) TileHelper.ThrowAlreadyAddedException("PropertyMapping");
 
 			base.InsertItem(index, pm);
-			SetTemplateParent(pm);
+			SetMappingParent(pm);
 		}
 
 		/// <summary>
@@ -105,10 +105,10 @@ namespace C1.Win.Tile
 			if (pm.TileControl != null && pm.TileControl != _tileControl) TileHelper.ThrowAlreadyAddedException("PropertyMapping");
 
 			base.SetItem(index, pm);
-			SetTemplateParent(pm);
+			SetMappingParent(pm);
 		}
 
-		void SetTemplateParent(PropertyMapping pm)
+		void SetMappingParent(PropertyMapping pm)
 		{
 			// Attach rebinds the lookup and resolves the data-field descriptor again against this
 			// control's items.

@@ -25,7 +25,7 @@ namespace C1.Win.Tile
         private DockStyle _dock = DockStyle.None;
 
         private int _childSpacing = 5;
-        private Color _bc = Color.Empty;
+        private Color _backColor = Color.Empty;
         private bool _visible = true;
         private IntValueSelector _visibleSelector = IntValueSelector.Unbound;
 
@@ -129,12 +129,12 @@ namespace C1.Win.Tile
         [Localizable(true)]
         public Color BackColor
         {
-            get { return _bc; }
+            get { return _backColor; }
             set
             {
-                if (_bc != value)
+                if (_backColor != value)
                 {
-                    _bc = value;
+                    _backColor = value;
                     // While a selector supplies the colour, BackColor is not drawn, so changing it
                     // needs no notification.
                     if (_backColorSelector == BackColorSelector.Unbound)
@@ -216,7 +216,7 @@ namespace C1.Win.Tile
             _padding = pe._padding;
             _orientation = pe._orientation;
             _childSpacing = pe._childSpacing;
-            _bc = pe._bc;
+            _backColor = pe._backColor;
             _backColorSelector = pe._backColorSelector;
             _dock = pe._dock;
             _visible = pe._visible;
@@ -420,7 +420,7 @@ namespace C1.Win.Tile
         }
 
         /// <summary>
-        /// Walks the nested panels so that every image element recalculates its location and size.
+        /// Walks the nested panels so that every image element clears its cached image cells.
         /// </summary>
         internal void RefreshImages()
         {
@@ -429,7 +429,7 @@ namespace C1.Win.Tile
                 var imageElement = child as ImageElement;
                 if (imageElement != null)
                 {
-                    imageElement.NotifyOwner();
+                    imageElement.ClearImageCache();
                 }
                 else
                 {

@@ -746,24 +746,24 @@ namespace C1.Win.Tile
 
         #region Draw
 
-        internal override void PaintElement(Graphics graphics, Tile owner)
+        internal override void PaintElement(Graphics graphics, Tile tile)
         {
             // _displayText is set only by DrawElement, so paint must follow a layout pass. An
             // empty fore color means the text is not drawn.
             if (_displayText != null)
             {
-                Color foreColor = GetForeColor(owner);
+                Color foreColor = GetForeColor(tile);
                 if (!foreColor.IsEmpty)
                 {
                     Font font = GetFont();
-                    Color backColor = GetBackColor(owner);
+                    Color backColor = GetBackColor(tile);
                     // GDI+ DrawString handles vertical text and any back color that is not fully
                     // opaque. Color.Empty has alpha 0, so an empty back color also goes this way.
                     // TextRenderer in the else branch is used only with an opaque back color.
                     if (backColor.A < 255 || DirectionVertical)
                     {
                         // draw using StringFormat
-                        var sf = GetStringFormat(AlignmentOfContents, owner.IsRightToLeft);
+                        var sf = GetStringFormat(AlignmentOfContents, tile.IsRightToLeft);
                         using (Brush brush = new SolidBrush(foreColor))
                         {
                             // The starting value is only a placeholder. The hint is read and
@@ -791,7 +791,7 @@ namespace C1.Win.Tile
                     else
                     {
                         // draw using FormatFlags (much faster in most cases)
-                        TextFormatFlags flags = GetTextFormatFlags(AlignmentOfContents, owner.IsRightToLeft);
+                        TextFormatFlags flags = GetTextFormatFlags(AlignmentOfContents, tile.IsRightToLeft);
                         TextRenderer.DrawText(graphics, _displayText, font,
                             new Rectangle(LayoutX, LayoutY, LayoutWidth, LayoutHeight),
                             foreColor, backColor, flags);
@@ -808,14 +808,14 @@ namespace C1.Win.Tile
         /// Lays the element out inside bounds and sets _displayText, which PaintElement draws. Any
         /// early return leaves _displayText null, so nothing is painted.
         /// </summary>
-        internal override void DrawElement(Graphics graphics, Tile owner, Rectangle bounds, Padding parentContentPadding)
+        internal override void DrawElement(Graphics graphics, Tile tile, Rectangle bounds, Padding parentContentPadding)
         {
             // Cleared first so a layout that ends early draws nothing instead of the text from an
             // earlier pass.
             _displayText = null;
 
             if (_textSelector == TextSelector.Default)
-                owner.IsLayoutDirty = false;
+                tile.IsTextTrimmed = false;
 
             // No space: both sizes are zeroed and no text is set.
             if (bounds.Width <= 0 || bounds.Height <= 0)
@@ -828,8 +828,8 @@ namespace C1.Win.Tile
             // handle all possible cases
             LayoutWidth = FixedWidth;
             LayoutHeight = FixedHeight;
-            string s = GetText(owner);
-            bool rtl = owner.IsRightToLeft;
+            string s = GetText(tile);
+            bool rtl = tile.IsRightToLeft;
             // Both sizes fixed: the position does not depend on the text, so the element is
             // arranged before measuring. PathEllipsis is not trimmed here; the format flags apply
             // it when drawing.
@@ -845,7 +845,7 @@ namespace C1.Win.Tile
                         _textTrimming == TextTrimming.WordEllipsis)
                     {
                         // try to fit
-                        TryFit(graphics, owner);
+                        TryFit(graphics, tile);
                     }
                 }
             }
@@ -881,7 +881,7 @@ namespace C1.Win.Tile
                 // The full available space is measured first. Each size that is not fixed then
                 // shrinks to the measured text size, and the element is arranged again with that
                 // final size.
-                Size size = TryFit(graphics, owner);
+                Size size = TryFit(graphics, tile);
                 if (FixedWidth == 0)
                 {
                     if (size.Width < LayoutWidth)
@@ -903,42 +903,41 @@ namespace C1.Win.Tile
         /// the measured size of the final text, which can be larger than the space when even "…"
         /// does not fit.
         /// </summary>
-        private Size TryFit(Graphics graphics, Tile owner)
+        private Size TryFit(Graphics graphics, Tile tile)
         {
             // try to fit
             Font font = GetFont();
             Size sz = new Size(LayoutWidth, LayoutHeight);
-            // Despite its name, this marks the axis along which the text grows. A single line
-            // grows in width, so width is left open and checked. Wrapped text grows in height, so
-            // height is left open and checked.
-            bool vertical = SingleLine;
-            bool trim1 = (_textTrimming == TextTrimming.EndEllipsis);
-            bool trimMany = (_textTrimming == TextTrimming.WordEllipsis);
+            // A single line grows in width, so width is left open and checked. Wrapped text grows
+            // in height, so height is left open and checked.
+            bool growsInWidth = SingleLine;
+            bool endEllipsis = (_textTrimming == TextTrimming.EndEllipsis);
+            bool wordEllipsis = (_textTrimming == TextTrimming.WordEllipsis);
             bool measured = false;
             if (!DirectionVertical)
             {
                 // using FormatFlags (much faster)
-                if (GetBackColor(owner).A == 255)
+                if (GetBackColor(tile).A == 255)
                 {
                     // Extends the growth axis by 10000 so measuring is not cut off there. The
                     // other axis keeps the available size and so controls where lines wrap.
                     var large = sz;
-                    if (vertical)
+                    if (growsInWidth)
                         large.Width += 10000;
                     else
                         large.Height += 10000;
-                    TextFormatFlags flags = GetTextFormatFlags(ContentAlignment.TopLeft, owner.IsRightToLeft);
+                    TextFormatFlags flags = GetTextFormatFlags(ContentAlignment.TopLeft, tile.IsRightToLeft);
                     sz = TextRenderer.MeasureText(graphics, _displayText, font, large, flags);
-                    if (trim1 || trimMany)
+                    if (endEllipsis || wordEllipsis)
                     {
-                        if ((vertical && (sz.Width > LayoutWidth)) ||
-                            (!vertical && (sz.Height > LayoutHeight)))
+                        if ((growsInWidth && (sz.Width > LayoutWidth)) ||
+                            (!growsInWidth && (sz.Height > LayoutHeight)))
                         {
                             // Set when the tile's own text does not fit. DrawElement clears the
                             // flag first, so after a layout pass it reports whether that text had
                             // to be trimmed.
                             if (_textSelector == TextSelector.Default)
-                                owner.IsLayoutDirty = true;
+                                tile.IsTextTrimmed = true;
 
                             // need to trim
                             var sb = new StringBuilder(_displayText);
@@ -951,16 +950,16 @@ namespace C1.Win.Tile
                                 // gives fewer items than characters, so longer texts get a fifth
                                 // of their length. For example, 40 characters gives a capacity of
                                 // 8.
-                                if (!trim1 && len > 19)
+                                if (!endEllipsis && len > 19)
                                     len /= 5;
 
                                 var items = new List<string>(len);
                                 while (sb.Length > 1)
                                 {
-                                    if (trim1)
-                                        ComputeTrim1(sb);
+                                    if (endEllipsis)
+                                        TrimLastCharacter(sb);
                                     else
-                                        ComputeTrim(sb);
+                                        TrimLastWord(sb);
                                     items.Add(sb.ToString());
                                 }
 
@@ -975,8 +974,8 @@ namespace C1.Win.Tile
                                 {
                                     i = (a + b) >> 1;
                                     sz = TextRenderer.MeasureText(graphics, items[i], font, large, flags);
-                                    if ((vertical && (sz.Width <= LayoutWidth)) ||
-                                        (!vertical && (sz.Height <= LayoutHeight)))
+                                    if ((growsInWidth && (sz.Width <= LayoutWidth)) ||
+                                        (!growsInWidth && (sz.Height <= LayoutHeight)))
                                     {
                                         // result fits: try a longer one
                                         b = i;
@@ -1009,37 +1008,37 @@ namespace C1.Win.Tile
             {
                 // using StringFormat
                 if (DirectionVertical)
-                    vertical = !vertical;
+                    growsInWidth = !growsInWidth;
                 var large = new SizeF(LayoutWidth, LayoutHeight);
-                if (vertical)
+                if (growsInWidth)
                     large.Width += 10000;
                 else
                     large.Height += 10000;
-                StringFormat sf = GetStringFormat(ContentAlignment.TopLeft, owner.IsRightToLeft);
+                StringFormat sf = GetStringFormat(ContentAlignment.TopLeft, tile.IsRightToLeft);
                 sz = Size.Ceiling(graphics.MeasureString(_displayText, font, large, sf));
-                if (trim1 || trimMany)
+                if (endEllipsis || wordEllipsis)
                 {
-                    if ((vertical && (sz.Width > LayoutWidth)) ||
-                        (!vertical && (sz.Height > LayoutHeight)))
+                    if ((growsInWidth && (sz.Width > LayoutWidth)) ||
+                        (!growsInWidth && (sz.Height > LayoutHeight)))
                     {
                         // need to trim
                         if (_textSelector == TextSelector.Default)
-                            owner.IsLayoutDirty = true;
+                            tile.IsTextTrimmed = true;
 
                         var sb = new StringBuilder(_displayText);
                         int len = sb.Length;
                         if (len > 1)
                         {
-                            if (!trim1 && len > 19)
+                            if (!endEllipsis && len > 19)
                                 len /= 5;
 
                             var items = new List<string>(len);
                             while (sb.Length > 1)
                             {
-                                if (trim1)
-                                    ComputeTrim1(sb);
+                                if (endEllipsis)
+                                    TrimLastCharacter(sb);
                                 else
-                                    ComputeTrim(sb);
+                                    TrimLastWord(sb);
                                 items.Add(sb.ToString());
                             }
 
@@ -1050,8 +1049,8 @@ namespace C1.Win.Tile
                             {
                                 i = (a + b) >> 1;
                                 sz = Size.Ceiling(graphics.MeasureString(items[i], font, large, sf));
-                                if ((vertical && (sz.Width <= LayoutWidth)) ||
-                                    (!vertical && (sz.Height <= LayoutHeight)))
+                                if ((growsInWidth && (sz.Width <= LayoutWidth)) ||
+                                    (!growsInWidth && (sz.Height <= LayoutHeight)))
                                 {
                                     // result fits: try a longer one
                                     b = i;
@@ -1083,7 +1082,7 @@ namespace C1.Win.Tile
         /// character before it is replaced. Needs at least two characters; the length never drops
         /// below one.
         /// </summary>
-        private void ComputeTrim1(StringBuilder sb)
+        private void TrimLastCharacter(StringBuilder sb)
         {
             int pos = sb.Length - 1;
             if (sb[pos] != '…')
@@ -1103,7 +1102,7 @@ namespace C1.Win.Tile
         /// "Hello big world" → "Hello big…" → "Hello…". When only one word is left, it falls back
         /// to removing one character per call: "Hello…" → "Hell…".
         /// </summary>
-        private void ComputeTrim(StringBuilder sb)
+        private void TrimLastWord(StringBuilder sb)
         {
             int pos = sb.Length - 1;
             if (sb[pos] != '…')
@@ -1128,7 +1127,7 @@ namespace C1.Win.Tile
             // yet, so the per-character trim works on the same text.
             if (wordChar)
             {
-                ComputeTrim1(sb);
+                TrimLastCharacter(sb);
                 return;
             }
 

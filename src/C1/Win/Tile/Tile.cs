@@ -42,7 +42,7 @@ namespace C1.Win.Tile
 		private const uint ShowingSlideFlag = 8192u;
 		private const uint TransitioningFlag = 16384u;
 		private const uint BitmapValidFlag = 32768u;
-		private const uint LayoutDirtyFlag = 65536u;
+		private const uint TextTrimmedFlag = 65536u;
 		private const uint DisposedFlag = 131072u;
 
 		#endregion
@@ -2558,10 +2558,10 @@ namespace C1.Win.Tile
 			set { SetFlag(LocatedFlag, value); }
 		}
 
-		internal bool IsLayoutDirty
+		internal bool IsTextTrimmed
 		{
-			get { return GetFlag(LayoutDirtyFlag); }
-			set { SetFlag(LayoutDirtyFlag, value); }
+			get { return GetFlag(TextTrimmedFlag); }
+			set { SetFlag(TextTrimmedFlag, value); }
 		}
 
 		private bool GetFlag(uint flag)
