@@ -101,9 +101,9 @@ namespace C1.Win.Tile
 			int i;
 			if (s.Length > 0 && int.TryParse(s, out i))
 			{
-				C1TileControl xtile = TileControl;
-				if (xtile != null)
-					if (i >= 0 && i < xtile.Templates.Count) Template = xtile.Templates[i];
+				C1TileControl tileControl = TileControl;
+				if (tileControl != null)
+					if (i >= 0 && i < tileControl.Templates.Count) Template = tileControl.Templates[i];
 			}
 			LeftCell = XmlUtil.Read(node, "leftCell", 1);
 			TopCell = XmlUtil.Read(node, "topCell", 1);
@@ -189,10 +189,10 @@ namespace C1.Win.Tile
 			XmlUtil.Write(writer, "name", Name, string.Empty);
 			if (Template != null)
 			{
-				C1TileControl xtile = TileControl;
-				if (xtile != null)
+				C1TileControl tileControl = TileControl;
+				if (tileControl != null)
 				{
-					int index = xtile.Templates.IndexOf(Template);
+					int index = tileControl.Templates.IndexOf(Template);
 					if (index >= 0)
 						writer.WriteAttributeString("templateIndex", index.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				}
@@ -313,10 +313,10 @@ namespace C1.Win.Tile
 				if (oldValue == null || value == null || ReferenceEquals(oldValue, value)) return;
 				if (InCollectionEditor) return;
 
-				var tcival = oldValue.TileControl;
-				if (tcival == null || !ReferenceEquals(tcival, value.TileControl)) return;
+				var tileControl = oldValue.TileControl;
+				if (tileControl == null || !ReferenceEquals(tileControl, value.TileControl)) return;
 
-				IComponentChangeService cc = tcival.GetChangeService();
+				IComponentChangeService cc = tileControl.GetChangeService();
 				if (cc == null)
 				{
 					oldValue.Tiles.Remove(this);
@@ -325,7 +325,7 @@ namespace C1.Win.Tile
 				else
 				{
 					Exception exception = null;
-					DesignerTransaction t = tcival.GetDesignerHost().CreateTransaction(string.Format(Strings.MoveItemTransaction, this.Name, oldValue.Name, value.Name));
+					DesignerTransaction t = tileControl.GetDesignerHost().CreateTransaction(string.Format(Strings.MoveItemTransaction, this.Name, oldValue.Name, value.Name));
 					try
 					{
 						PropertyDescriptor pd = TypeDescriptor.GetProperties(oldValue).Find("Tiles", false);
@@ -345,7 +345,7 @@ namespace C1.Win.Tile
 					}
 					if (exception != null) throw exception;
 				}
-				tcival.ScrollToTile(this, true);
+				tileControl.ScrollToTile(this, true);
 			}
 		}
 
@@ -367,13 +367,13 @@ namespace C1.Win.Tile
 				if (group == null || value < 0) return;
 				if (InCollectionEditor) return;
 
-				var tcival = group.TileControl;
+				var tileControl = group.TileControl;
 				TileCollection tiles = group.Tiles;
 				int oldIndex = tiles.IndexOf(this);
 				if (value >= tiles.Count) value = tiles.Count - 1;
-				if (tcival == null || oldIndex == value || oldIndex < 0) return;
+				if (tileControl == null || oldIndex == value || oldIndex < 0) return;
 
-				IComponentChangeService cc = tcival.GetChangeService();
+				IComponentChangeService cc = tileControl.GetChangeService();
 				if (cc == null)
 				{
 					tiles.RemoveAt(oldIndex);
@@ -382,7 +382,7 @@ namespace C1.Win.Tile
 				else
 				{
 					Exception exception = null;
-					DesignerTransaction t = tcival.GetDesignerHost().CreateTransaction(Strings.SetIndexPropertyTransaction);
+					DesignerTransaction t = tileControl.GetDesignerHost().CreateTransaction(Strings.SetIndexPropertyTransaction);
 					try
 					{
 						PropertyDescriptor pd = TypeDescriptor.GetProperties(group).Find("Tiles", false);
@@ -399,7 +399,7 @@ namespace C1.Win.Tile
 					}
 					if (exception != null) throw exception;
 				}
-				tcival.ScrollToTile(this, true);
+				tileControl.ScrollToTile(this, true);
 			}
 		}
 
@@ -886,9 +886,9 @@ namespace C1.Win.Tile
 		{
 			get
 			{
-				var xtile = TileControl;
-				if (xtile == null) return null;
-				return xtile.ImageList;
+				var tileControl = TileControl;
+				if (tileControl == null) return null;
+				return tileControl.ImageList;
 			}
 		}
 
@@ -2246,8 +2246,8 @@ namespace C1.Win.Tile
 			OnClick(EventArgs.Empty);
 			if (group != null)
 			{
-				var tcival = group.TileControl;
-				if (tcival != null) tcival.RaiseTileClicked(this);
+				var tileControl = group.TileControl;
+				if (tileControl != null) tileControl.RaiseTileClicked(this);
 			}
 		}
 
@@ -2267,20 +2267,20 @@ namespace C1.Win.Tile
 		{
 			if (IsDisposed) return;
 
-			var tcival = TileControl;
-			if (Visible && tcival != null) tcival.EndCheckGesture();
+			var tileControl = TileControl;
+			if (Visible && tileControl != null) tileControl.EndCheckGesture();
 
 			OnCheckedChanged(EventArgs.Empty);
 
-			if (tcival != null)
+			if (tileControl != null)
 			{
 				if (Checked)
 				{
-					tcival.RaiseTileChecked(this);
+					tileControl.RaiseTileChecked(this);
 				}
 				else
 				{
-					tcival.RaiseTileUnchecked(this);
+					tileControl.RaiseTileUnchecked(this);
 				}
 			}
 		}
@@ -2294,8 +2294,8 @@ namespace C1.Win.Tile
 		{
 			if (Visible && Enabled && group != null && group.Visible)
 			{
-				var tcival = group.TileControl;
-				if (tcival != null && tcival.Visible && tcival.Enabled) RaiseClick();
+				var tileControl = group.TileControl;
+				if (tileControl != null && tileControl.Visible && tileControl.Enabled) RaiseClick();
 			}
 		}
 
@@ -2309,20 +2309,20 @@ namespace C1.Win.Tile
 			if (group == null) return;
 			if (!IsLocated) return;
 
-			var xtile = group.TileControl;
-			if (xtile == null) return;
+			var tileControl = group.TileControl;
+			if (tileControl == null) return;
 
-			if (xtile.IsHorizontalScroll)
+			if (tileControl.IsHorizontalScroll)
 			{
-				int x = group.X + tileX + xtile.ScrollOffset;
-				if (x > xtile.ViewWidth) return;
+				int x = group.X + tileX + tileControl.ScrollOffset;
+				if (x > tileControl.ViewWidth) return;
 				x += tileWidth;
 				if (x < 0) return;
 			}
 			else
 			{
-				int y = group.Y + tileY + xtile.ScrollOffset;
-				if (y > xtile.ViewHeight) return;
+				int y = group.Y + tileY + tileControl.ScrollOffset;
+				if (y > tileControl.ViewHeight) return;
 				y += tileHeight;
 				if (y < 0) return;
 			}
@@ -2334,8 +2334,8 @@ namespace C1.Win.Tile
 		public Color GetBackColor()
 		{
 			Color color = BackColor;
-			var xtile = TileControl;
-			if (xtile == null)
+			var tileControl = TileControl;
+			if (tileControl == null)
 			{
 				if (color.IsEmpty) color = TileResources.SeaGreenColor;
 				return color;
@@ -2344,26 +2344,26 @@ namespace C1.Win.Tile
 			bool cc = Checked;
 			if (IsCheckInverted) cc = !cc;
 
-			if (cc && !xtile.CheckBackColor.IsEmpty)
+			if (cc && !tileControl.CheckBackColor.IsEmpty)
 			{
-				if (IsHot && !xtile.HotBackColor.IsEmpty && !xtile.HotCheckBackColor.IsEmpty)
+				if (IsHot && !tileControl.HotBackColor.IsEmpty && !tileControl.HotCheckBackColor.IsEmpty)
 				{
-					color = xtile.HotCheckBackColor;
+					color = tileControl.HotCheckBackColor;
 				}
 				else
 				{
-					color = xtile.CheckBackColor;
+					color = tileControl.CheckBackColor;
 				}
 			}
 			else
 			{
-				if (IsHot && !xtile.HotBackColor.IsEmpty)
+				if (IsHot && !tileControl.HotBackColor.IsEmpty)
 				{
-					color = xtile.HotBackColor;
+					color = tileControl.HotBackColor;
 				}
 				else
 				{
-					if (color.IsEmpty) color = xtile.TileBackColor;
+					if (color.IsEmpty) color = tileControl.TileBackColor;
 				}
 			}
 			return color;
@@ -2373,8 +2373,8 @@ namespace C1.Win.Tile
 		public Color GetForeColor()
 		{
 			Color color = ForeColor;
-			var xtile = TileControl;
-			if (xtile == null)
+			var tileControl = TileControl;
+			if (tileControl == null)
 			{
 				if (color.IsEmpty) color = TileResources.LightTextColor;
 				return color;
@@ -2383,28 +2383,28 @@ namespace C1.Win.Tile
 			bool cc = Checked;
 			if (IsCheckInverted) cc = !cc;
 
-			if (cc && !xtile.CheckBackColor.IsEmpty)
+			if (cc && !tileControl.CheckBackColor.IsEmpty)
 			{
-				if (IsHot && !xtile.HotBackColor.IsEmpty && !xtile.HotCheckForeColor.IsEmpty)
+				if (IsHot && !tileControl.HotBackColor.IsEmpty && !tileControl.HotCheckForeColor.IsEmpty)
 				{
-					color = xtile.HotCheckForeColor;
+					color = tileControl.HotCheckForeColor;
 				}
-				else if (!xtile.CheckForeColor.IsEmpty)
+				else if (!tileControl.CheckForeColor.IsEmpty)
 				{
-					color = xtile.CheckForeColor;
+					color = tileControl.CheckForeColor;
 				}
 				else if (color.IsEmpty)
 				{
-					color = xtile.TileForeColor;
+					color = tileControl.TileForeColor;
 				}
 			}
-			else if (IsHot && !xtile.HotBackColor.IsEmpty && !xtile.HotForeColor.IsEmpty)
+			else if (IsHot && !tileControl.HotBackColor.IsEmpty && !tileControl.HotForeColor.IsEmpty)
 			{
-				color = xtile.HotForeColor;
+				color = tileControl.HotForeColor;
 			}
 			else if (color.IsEmpty)
 			{
-				color = xtile.TileForeColor;
+				color = tileControl.TileForeColor;
 			}
 
 			return color;
@@ -2419,8 +2419,8 @@ namespace C1.Win.Tile
 			if (iindx >= 0 || ikey.Length > 0)
 			{
 				ImageList ilist = null;
-				var xtile = TileControl;
-				if (xtile != null) ilist = xtile.ImageList;
+				var tileControl = TileControl;
+				if (tileControl != null) ilist = tileControl.ImageList;
 				if (ilist != null)
 				{
 					if (ikey.Length > 0)
@@ -2604,32 +2604,32 @@ namespace C1.Win.Tile
 			return this.tileBitmap;
 		}
 
-		internal void DrawTile(Graphics g, C1TileControl xtile, long time)
+		internal void DrawTile(Graphics g, C1TileControl tileControl, long time)
 		{
 			if (IsRenderSuppressed) return;
 
-			Padding tileControlPadding = xtile.Padding;
+			Padding tileControlPadding = tileControl.Padding;
 			int cx = this.tileWidth, cy = this.tileHeight;
-			int a = this.group.X + this.tileX, b = this.group.Y + this.tileY;
-			bool mirrored = xtile.IsRightToLeft;
+			int tileLeft = this.group.X + this.tileX, tileTop = this.group.Y + this.tileY;
+			bool mirrored = tileControl.IsRightToLeft;
 
-			if (this.contentOffset != 0 && !this.Checked && xtile.AllowChecking)
+			if (this.contentOffset != 0 && !this.Checked && tileControl.AllowChecking)
 			{
 				#region Draw control corner
 
 				lock (TileResources.CacheLock)
 				{
-					Image corner = this.IsCheckInverted ? xtile.GetCheckMarkImage() : xtile.GetPressedCheckCornerImage();
+					Image corner = this.IsCheckInverted ? tileControl.GetCheckMarkImage() : tileControl.GetPressedCheckCornerImage();
 					int cornerWidth = TileHelper.ScaleInt(corner.Width);
 					int cornerHeight = TileHelper.ScaleInt(corner.Height);
 					int cornerGap = TileHelper.ScaleInt(4);
-					int x = tileControlPadding.Left + a + cx - cornerWidth - cornerGap;
-					int y = tileControlPadding.Top + b + cornerGap;
-					if (xtile.IsHorizontalScroll) x += xtile.ScrollOffset;
-					else y += xtile.ScrollOffset;
+					int x = tileControlPadding.Left + tileLeft + cx - cornerWidth - cornerGap;
+					int y = tileControlPadding.Top + tileTop + cornerGap;
+					if (tileControl.IsHorizontalScroll) x += tileControl.ScrollOffset;
+					else y += tileControl.ScrollOffset;
 					if (mirrored)
 					{
-						x = xtile.MirrorClientX(x, cornerWidth);
+						x = tileControl.MirrorClientX(x, cornerWidth);
 					}
 					g.DrawImage(corner, x, y, cornerWidth, cornerHeight);
 				}
@@ -2639,29 +2639,29 @@ namespace C1.Win.Tile
 
 			#region Offsets
 
-			int os = xtile.TileOutset;
-			if (os == 0) os = this.borderThickness;
-			if (os != 0)
+			int outset = tileControl.TileOutset;
+			if (outset == 0) outset = this.borderThickness;
+			if (outset != 0)
 			{
-				os = TileHelper.ScaleInt(os);
-				a -= os;
-				b -= os;
-				cx += os + os;
-				cy += os + os;
+				outset = TileHelper.ScaleInt(outset);
+				tileLeft -= outset;
+				tileTop -= outset;
+				cx += outset + outset;
+				cy += outset + outset;
 				if (cx <= 0 || cy <= 0) return;
 			}
 
-			if (xtile.IsHorizontalScroll)
+			if (tileControl.IsHorizontalScroll)
 			{
-				a += xtile.ScrollOffset;
-				b += this.contentOffset;
-				if (a > xtile.ViewWidth || a + cx < 0) return;
+				tileLeft += tileControl.ScrollOffset;
+				tileTop += this.contentOffset;
+				if (tileLeft > tileControl.ViewWidth || tileLeft + cx < 0) return;
 			}
 			else
 			{
-				b += xtile.ScrollOffset;
-				a += this.contentOffset;
-				if (b > xtile.ViewHeight || b + cy < 0) return;
+				tileTop += tileControl.ScrollOffset;
+				tileLeft += this.contentOffset;
+				if (tileTop > tileControl.ViewHeight || tileTop + cy < 0) return;
 			}
 
 			#endregion
@@ -2670,14 +2670,14 @@ namespace C1.Win.Tile
 
 			if (!IsBitmapValid)
 			{
-				RenderTile(xtile, time);
+				RenderTile(tileControl, time);
 				if (this.tileBitmap == null) return;
 			}
 
 			#endregion
 
-			a += tileControlPadding.Left;
-			b += tileControlPadding.Top;
+			tileLeft += tileControlPadding.Left;
+			tileTop += tileControlPadding.Top;
 			#region Inverting
 
 			if (mirrored)
@@ -2685,7 +2685,7 @@ namespace C1.Win.Tile
 				int swap = tileControlPadding.Left;
 				tileControlPadding.Left = tileControlPadding.Right;
 				tileControlPadding.Right = swap;
-				a = xtile.MirrorClientX(a, cx);
+				tileLeft = tileControl.MirrorClientX(tileLeft, cx);
 			}
 
 			#endregion
@@ -2693,60 +2693,60 @@ namespace C1.Win.Tile
 			#region Draw Bitmap
 
 			int offset = TileHelper.ScaleInt(2);
-			Rectangle borderRectangle = new Rectangle(a - offset, b - offset, cx + offset + offset, cy + offset + offset);
-			Rectangle controlRect = xtile.ClientRectangle;
+			Rectangle borderRectangle = new Rectangle(tileLeft - offset, tileTop - offset, cx + offset + offset, cy + offset + offset);
+			Rectangle controlRect = tileControl.ClientRectangle;
 			controlRect.X += tileControlPadding.Left;
 			controlRect.Y += tileControlPadding.Top;
 			controlRect.Width -= tileControlPadding.Horizontal;
 			controlRect.Height -= tileControlPadding.Vertical;
-			if (os != 0)
+			if (outset != 0)
 			{
-				g.DrawImage(this.tileBitmap, new Rectangle(a, b, cx, cy), new Rectangle(0, 0, this.tileWidth, this.tileHeight), GraphicsUnit.Pixel);
+				g.DrawImage(this.tileBitmap, new Rectangle(tileLeft, tileTop, cx, cy), new Rectangle(0, 0, this.tileWidth, this.tileHeight), GraphicsUnit.Pixel);
 			}
 			else
 			{
 				int x2 = 0, y2 = 0;
-				if (a < controlRect.X)
+				if (tileLeft < controlRect.X)
 				{
-					int s = controlRect.X - a;
+					int s = controlRect.X - tileLeft;
 					x2 += s;
-					a += s;
+					tileLeft += s;
 					cx -= s;
 				}
-				if (a + cx > controlRect.Right)
+				if (tileLeft + cx > controlRect.Right)
 				{
-					cx = controlRect.Right - a;
+					cx = controlRect.Right - tileLeft;
 				}
 
-				if (b < controlRect.Y)
+				if (tileTop < controlRect.Y)
 				{
-					int s = controlRect.Y - b;
+					int s = controlRect.Y - tileTop;
 					y2 += s;
-					b += s;
+					tileTop += s;
 					cy -= s;
 				}
-				if (b + cy > controlRect.Bottom)
+				if (tileTop + cy > controlRect.Bottom)
 				{
-					cy = controlRect.Bottom - b;
+					cy = controlRect.Bottom - tileTop;
 				}
 
 				if (cx > 0 && cy > 0)
 				{
-					g.DrawImage(this.tileBitmap, a, b, new Rectangle(x2, y2, cx, cy), GraphicsUnit.Pixel);
+					g.DrawImage(this.tileBitmap, tileLeft, tileTop, new Rectangle(x2, y2, cx, cy), GraphicsUnit.Pixel);
 				}
 			}
 			#endregion
 
 			#region Border
 
-			if (IsHot && xtile.HotBackColor.IsEmpty)
+			if (IsHot && tileControl.HotBackColor.IsEmpty)
 			{
-				TileHelper.DrawBorder(g, borderRectangle, xtile.HotBorderColor, TileHelper.ScaleInt(4), xtile.TileRoundedCorners);
+				TileHelper.DrawBorder(g, borderRectangle, tileControl.HotBorderColor, TileHelper.ScaleInt(4), tileControl.TileRoundedCorners);
 			}
 
 			if (HasFocus)
 			{
-				TileHelper.DrawBorder(g, new Rectangle(borderRectangle.X + offset / 2, borderRectangle.Y + offset / 2, borderRectangle.Width - offset, borderRectangle.Height - offset), xtile.FocusedBorderColor, TileHelper.ScaleInt(2), xtile.TileRoundedCorners);
+				TileHelper.DrawBorder(g, new Rectangle(borderRectangle.X + offset / 2, borderRectangle.Y + offset / 2, borderRectangle.Width - offset, borderRectangle.Height - offset), tileControl.FocusedBorderColor, TileHelper.ScaleInt(2), tileControl.TileRoundedCorners);
 			}
 
 			if (DesignerSelected)
@@ -2756,19 +2756,19 @@ namespace C1.Win.Tile
 				{
 					TileHelper.DrawHandles(g, borderRectangle);
 
-                    controlRect = xtile.SizingOutline;
+                    controlRect = tileControl.SizingOutline;
                     if (controlRect.Width > 0 && controlRect.Height > 0)
 					{
-                        tileControlPadding = xtile.Padding;
+                        tileControlPadding = tileControl.Padding;
 						controlRect.X += this.group.X + tileControlPadding.Left;
 						controlRect.Y += this.group.Y + tileControlPadding.Top;
-						if (xtile.IsHorizontalScroll) controlRect.X += xtile.ScrollOffset;
-						else controlRect.Y += xtile.ScrollOffset;
+						if (tileControl.IsHorizontalScroll) controlRect.X += tileControl.ScrollOffset;
+						else controlRect.Y += tileControl.ScrollOffset;
 						controlRect.X -= 2;
 						controlRect.Y -= 2;
 						controlRect.Width += 3;
 						controlRect.Height += 3;
-						if (mirrored) controlRect.X = xtile.MirrorClientX(controlRect.X, controlRect.Width);
+						if (mirrored) controlRect.X = tileControl.MirrorClientX(controlRect.X, controlRect.Width);
 						Pen pen = new Pen(TileResources.RedColor);
 						pen.DashStyle = DashStyle.Dot;
 						g.DrawRectangle(pen, controlRect);
@@ -2785,14 +2785,14 @@ namespace C1.Win.Tile
 			#endregion
 		}
 
-		private void ScheduleNextSlide(C1TileControl xtile, Slide slide, long time)
+		private void ScheduleNextSlide(C1TileControl tileControl, Slide slide, long time)
 		{
 			int advance = slide.AdvanceSlideAfter;
-			advance += xtile.RandomSlideDelay(slide.AdvanceVariance);
+			advance += tileControl.RandomSlideDelay(slide.AdvanceVariance);
 			nextSlideTime = Math.Max(0, advance) * TimeSpan.TicksPerMillisecond + time;
 		}
 
-		private void RenderTile(C1TileControl xtile, long time)
+		private void RenderTile(C1TileControl tileControl, long time)
 		{
 			Template template = GetEffectiveTemplate();
 			if (template == null) return;
@@ -2808,8 +2808,8 @@ namespace C1.Win.Tile
 					if (this.slideIndex >= slideCount) this.slideIndex = 0;
 					this.IsShowingSlide = true;
 					Slide slide = template.Slides[this.slideIndex];
-					this.ScheduleNextSlide(xtile, slide, time);
-					xtile.AddSlideTile(this);
+					this.ScheduleNextSlide(tileControl, slide, time);
+					tileControl.AddSlideTile(this);
 				}
 			}
 
@@ -2873,7 +2873,7 @@ namespace C1.Win.Tile
 							}
 						}
 						this.slideIndex = currIndex;
-						this.ScheduleNextSlide(xtile, slide, time);
+						this.ScheduleNextSlide(tileControl, slide, time);
 						IsTransitioning = false;
 					}
 
@@ -2917,8 +2917,8 @@ namespace C1.Win.Tile
 			IsBitmapValid = true;
 			using (Graphics g = Graphics.FromImage(this.tileBitmap))
 			{
-				g.Clear(xtile.BackColor);
-				if (xtile.TileRoundedCorners)
+				g.Clear(tileControl.BackColor);
+				if (tileControl.TileRoundedCorners)
 					using (GraphicsPath path = DrawUtil.CreatePath(Corners.All, false, new Rectangle(0, 0, this.tileWidth, this.tileHeight)))
 					using (Region region = new Region(path))
 						g.Clip = region;
@@ -2945,20 +2945,20 @@ namespace C1.Win.Tile
 				System.Windows.Forms.PaintEventArgs e = new System.Windows.Forms.PaintEventArgs(g, new Rectangle(0, 0, tileWidth, tileHeight));
 				this.OnPaint(e);
 
-				bool isCheckColorSet = !xtile.CheckBackColor.IsEmpty;
+				bool isCheckColorSet = !tileControl.CheckBackColor.IsEmpty;
 				bool checked_ = this.Checked;
 				if (IsCheckInverted) checked_ = !checked_;
 
 				if (isCheckColorSet || !checked_)
 				{
-					DrawTileBorder(g, xtile.TileRoundedCorners, xtile.TileBorderColor, new Rectangle(0, 0, this.Width, this.Height), 1);
+					DrawTileBorder(g, tileControl.TileRoundedCorners, tileControl.TileBorderColor, new Rectangle(0, 0, this.Width, this.Height), 1);
 				}
 				if (checked_)
 				{
 					if (!isCheckColorSet)
 					{
 						int w = TileHelper.ScaleInt(4);
-						DrawTileBorder(g, xtile.TileRoundedCorners, xtile.CheckBorderColor, new Rectangle(0, 0, this.Width, this.Height), w);
+						DrawTileBorder(g, tileControl.TileRoundedCorners, tileControl.CheckBorderColor, new Rectangle(0, 0, this.Width, this.Height), w);
 					}
 					if (!IsCheckInverted)
 					{
@@ -2966,10 +2966,10 @@ namespace C1.Win.Tile
 						{
 							Image img;
 							int w, h, o;
-							bool rtl = xtile.IsRightToLeft;
+							bool rtl = tileControl.IsRightToLeft;
 							if (!isCheckColorSet)
 							{
-								img = xtile.GetCheckCornerImage();
+								img = tileControl.GetCheckCornerImage();
 								w = TileHelper.ScaleInt(img.Width);
 								h = TileHelper.ScaleInt(img.Height);
 								if (!rtl)
@@ -2982,7 +2982,7 @@ namespace C1.Win.Tile
 								}
 							}
 
-							img = xtile.GetCheckMarkImage();
+							img = tileControl.GetCheckMarkImage();
 							w = TileHelper.ScaleInt(img.Width);
 							h = TileHelper.ScaleInt(img.Height);
 							o = TileHelper.ScaleInt(4);
@@ -3053,8 +3053,8 @@ namespace C1.Win.Tile
 				this.IsTransitioning = false;
 				this.DisposeSlideBitmaps(true);
 
-				var xtile = this.TileControl;
-				if (xtile != null) xtile.RemoveSlideTile(this);
+				var tileControl = this.TileControl;
+				if (tileControl != null) tileControl.RemoveSlideTile(this);
 			}
 			this.IsSlideRestartPending = true;
 		}
@@ -3111,9 +3111,9 @@ namespace C1.Win.Tile
 		}
 		internal TileHitArea HitTest(Point pt)
 		{
-			var tePanel = this.group.TileControl;
-			var padding = TileHelper.MirrorPadding(tePanel.Padding, tePanel.IsRightToLeft);
-			Rectangle rect = tePanel.ClientRectangle;
+			var tileControl = this.group.TileControl;
+			var padding = TileHelper.MirrorPadding(tileControl.Padding, tileControl.IsRightToLeft);
+			Rectangle rect = tileControl.ClientRectangle;
 			rect.X += padding.Left;
 			rect.Y += padding.Top;
 			rect.Width -= padding.Horizontal;
@@ -3124,15 +3124,15 @@ namespace C1.Win.Tile
 				pt.Y -= padding.Top;
 				int tw = this.tileWidth, th = this.tileHeight;
 				int x = this.group.X + this.tileX, y = this.group.Y + this.tileY;
-				if (tePanel.IsHorizontalScroll) x += tePanel.ScrollOffset;
-				else y += tePanel.ScrollOffset;
-				if (tePanel.IsRightToLeft) x = tePanel.ControlXToDisplayRect(x, tw);
+				if (tileControl.IsHorizontalScroll) x += tileControl.ScrollOffset;
+				else y += tileControl.ScrollOffset;
+				if (tileControl.IsRightToLeft) x = tileControl.ControlXToDisplayRect(x, tw);
 				tw += 4;
 				th += 4;
 				x -= 5;
 				y -= 5;
 
-				if (!tePanel.AutomaticLayout)
+				if (!tileControl.AutomaticLayout)
 				{
 					int halfWidth = tw / 2;
 					int halfHeight = th / 2;
