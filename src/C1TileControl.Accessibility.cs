@@ -125,7 +125,6 @@ internal class TileAccessibleObject : System.Windows.Forms.AccessibleObject
 	{
 		get
 		{
-			var tile = this.tile;
 			var group = tile.Group;
 			var tileControl = group.TileControl;
 			var rect = new System.Drawing.Rectangle(group.X + tile.X, group.Y + tile.Y, tile.Width, tile.Height);
@@ -198,10 +197,10 @@ internal class TileAccessibleObject : System.Windows.Forms.AccessibleObject
 				else
 					goto case System.Windows.Forms.AccessibleNavigation.Right;
 			case System.Windows.Forms.AccessibleNavigation.Up:
-				nextTile = (control.GetPrevGroupOrTile(tile));
+				nextTile = control.GetPrevGroupOrTile(tile);
 				break;
 			case System.Windows.Forms.AccessibleNavigation.Down:
-				nextTile = (control.GetNextGroupOrTile(tile));
+				nextTile = control.GetNextGroupOrTile(tile);
 				break;
 			case System.Windows.Forms.AccessibleNavigation.Right:
 				nextTile = control.GetNextTile(tile);
@@ -267,7 +266,7 @@ internal class TileControlAccessibleObject : System.Windows.Forms.Control.Contro
 			var result = Owner.AccessibleName;
 			// Falls back to the control name and then to the fixed text "Tile Control".
 			if (string.IsNullOrEmpty(result))
-				result = ((C1TileControl)Owner).Name;
+				result = Owner.Name;
 			if (!string.IsNullOrEmpty(result))
 				return result;
 			return "Tile Control";
@@ -308,8 +307,7 @@ internal class TileControlAccessibleObject : System.Windows.Forms.Control.Contro
 
 	public override int GetChildCount()
 	{
-		var items = this.EnumVisibleTiles();
-		return items.Count;
+		return this.EnumVisibleTiles().Count;
 	}
 
 	public override System.Windows.Forms.AccessibleObject HitTest(int x, int y)

@@ -58,7 +58,7 @@ internal class FlingScroller
 		if (!this.ended){
 			// Ticks of 100 ns become milliseconds; e.g. 25,000,000 ticks after the start give t =
 			// 2500.
-			long t = (time - this.sequenceStartTime) / 10000;
+			long t = (time - this.sequenceStartTime) / TimeSpan.TicksPerMillisecond;
 			// A zero elapsed time is only sampled when forced, so a forced end at the start still
 			// reports a final position.
 			if(t > 0 || (t==0 && force)){

@@ -599,7 +599,7 @@ internal partial class GestureRecognizer
                 {
                     // Infinite due time pauses the timer without disposing it, so the next
                     // AddTarget can restart it.
-                    _pollTimer.Change(-1, -1);
+                    _pollTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 }
 
                 return;

@@ -250,7 +250,7 @@ internal class GestureTracker
                 {
                     // Two samples with the same time give an infinite weight; EnqueueSample drops
                     // same-time samples to prevent this.
-                    float weight = (float)count / (float)(sample.Time - prevTime);
+                    float weight = (float)count / (sample.Time - prevTime);
                     vx += sample.DeltaX * weight;
                     vy += sample.DeltaY * weight;
                 }

@@ -38,10 +38,7 @@ internal static class LayoutDefaults
 	/// SmallInset and MediumInset are both 20; changing one does not change the other.
 	/// </summary>
 	internal const int SmallInset = 20;
-	/// <summary>
-	/// Written as 00 but is plain zero; there is no octal literal in C#.
-	/// </summary>
-	internal const int NoOffset = 00;
+	internal const int NoOffset = 0;
 	internal const int MediumInset = 20;
 	internal const int TinyInset = 5;
 	internal const int SmallSpacing = 10;

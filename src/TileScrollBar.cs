@@ -106,14 +106,14 @@ internal class TileScrollBar
 		var pdg = TileHelper.MirrorPadding(ctl.Padding, ctl.IsRightToLeft);
 		// The Default style uses fixed sizes scaled for DPI. The other styles take the system
 		// scroll bar metrics.
-		var isWindows11Like = ctl.ScrollBarStyle == ScrollBarStyle.Default;
+		var fixedSizes = ctl.ScrollBarStyle == ScrollBarStyle.Default;
 		int nWidthHeight;
 		int nArrowWidth;
 		int nThumbWidth;
 
 		if (ctl.IsHorizontalScroll)
 		{
-			nWidthHeight = isWindows11Like ? TileHelper.ScaleInt(17) : SystemInformation.HorizontalScrollBarHeight;
+			nWidthHeight = fixedSizes ? TileHelper.ScaleInt(17) : SystemInformation.HorizontalScrollBarHeight;
 			rcClient.Y = rcClient.Bottom - nWidthHeight;
 			rcClient.Height = nWidthHeight;
 			rcClient.X += pdg.Left;
@@ -124,7 +124,7 @@ internal class TileScrollBar
 				rcClient.Y -= (pdg.Bottom - nWidthHeight);
 			_rc = rcClient;
 
-			nArrowWidth = isWindows11Like ? TileHelper.ScaleInt(20) : SystemInformation.HorizontalScrollBarArrowWidth;
+			nArrowWidth = fixedSizes ? TileHelper.ScaleInt(20) : SystemInformation.HorizontalScrollBarArrowWidth;
 			// If two full arrows do not fit, each gets half the track. For example, a 30 px track
 			// with 20 px arrows gives two 15 px arrows and no room for a thumb.
 			if (nArrowWidth + nArrowWidth > rcClient.Width)
@@ -155,7 +155,7 @@ internal class TileScrollBar
 		}
 		else
 		{
-			nWidthHeight = isWindows11Like ? TileHelper.ScaleInt(17) : SystemInformation.VerticalScrollBarWidth;
+			nWidthHeight = fixedSizes ? TileHelper.ScaleInt(17) : SystemInformation.VerticalScrollBarWidth;
 			// In right-to-left layout the vertical bar moves to the left edge. It is pulled inside
 			// the left padding only when that padding is thicker than the bar.
 			if (!ctl.IsRightToLeft)
@@ -171,7 +171,7 @@ internal class TileScrollBar
 			rcClient.Height -= pdg.Vertical;
 			_rc = rcClient;
 
-			nArrowWidth = isWindows11Like ? TileHelper.ScaleInt(20) : SystemInformation.VerticalScrollBarArrowHeight;
+			nArrowWidth = fixedSizes ? TileHelper.ScaleInt(20) : SystemInformation.VerticalScrollBarArrowHeight;
 			if (nArrowWidth + nArrowWidth > rcClient.Height)
 				nArrowWidth = rcClient.Height/2;
 			_rcPrev = new Rectangle(rcClient.X, rcClient.Y, rcClient.Width, nArrowWidth);
@@ -231,8 +231,8 @@ internal class TileScrollBar
 	internal void Paint(Graphics g)
 	{
 		if (_thumbOnlyPaint)
-			PaintSmallChangeScrollBar(g);
-		else if (_ctl.ScrollBarStyle == default(ScrollBarStyle))
+			PaintThumbOnlyScrollBar(g);
+		else if (_ctl.ScrollBarStyle == ScrollBarStyle.Default)
 			PaintWindows10LikeScrollBar(g);
 		else if (_ctl.ScrollBarStyle == ScrollBarStyle.Windows11)
 			PaintWindows11LikeScrollBar(g);
@@ -248,7 +248,7 @@ internal class TileScrollBar
 	/// the thumb. Its length and position use the same proportions as the full layout, only
 	/// measured over the shortened track.
 	/// </summary>
-	private void PaintSmallChangeScrollBar(Graphics g)
+	private void PaintThumbOnlyScrollBar(Graphics g)
 	{
 		var ctl = _ctl;
 		var rc = _rc;
@@ -340,7 +340,7 @@ internal class TileScrollBar
 			if (rc.Width > 0)
 			{
 				using (var br = new SolidBrush(borders.BorderColor))
-				using (var gp = DrawUtil.CreatePath((Corners)3, false, rc))
+				using (var gp = DrawUtil.CreatePath(Corners.TopLeft | Corners.TopRight, false, rc))
 					g.FillPath(br, gp);
 			}
 		}
@@ -363,7 +363,7 @@ internal class TileScrollBar
 			if (rc.Height > 0)
 			{
 				using (var br = new SolidBrush(borders.BorderColor))
-				using (var gp = DrawUtil.CreatePath((Corners)3, false, rc))
+				using (var gp = DrawUtil.CreatePath(Corners.TopLeft | Corners.TopRight, false, rc))
 					g.FillPath(br, gp);
 			}
 		}
@@ -406,10 +406,10 @@ internal class TileScrollBar
 			}
 
 			using (var br = new SolidBrush(color2))
-			using (var gp = DrawUtil.CreatePath((Corners)2, false, rcThumb))
+			using (var gp = DrawUtil.CreatePath(Corners.TopRight, false, rcThumb))
 				g.FillPath(br, gp);
 			using (var br = new SolidBrush(color1))
-			using (var gp = DrawUtil.CreateBorderPath((Corners)2, false, rcThumb, (Thickness)1))
+			using (var gp = DrawUtil.CreateBorderPath(Corners.TopRight, false, rcThumb, (Thickness)1))
 				g.FillPath(br, gp);
 		}
 
@@ -418,10 +418,10 @@ internal class TileScrollBar
 			var paintDataPrev = GetWindows11LikeScrollBarButtonPaintData(ScrollPart.LeftButton);
 
 			using (var br = new SolidBrush(paintDataPrev.BackColor))
-			using (var gp = DrawUtil.CreatePath((Corners)3, false, rcPrev))
+			using (var gp = DrawUtil.CreatePath(Corners.TopLeft | Corners.TopRight, false, rcPrev))
 				g.FillPath(br, gp);
 			using (var br = new SolidBrush(paintDataPrev.ForeColor))
-			using (var gp = DrawUtil.CreateBorderPath((Corners)3, false, rcPrev, (Thickness)1))
+			using (var gp = DrawUtil.CreateBorderPath(Corners.TopLeft | Corners.TopRight, false, rcPrev, (Thickness)1))
 				g.FillPath(br, gp);
 
 			var size = paintDataPrev.LeftImage.Size;
@@ -431,10 +431,10 @@ internal class TileScrollBar
 
 			var paintDataNext = GetWindows11LikeScrollBarButtonPaintData(ScrollPart.RightButton);
 			using (var br = new SolidBrush(paintDataNext.BackColor))
-			using (var gp = DrawUtil.CreatePath((Corners)3, false, rcNext))
+			using (var gp = DrawUtil.CreatePath(Corners.TopLeft | Corners.TopRight, false, rcNext))
 				g.FillPath(br, gp);
 			using (var br = new SolidBrush(paintDataNext.ForeColor))
-			using (var gp = DrawUtil.CreateBorderPath((Corners)3, false, rcNext, (Thickness)1))
+			using (var gp = DrawUtil.CreateBorderPath(Corners.TopLeft | Corners.TopRight, false, rcNext, (Thickness)1))
 				g.FillPath(br, gp);
 
 			size = paintDataNext.RightImage.Size;
@@ -447,10 +447,10 @@ internal class TileScrollBar
 			var paintDataPrev = GetWindows11LikeScrollBarButtonPaintData(ScrollPart.UpButton);
 
 			using (var br = new SolidBrush(paintDataPrev.BackColor))
-			using (var gp = DrawUtil.CreatePath((Corners)3, false, rcPrev))
+			using (var gp = DrawUtil.CreatePath(Corners.TopLeft | Corners.TopRight, false, rcPrev))
 				g.FillPath(br, gp);
 			using (var br = new SolidBrush(paintDataPrev.ForeColor))
-			using (var gp = DrawUtil.CreateBorderPath((Corners)3, false, rcPrev, (Thickness)1))
+			using (var gp = DrawUtil.CreateBorderPath(Corners.TopLeft | Corners.TopRight, false, rcPrev, (Thickness)1))
 				g.FillPath(br, gp);
 
 			var size = paintDataPrev.UpImage.Size;
@@ -460,10 +460,10 @@ internal class TileScrollBar
 
 			var paintDataNext = GetWindows11LikeScrollBarButtonPaintData(ScrollPart.DownButton);
 			using (var br = new SolidBrush(paintDataNext.BackColor))
-			using (var gp = DrawUtil.CreatePath((Corners)3, false, rcNext))
+			using (var gp = DrawUtil.CreatePath(Corners.TopLeft | Corners.TopRight, false, rcNext))
 				g.FillPath(br, gp);
 			using (var br = new SolidBrush(paintDataNext.ForeColor))
-			using (var gp = DrawUtil.CreateBorderPath((Corners)3, false, rcNext, (Thickness)1))
+			using (var gp = DrawUtil.CreateBorderPath(Corners.TopLeft | Corners.TopRight, false, rcNext, (Thickness)1))
 				g.FillPath(br, gp);
 
 			size = paintDataNext.DownImage.Size;

@@ -34,7 +34,7 @@ internal class TouchHandler
     {
         // Ticks become milliseconds since the handler started; earlier frames are dropped, and a
         // span past the int range ends the gesture.
-        long elapsed = (ticks - this.startTicks) / 10000;
+        long elapsed = (ticks - this.startTicks) / TimeSpan.TicksPerMillisecond;
         if (elapsed < 0)
             return;
         if (elapsed > Int32.MaxValue)

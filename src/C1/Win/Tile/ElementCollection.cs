@@ -31,7 +31,7 @@ namespace C1.Win.Tile
 					// Take a copy first so the elements can still be disposed once the collection
 					// is empty. They are disposed only after they have been removed and their
 					// Owner has been reset.
-					BaseElement[] items = (BaseElement[])Array.CreateInstance(typeof(BaseElement), count);
+					BaseElement[] items = new BaseElement[count];
 					Items.CopyTo(items, 0);
 
 					this.Clear();
@@ -103,7 +103,7 @@ namespace C1.Win.Tile
 			{
 				// The copy lets Owner be reset after the base list is emptied. Clearing an empty
 				// collection does not redraw.
-				BaseElement[] items = (BaseElement[])Array.CreateInstance(typeof(BaseElement), count);
+				BaseElement[] items = new BaseElement[count];
 				Items.CopyTo(items, 0);
 
 				base.ClearItems();

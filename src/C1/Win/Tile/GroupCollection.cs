@@ -93,7 +93,7 @@ namespace C1.Win.Tile
 				{
 					// Take a copy so each group can be detached and disposed after the collection
 					// is empty.
-					Group[] items = (Group[])Array.CreateInstance(typeof(Group), count);
+					Group[] items = new Group[count];
 					Items.CopyTo(items, 0);
 
 					Clear();
@@ -131,7 +131,7 @@ namespace C1.Win.Tile
 			int count = Count;
 			if (count > 1)
 			{
-				Group[] items = (Group[])Array.CreateInstance(typeof(Group), count);
+				Group[] items = new Group[count];
 				Items.CopyTo(items, 0);
 				Array.Sort(items, comparer);
 				// base.SetItem only reorders. It does not reset checked tiles or parent the groups

@@ -443,7 +443,6 @@ namespace C1.Win.Tile
 				Template template = value as Template;
 				if (template.TileControl == _tileControl) return template;
 				value = template.Name;
-				template = null;
 			}
 			string str = value as string;
 			if (str != null)

@@ -29,7 +29,7 @@ namespace C1.Win.Tile
 				{
 					// Take a copy so the slides can be disposed after they have left the
 					// collection and been detached.
-					Slide[] items = (Slide[])Array.CreateInstance(typeof(Slide), count);
+					Slide[] items = new Slide[count];
 					Items.CopyTo(items, 0);
 
 					this.Clear();
@@ -101,7 +101,7 @@ namespace C1.Win.Tile
 			int count = Items.Count;
 			if (count > 0)
 			{
-				Slide[] items = (Slide[])Array.CreateInstance(typeof(Slide), count);
+				Slide[] items = new Slide[count];
 				Items.CopyTo(items, 0);
 
 				base.ClearItems();

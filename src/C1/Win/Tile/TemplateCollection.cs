@@ -100,7 +100,7 @@ namespace C1.Win.Tile
 						for (int j = 0; j < tiles.Count; j++) tiles[j].Template = null;
 					}
 
-					Template[] items = (Template[])Array.CreateInstance(typeof(Template), count);
+					Template[] items = new Template[count];
 					Items.CopyTo(items, 0);
 
 					Clear();

@@ -2852,7 +2852,7 @@ namespace C1.Win.Tile
 						double acceleration = slide.TransitionAcceleration;
 						if (elapsed < duration && acceleration > 0.0001)
 						{
-							double percent = (double) elapsed / (double) duration;
+							double percent = (double) elapsed / duration;
 							alpha = 1d - Math.Pow(1d - Math.Pow(percent, acceleration), 1d / acceleration);
 							IsTransitioning = true;
 						}

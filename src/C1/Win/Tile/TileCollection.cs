@@ -92,7 +92,7 @@ namespace C1.Win.Tile
 				if (count > 0)
 				{
 					// Take a copy so the tiles can be disposed after removal.
-					Tile[] items = (Tile[])Array.CreateInstance(typeof(Tile), count);
+					Tile[] items = new Tile[count];
 					Items.CopyTo(items, 0);
 
 					Clear();
@@ -123,7 +123,7 @@ namespace C1.Win.Tile
 			int count = Count;
 			if (count > 1)
 			{
-				Tile[] items = (Tile[])Array.CreateInstance(typeof(Tile), count);
+				Tile[] items = new Tile[count];
 				Items.CopyTo(items, 0);
 				Array.Sort(items, comparer);
 				// This only reorders through base.SetItem. The sort is not stable for equal keys.
@@ -192,7 +192,7 @@ namespace C1.Win.Tile
 			int count = Items.Count;
 			if (count > 0)
 			{
-				Tile[] items = (Tile[])Array.CreateInstance(typeof(Tile), count);
+				Tile[] items = new Tile[count];
 				Items.CopyTo(items, 0);
 
 				// A hidden group skips the per-tile reset, since MakeSureNoSelectedTile would do
