@@ -31,12 +31,12 @@ internal class StyleContainer
 
 internal class ElementStyles
 {
-	private readonly ColorPair _tileColors = new ColorPair();
-	private readonly ColorPair _groupColors = new ColorPair();
-	private readonly ColorPair _templateColors = new ColorPair();
+	private readonly ColorPair _normalThumbColors = new ColorPair();
+	private readonly ColorPair _hotThumbColors = new ColorPair();
+	private readonly ColorPair _draggingThumbColors = new ColorPair();
 	// metrics
-	private C1.Framework.Thickness _tileMargin = new C1.Framework.Thickness(5);
-	private C1.Framework.Thickness _groupMargin = new C1.Framework.Thickness(5);
+	private C1.Framework.Thickness _verticalThumbMargin = new C1.Framework.Thickness(5);
+	private C1.Framework.Thickness _horizontalThumbMargin = new C1.Framework.Thickness(5);
 
 	/// <summary>
 	/// Defaults are applied in the constructor, so every instance starts from the same colour set
@@ -48,41 +48,41 @@ internal class ElementStyles
 	}
 
 	#region ** object model
-	internal ColorPair TileColors
+	internal ColorPair NormalThumbColors
 	{
-		get { return _tileColors; }
+		get { return _normalThumbColors; }
 	}
 
-	internal ColorPair GroupColors
+	internal ColorPair HotThumbColors
 	{
-		get { return _groupColors; }
+		get { return _hotThumbColors; }
 	}
 
-	internal ColorPair TemplateColors
+	internal ColorPair DraggingThumbColors
 	{
-		get { return _templateColors; }
+		get { return _draggingThumbColors; }
 	}
 
-	internal C1.Framework.Thickness TileMargin
+	internal C1.Framework.Thickness VerticalThumbMargin
 	{
 		get
 		{
-			return _tileMargin;
+			return _verticalThumbMargin;
 		}
 		set
 		{
-			_tileMargin = value;
+			_verticalThumbMargin = value;
 		}
 	}
-	internal C1.Framework.Thickness GroupMargin
+	internal C1.Framework.Thickness HorizontalThumbMargin
 	{
 		get
 		{
-			return _groupMargin;
+			return _horizontalThumbMargin;
 		}
 		set
 		{
-			_groupMargin = value;
+			_horizontalThumbMargin = value;
 		}
 	}
 	#endregion
@@ -90,42 +90,42 @@ internal class ElementStyles
 	#region ** initialization
 	/// <summary>
 	/// Resets all three colour pairs and both margins in place; the pair objects are kept, so
-	/// callers holding TileColors see the new values.
+	/// callers holding NormalThumbColors see the new values.
 	/// </summary>
 	internal void ApplyDefaults()
 	{
-		TileColors.ForeColor = TileResources.ShadowGrayColor;
-		TileColors.BackColor = TileResources.LightBorderColor;
-		this.GroupColors.ForeColor = TileResources.FadedColor;
-		this.GroupColors.BackColor = TileResources.PaleColor;
-		this.TemplateColors.ForeColor = TileResources.DarkOverlayColor;
-		this.TemplateColors.BackColor = TileResources.PressedShadowColor;
+		NormalThumbColors.ForeColor = TileResources.ShadowGrayColor;
+		NormalThumbColors.BackColor = TileResources.LightBorderColor;
+		this.HotThumbColors.ForeColor = TileResources.FadedColor;
+		this.HotThumbColors.BackColor = TileResources.PaleColor;
+		this.DraggingThumbColors.ForeColor = TileResources.DarkOverlayColor;
+		this.DraggingThumbColors.BackColor = TileResources.PressedShadowColor;
 
-		this.TileMargin = new C1.Framework.Thickness(5);
-		this.GroupMargin = new C1.Framework.Thickness(5);
+		this.VerticalThumbMargin = new C1.Framework.Thickness(5);
+		this.HorizontalThumbMargin = new C1.Framework.Thickness(5);
 	}
 	#endregion
 }
 
 internal class NavigationStyles
 {
-	private readonly ArrowStyle _primaryArrows = new ArrowStyle();
-	private readonly ArrowStyle _secondaryArrows = new ArrowStyle();
-	private readonly ArrowStyle _tertiaryArrows = new ArrowStyle();
+	private readonly ArrowStyle _normalArrows = new ArrowStyle();
+	private readonly ArrowStyle _hotArrows = new ArrowStyle();
+	private readonly ArrowStyle _pressedArrows = new ArrowStyle();
 
-	internal ArrowStyle PrimaryArrows
+	internal ArrowStyle NormalArrows
 	{
-		get { return _primaryArrows; }
+		get { return _normalArrows; }
 	}
 
-	internal ArrowStyle SecondaryArrows
+	internal ArrowStyle HotArrows
 	{
-		get { return _secondaryArrows; }
+		get { return _hotArrows; }
 	}
 
-	internal ArrowStyle TertiaryArrows
+	internal ArrowStyle PressedArrows
 	{
-		get { return _tertiaryArrows; }
+		get { return _pressedArrows; }
 	}
 
 	/// <summary>
@@ -138,56 +138,56 @@ internal class NavigationStyles
 
 internal class BorderStyles
 {
-	private System.Drawing.Color _borderColor = TileResources.OverlayColor;
-	private System.Drawing.Color _focusBorderColor = TileResources.OverlayColor;
-	private C1.Framework.Thickness _borderWidth = new C1.Framework.Thickness(1,2,1,2);
-	private C1.Framework.Thickness _focusBorderWidth = new C1.Framework.Thickness(2,1,2,1);
+	private System.Drawing.Color _trackColor = TileResources.OverlayColor;
+	private System.Drawing.Color _barBackColor = TileResources.OverlayColor;
+	private C1.Framework.Thickness _verticalTrackMargin = new C1.Framework.Thickness(1,2,1,2);
+	private C1.Framework.Thickness _horizontalTrackMargin = new C1.Framework.Thickness(2,1,2,1);
 
 
-	internal System.Drawing.Color BorderColor
+	internal System.Drawing.Color TrackColor
 	{
-		get { return _borderColor; }
-		set { _borderColor = value; }
+		get { return _trackColor; }
+		set { _trackColor = value; }
 	}
-	internal System.Drawing.Color FocusBorderColor
+	internal System.Drawing.Color BarBackColor
 	{
-		get { return _focusBorderColor; }
-		set { _focusBorderColor = value; }
+		get { return _barBackColor; }
+		set { _barBackColor = value; }
 	}
-	internal C1.Framework.Thickness BorderWidth
+	internal C1.Framework.Thickness VerticalTrackMargin
 	{
 		get
 		{
-			return _borderWidth;
+			return _verticalTrackMargin;
 		}
 		set
 		{
-			_borderWidth = value;
+			_verticalTrackMargin = value;
 		}
 	}
-	internal C1.Framework.Thickness FocusBorderWidth
+	internal C1.Framework.Thickness HorizontalTrackMargin
 	{
 		get
 		{
-			return _focusBorderWidth;
+			return _horizontalTrackMargin;
 		}
 		set
 		{
-			_focusBorderWidth = value;
+			_horizontalTrackMargin = value;
 		}
 	}
 
 	/// <summary>
-	/// The focus border width is reset to the same 1,2,1,2 as the plain border, not to the 2,1,2,1
-	/// the field starts with.
+	/// The horizontal track margin is reset to the same 1,2,1,2 as the vertical one, not to the
+	/// 2,1,2,1 the field starts with.
 	/// </summary>
 	internal void ResetDefaults()
 	{
-		BorderColor = TileResources.OverlayColor;
-		this.FocusBorderColor = TileResources.OverlayColor;
+		TrackColor = TileResources.OverlayColor;
+		this.BarBackColor = TileResources.OverlayColor;
 
-		this.BorderWidth = new C1.Framework.Thickness(1, 2, 1, 2);
-		this.FocusBorderWidth = new C1.Framework.Thickness(1, 2, 1, 2);
+		this.VerticalTrackMargin = new C1.Framework.Thickness(1, 2, 1, 2);
+		this.HorizontalTrackMargin = new C1.Framework.Thickness(1, 2, 1, 2);
 	}
 }
 

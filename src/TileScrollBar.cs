@@ -299,10 +299,9 @@ internal class TileScrollBar
 	}
 
 	/// <summary>
-	/// Fills the whole bar with the focus border colour, then draws a rounded track inset by the
-	/// margins. Horizontal bars use FocusBorderWidth and vertical bars use BorderWidth. After that
-	/// come the thumb, inset by GroupMargin or TileMargin, then both arrow buttons with centred
-	/// images.
+	/// Fills the whole bar with its back colour, then draws a rounded track inset by the track
+	/// margin of the bar's direction. After that come the thumb, inset by the thumb margin of the
+	/// bar's direction, then both arrow buttons with centred images.
 	/// </summary>
 	private void PaintWindows11LikeScrollBar(Graphics g)
 	{
@@ -313,7 +312,7 @@ internal class TileScrollBar
 		var rcNext = _rcNext;
 		var fHor = _ctl.IsHorizontalScroll;
 
-		using (var br = new SolidBrush(Theme.Borders.FocusBorderColor))
+		using (var br = new SolidBrush(Theme.Borders.BarBackColor))
 			g.FillRectangle(br, rc);
 
 		var borders = Theme.Borders;
@@ -321,7 +320,7 @@ internal class TileScrollBar
 
 		if (fHor)
 		{
-			var margin = borders.FocusBorderWidth;
+			var margin = borders.HorizontalTrackMargin;
 			rc.Y += margin.Top;
 			rc.Height -= margin.Height;
 			rcPrev.X += margin.Left;
@@ -339,14 +338,14 @@ internal class TileScrollBar
 
 			if (rc.Width > 0)
 			{
-				using (var br = new SolidBrush(borders.BorderColor))
+				using (var br = new SolidBrush(borders.TrackColor))
 				using (var gp = DrawUtil.CreatePath(Corners.TopLeft | Corners.TopRight, false, rc))
 					g.FillPath(br, gp);
 			}
 		}
 		else
 		{
-			var margin = borders.BorderWidth;
+			var margin = borders.VerticalTrackMargin;
 			rc.X += margin.Left;
 			rc.Width -= margin.Width;
 			rcPrev.X += margin.Left;
@@ -362,7 +361,7 @@ internal class TileScrollBar
 
 			if (rc.Height > 0)
 			{
-				using (var br = new SolidBrush(borders.BorderColor))
+				using (var br = new SolidBrush(borders.TrackColor))
 				using (var gp = DrawUtil.CreatePath(Corners.TopLeft | Corners.TopRight, false, rc))
 					g.FillPath(br, gp);
 			}
@@ -374,35 +373,33 @@ internal class TileScrollBar
 			var rcThumb = _rcThumb;
 			if (fHor)
 			{
-				var margin = elements.GroupMargin;
+				var margin = elements.HorizontalThumbMargin;
 				rcThumb.Y += margin.Top;
 				rcThumb.Height -= margin.Height;
 			}
 			else
 			{
-				var margin = elements.TileMargin;
+				var margin = elements.VerticalThumbMargin;
 				rcThumb.X += margin.Left;
 				rcThumb.Width -= margin.Width;
 			}
 
 			Color color1, color2;
-			// Hot uses the group colours, dragging uses the template colours, and any other state
-			// uses the tile colours. Each pair gives the border (ForeColor) and the fill
-			// (BackColor).
+			// Each pair gives the border (ForeColor) and the fill (BackColor).
 			if (_thumbState == ThumbState.Hot)
 			{
-				color1 = elements.GroupColors.ForeColor;
-				color2 = elements.GroupColors.BackColor;
+				color1 = elements.HotThumbColors.ForeColor;
+				color2 = elements.HotThumbColors.BackColor;
 			}
 			else if (_thumbState == ThumbState.Dragging)
 			{
-				color1 = elements.TemplateColors.ForeColor;
-				color2 = elements.TemplateColors.BackColor;
+				color1 = elements.DraggingThumbColors.ForeColor;
+				color2 = elements.DraggingThumbColors.BackColor;
 			}
 			else
 			{
-				color1 = elements.TileColors.ForeColor;
-				color2 = elements.TileColors.BackColor;
+				color1 = elements.NormalThumbColors.ForeColor;
+				color2 = elements.NormalThumbColors.BackColor;
 			}
 
 			using (var br = new SolidBrush(color2))
@@ -480,11 +477,11 @@ internal class TileScrollBar
 	private ArrowStyle GetWindows11LikeScrollBarButtonPaintData(ScrollPart p)
 	{
 		if (p == ScrollPart.LeftButton || p == ScrollPart.UpButton)
-			return !_isPointerHoverOnPrev                                     ? Theme.Navigation.PrimaryArrows :
-			       _ctl.HeldScrollRegion != ScrollRegion.Prev   ? Theme.Navigation.SecondaryArrows : Theme.Navigation.TertiaryArrows;
+			return !_isPointerHoverOnPrev                                     ? Theme.Navigation.NormalArrows :
+			       _ctl.HeldScrollRegion != ScrollRegion.Prev   ? Theme.Navigation.HotArrows : Theme.Navigation.PressedArrows;
 
-		return !_isPointerHoverOnNext                                     ? Theme.Navigation.PrimaryArrows :
-		       _ctl.HeldScrollRegion != ScrollRegion.Next   ? Theme.Navigation.SecondaryArrows : Theme.Navigation.TertiaryArrows;
+		return !_isPointerHoverOnNext                                     ? Theme.Navigation.NormalArrows :
+		       _ctl.HeldScrollRegion != ScrollRegion.Next   ? Theme.Navigation.HotArrows : Theme.Navigation.PressedArrows;
 	}
 
 	/// <summary>
