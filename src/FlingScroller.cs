@@ -9,17 +9,17 @@ internal class FlingScroller
 	private TouchHandler owner;
 	private long sequenceStartTime;
 	/// <summary>
-	/// Speed and ScaleVelocity set to NaN turn off the translation and rotation curves.
+	/// Deceleration and AngularDeceleration set to NaN turn off the translation and rotation curves.
 	/// </summary>
-	public float Speed;
+	public float Deceleration;
 	public float VelocityX;
 	public float VelocityY;
-	public float ScaleVelocity;
+	public float AngularDeceleration;
 	public float AngularVelocity;
 	
-	private FlingCurve tsx;
-	private FlingCurve tsy;
-	private FlingCurve tex;
+	private FlingCurve curveX;
+	private FlingCurve curveY;
+	private FlingCurve curveAngle;
 	private bool initialized;
 	private bool ended=true;
 	
@@ -42,9 +42,9 @@ internal class FlingScroller
 	public void Start(long sequenceStartTime)
 	{
 		this.sequenceStartTime = sequenceStartTime;
-		this.tsx = null;
-		this.tsy = null;
-		this.tex = null;
+		this.curveX = null;
+		this.curveY = null;
+		this.curveAngle = null;
 		this.initialized = false;
 		this.ended = false;
 	}
@@ -75,50 +75,50 @@ internal class FlingScroller
 
 	private void InitTransformation()
 	{
-		if (!float.IsNaN(this.Speed))
+		if (!float.IsNaN(this.Deceleration))
 		{
 			float vx = this.VelocityX;
 			float vy = this.VelocityY;
 			float v = (float) Math.Sqrt(vx*vx + vy*vy);
 			if(v > 0.00000001f){			
 				// The speed is shared between the axes by the direction's components, e.g.
-				// v=(3,4), Speed 10 gives slowdown rates 6 and 8.
-				this.tsx = new FlingCurve(vx, Math.Abs(this.Speed*vx/v));
-				this.tsy = new FlingCurve(vy, Math.Abs(this.Speed*vy/v));
+				// v=(3,4), Deceleration 10 gives slowdown rates 6 and 8.
+				this.curveX = new FlingCurve(vx, Math.Abs(this.Deceleration*vx/v));
+				this.curveY = new FlingCurve(vy, Math.Abs(this.Deceleration*vy/v));
 			}
 		}
-		if (!float.IsNaN(this.ScaleVelocity))
+		if (!float.IsNaN(this.AngularDeceleration))
 		{
-			// Used for rotation: AngularVelocity is the start rate and ScaleVelocity is the
+			// Used for rotation: AngularVelocity is the start rate and AngularDeceleration is the
 			// slowdown rate.
-			this.tex = new FlingCurve(this.AngularVelocity, this.ScaleVelocity);
+			this.curveAngle = new FlingCurve(this.AngularVelocity, this.AngularDeceleration);
         }
 	}
 	
 	private void CalculateTransformation(int t, bool force)
 	{
-		float a = 0;
-		float b = 0;
+		float dx = 0;
+		float dy = 0;
 		bool ended = true;
 		
-		if (this.tsx != null){
-			a = this.tsx.Sample(t);
-			b = this.tsy.Sample(t);
-			ended &= this.tsx.IsFinished & this.tsy.IsFinished;
+		if (this.curveX != null){
+			dx = this.curveX.Sample(t);
+			dy = this.curveY.Sample(t);
+			ended &= this.curveX.IsFinished & this.curveY.IsFinished;
 		}
 			
-		float c = 0;
-		if (this.tex != null){
-			c = this.tex.Sample(t);
-			ended &= this.tex.IsFinished;
+		float dAngle = 0;
+		if (this.curveAngle != null){
+			dAngle = this.curveAngle.Sample(t);
+			ended &= this.curveAngle.IsFinished;
 		}
 			
 		// The owner gets exactly one FinishTouch, after which this.ended stops further updates.
 		if (ended | force){
 			this.ended = true;
-			this.owner.FinishTouch(a, b, c);
+			this.owner.FinishTouch(dx, dy, dAngle);
 		}else{
-			this.owner.Drag(a, b, c);
+			this.owner.Drag(dx, dy, dAngle);
 		}
 	}
 

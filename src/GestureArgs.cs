@@ -46,9 +46,9 @@ internal class GestureArgs
         get { return (this.flags & TouchHandler.GestureFlags.Start) != 0; }
     }
 
-    public bool IsMove
+    public bool IsInertia
     {
-        get { return (this.flags & TouchHandler.GestureFlags.Move) != 0; }
+        get { return (this.flags & TouchHandler.GestureFlags.Inertia) != 0; }
     }
 
     public bool IsEnd

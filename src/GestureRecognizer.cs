@@ -508,7 +508,7 @@ internal partial class GestureRecognizer
             // becomes 15.
             _overpanX = (int)Math.Round(args.OffsetX / _scaleX);
             _overpanY = (int)Math.Round(args.OffsetY / _scaleY);
-            NativeMethods.UpdatePanningFeedback(_hwnd, _overpanX, _overpanY, args.IsMove);
+            NativeMethods.UpdatePanningFeedback(_hwnd, _overpanX, _overpanY, args.IsInertia);
             fResult = true;
         }
         return fResult;
@@ -526,7 +526,7 @@ internal partial class GestureRecognizer
             // native calls.
             if (overpanX != _overpanX || overpanY != _overpanY)
             {
-                NativeMethods.UpdatePanningFeedback(_hwnd, overpanX, overpanY, args.IsMove);
+                NativeMethods.UpdatePanningFeedback(_hwnd, overpanX, overpanY, args.IsInertia);
                 _overpanX = overpanX;
                 _overpanY = overpanY;
             }

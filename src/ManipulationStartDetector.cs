@@ -60,10 +60,10 @@ internal class ManipulationStartDetector
     /// The glide's slowdown for translation after release, in pixels per square millisecond; NaN
     /// for no glide.
     /// </summary>
-    public float ScaleX { get; set; } = 0.002f;
+    public float TranslationDeceleration { get; set; } = 0.002f;
 
     /// <summary>
     /// The glide's slowdown for rotation after release; NaN, the default, for no glide.
     /// </summary>
-    public float ScaleY { get; set; } = float.NaN;
+    public float RotationDeceleration { get; set; } = float.NaN;
 }

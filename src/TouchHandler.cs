@@ -86,9 +86,10 @@ internal class TouchHandler
         if (this.Listener == null)
             return;
 
-        // NaN in ScaleX or ScaleY turns off the glide for translation or rotation.
-        bool noTranslation = !this.tracker.IsTranslating || float.IsNaN(this.settings.ScaleX);
-        bool noRotation = !this.tracker.AllowRotate || float.IsNaN(this.settings.ScaleY);
+        // NaN in TranslationDeceleration or RotationDeceleration turns off the glide for
+        // translation or rotation.
+        bool noTranslation = !this.tracker.IsTranslating || float.IsNaN(this.settings.TranslationDeceleration);
+        bool noRotation = !this.tracker.AllowRotate || float.IsNaN(this.settings.RotationDeceleration);
         GestureArgs args = new GestureArgs(this.settings, transform, noTranslation & noRotation ? GestureFlags.End : GestureFlags.None, x, y);
         this.Listener.OnGestureUpdate(args);
         this.HandlePan(args);
@@ -108,8 +109,8 @@ internal class TouchHandler
             if (this.fling == null)
                 this.fling = new FlingScroller(this);
             this.fling.Start(this.Engine.LastInputTime);
-            this.fling.Speed = this.settings.ScaleX;
-            this.fling.ScaleVelocity = this.settings.ScaleY;
+            this.fling.Deceleration = this.settings.TranslationDeceleration;
+            this.fling.AngularDeceleration = this.settings.RotationDeceleration;
             if (!noTranslation)
             {
                 float vx, vy;
@@ -143,8 +144,8 @@ internal class TouchHandler
         {
             TransformMatrix current = this.transform;
             // Glide offsets are added to the transform at release, not to the previous frame.
-            current = new TransformMatrix(current.Left + dx, current.Top + dy, current.Zoom, current.Tilt, current.Spin + dAngle);
-            GestureArgs args = new GestureArgs(this.settings, current, GestureFlags.Move, this.lastX + dx, this.lastY + dy);
+            current = new TransformMatrix(current.Left + dx, current.Top + dy, current.Zoom, current.Expansion, current.Rotation + dAngle);
+            GestureArgs args = new GestureArgs(this.settings, current, GestureFlags.Inertia, this.lastX + dx, this.lastY + dy);
             this.Listener.OnGestureUpdate(args);
             this.HandlePan(args);
         }
@@ -156,8 +157,8 @@ internal class TouchHandler
         if (this.Listener != null)
         {
             TransformMatrix current = this.transform;
-            current = new TransformMatrix(current.Left + dx, current.Top + dy, current.Zoom, current.Tilt, current.Spin + dAngle);
-            GestureArgs args = new GestureArgs(this.settings, current, GestureFlags.End | GestureFlags.Move, this.lastX + dx, this.lastY + dy);
+            current = new TransformMatrix(current.Left + dx, current.Top + dy, current.Zoom, current.Expansion, current.Rotation + dAngle);
+            GestureArgs args = new GestureArgs(this.settings, current, GestureFlags.End | GestureFlags.Inertia, this.lastX + dx, this.lastY + dy);
             this.Listener.OnGestureUpdate(args);
             this.HandlePan(args);
             // The hit area is detached only when no contact is down, so a new touch during the
@@ -199,6 +200,6 @@ internal class TouchHandler
         None = 0,
         Start = 1,
         End = 2,
-        Move = 4,
+        Inertia = 4,
     }
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Plain mutable holder of a position, zoom, tilt and spin; fields are public so callers can adjust
+/// Plain mutable holder of a position, zoom, expansion and rotation; fields are public so callers can adjust
 /// them in place.
 /// </summary>
 internal class TransformMatrix
@@ -7,15 +7,15 @@ internal class TransformMatrix
     public float Left;
     public float Top;
     public float Zoom;
-    public float Tilt;
-    public float Spin;
-    internal TransformMatrix(float left, float top, float zoom, float tilt, float spin)
+    public float Expansion;
+    public float Rotation;
+    internal TransformMatrix(float left, float top, float zoom, float expansion, float rotation)
     {
         Left = left;
         Top = top;
         Zoom = zoom;
-        Tilt = tilt;
-        Spin = spin;
+        Expansion = expansion;
+        Rotation = rotation;
     }
     /// <summary>
     /// Shared instance with zoom 1 and everything else 0; its fields stay writable, so changing
