@@ -228,7 +228,7 @@ namespace C1.Win.Tile
 		/// tile, which only needs one generator reset. With find=true every visible tile is scanned
 		/// and its slide show reset.
 		/// </summary>
-		void MakeSureNoSelectedTile(Group group, bool find)
+		void MakeSureNoSelectedTile(Group group, bool removed)
 		{
 			if (group.Visible)
 			{
@@ -241,9 +241,9 @@ namespace C1.Win.Tile
 						if (tile.Checked)
 						{
 							_tileControl.ResetTileGenerator();
-							if (!find) break;
+							if (!removed) break;
 						}
-						if (find) tile.ResetSlideShow();
+						if (removed) tile.ResetSlideShow();
 					}
 				}
 			}

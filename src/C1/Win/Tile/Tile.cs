@@ -183,9 +183,9 @@ namespace C1.Win.Tile
 			Image5 = XmlUtil.ReadImage(node, "image5");
 		}
 
-		internal void WriteToXml(XmlWriter writer, string elemNameT)
+		internal void WriteToXml(XmlWriter writer, string elementName)
 		{
-			writer.WriteStartElement(elemNameT);
+			writer.WriteStartElement(elementName);
 			XmlUtil.Write(writer, "name", Name, string.Empty);
 			if (Template != null)
 			{
@@ -316,8 +316,8 @@ namespace C1.Win.Tile
 				var tileControl = oldValue.TileControl;
 				if (tileControl == null || !ReferenceEquals(tileControl, value.TileControl)) return;
 
-				IComponentChangeService cc = tileControl.GetChangeService();
-				if (cc == null)
+				IComponentChangeService changeService = tileControl.GetChangeService();
+				if (changeService == null)
 				{
 					oldValue.Tiles.Remove(this);
 					value.Tiles.Add(this);
@@ -329,12 +329,12 @@ namespace C1.Win.Tile
 					try
 					{
 						PropertyDescriptor pd = TypeDescriptor.GetProperties(oldValue).Find("Tiles", false);
-						cc.OnComponentChanging(oldValue, pd);
+						changeService.OnComponentChanging(oldValue, pd);
 						oldValue.Tiles.Remove(this);
-						cc.OnComponentChanged(oldValue, pd, null, null);
-						cc.OnComponentChanging(value, pd);
+						changeService.OnComponentChanged(oldValue, pd, null, null);
+						changeService.OnComponentChanging(value, pd);
 						value.Tiles.Add(this);
-						cc.OnComponentChanged(value, pd, null, null);
+						changeService.OnComponentChanged(value, pd, null, null);
 
 						if (t != null) t.Commit();
 					}
@@ -373,8 +373,8 @@ namespace C1.Win.Tile
 				if (value >= tiles.Count) value = tiles.Count - 1;
 				if (tileControl == null || oldIndex == value || oldIndex < 0) return;
 
-				IComponentChangeService cc = tileControl.GetChangeService();
-				if (cc == null)
+				IComponentChangeService changeService = tileControl.GetChangeService();
+				if (changeService == null)
 				{
 					tiles.RemoveAt(oldIndex);
 					tiles.Insert(value, this);
@@ -386,10 +386,10 @@ namespace C1.Win.Tile
 					try
 					{
 						PropertyDescriptor pd = TypeDescriptor.GetProperties(group).Find("Tiles", false);
-						cc.OnComponentChanging(group, pd);
+						changeService.OnComponentChanging(group, pd);
 						tiles.RemoveAt(oldIndex);
 						tiles.Insert(value, this);
-						cc.OnComponentChanged(group, pd, null, null);
+						changeService.OnComponentChanged(group, pd, null, null);
 						if (t != null) t.Commit();
 					}
 					catch (Exception ex)
@@ -2341,10 +2341,10 @@ namespace C1.Win.Tile
 				return color;
 			}
 
-			bool cc = Checked;
-			if (IsCheckInverted) cc = !cc;
+			bool showChecked = Checked;
+			if (IsCheckInverted) showChecked = !showChecked;
 
-			if (cc && !tileControl.CheckBackColor.IsEmpty)
+			if (showChecked && !tileControl.CheckBackColor.IsEmpty)
 			{
 				if (IsHot && !tileControl.HotBackColor.IsEmpty && !tileControl.HotCheckBackColor.IsEmpty)
 				{
@@ -2380,10 +2380,10 @@ namespace C1.Win.Tile
 				return color;
 			}
 
-			bool cc = Checked;
-			if (IsCheckInverted) cc = !cc;
+			bool showChecked = Checked;
+			if (IsCheckInverted) showChecked = !showChecked;
 
-			if (cc && !tileControl.CheckBackColor.IsEmpty)
+			if (showChecked && !tileControl.CheckBackColor.IsEmpty)
 			{
 				if (IsHot && !tileControl.HotBackColor.IsEmpty && !tileControl.HotCheckForeColor.IsEmpty)
 				{
@@ -2414,22 +2414,22 @@ namespace C1.Win.Tile
 		public Image GetImage()
 		{
 			Image image = null;
-			int iindx = ImageIndex;
-			string ikey = ImageKey;
-			if (iindx >= 0 || ikey.Length > 0)
+			int imageIndex = ImageIndex;
+			string imageKey = ImageKey;
+			if (imageIndex >= 0 || imageKey.Length > 0)
 			{
-				ImageList ilist = null;
+				ImageList imageList = null;
 				var tileControl = TileControl;
-				if (tileControl != null) ilist = tileControl.ImageList;
-				if (ilist != null)
+				if (tileControl != null) imageList = tileControl.ImageList;
+				if (imageList != null)
 				{
-					if (ikey.Length > 0)
+					if (imageKey.Length > 0)
 					{
-						image = ilist.Images[ikey];
+						image = imageList.Images[imageKey];
 					}
-					else if (iindx >= 0 && iindx < ilist.Images.Count)
+					else if (imageIndex >= 0 && imageIndex < imageList.Images.Count)
 					{
-						image = ilist.Images[iindx];
+						image = imageList.Images[imageIndex];
 					}
 				}
 			}
@@ -2946,14 +2946,14 @@ namespace C1.Win.Tile
 				this.OnPaint(e);
 
 				bool isCheckColorSet = !tileControl.CheckBackColor.IsEmpty;
-				bool checked_ = this.Checked;
-				if (IsCheckInverted) checked_ = !checked_;
+				bool showChecked = this.Checked;
+				if (IsCheckInverted) showChecked = !showChecked;
 
-				if (isCheckColorSet || !checked_)
+				if (isCheckColorSet || !showChecked)
 				{
 					DrawTileBorder(g, tileControl.TileRoundedCorners, tileControl.TileBorderColor, new Rectangle(0, 0, this.Width, this.Height), 1);
 				}
-				if (checked_)
+				if (showChecked)
 				{
 					if (!isCheckColorSet)
 					{

@@ -223,7 +223,7 @@ namespace C1.Win.Tile
 			tile.RefreshLayout();
 		}
 
-		void MakeSureNoSelectedTile(Tile tile, bool find)
+		void MakeSureNoSelectedTile(Tile tile, bool removed)
 		{
 			// Nothing happens for a hidden tile, a hidden group, or a group not yet in a control.
 			if (tile.Visible && _group.Visible)
@@ -232,7 +232,7 @@ namespace C1.Win.Tile
 				if (tileControl != null)
 				{
 					if (tile.Checked) tileControl.ResetTileGenerator();
-					if (find) tile.ResetSlideShow();
+					if (removed) tile.ResetSlideShow();
 				}
 			}
 		}
