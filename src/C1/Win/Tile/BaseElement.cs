@@ -153,7 +153,7 @@ namespace C1.Win.Tile
         }
 
         internal abstract string GetXmlName();
-        internal abstract void DrawElement(Graphics g, Tile tile, Rectangle bounds, Padding pad);
+        internal abstract void ArrangeElement(Graphics g, Tile tile, Rectangle bounds, Padding pad);
         internal abstract void PaintElement(Graphics g, Tile tile);
 
         /// <summary>

@@ -790,7 +790,7 @@ namespace C1.Win.Tile
 		/// <param name="tile"> </param>
 		/// <param name="rect"> </param>
 		/// <param name="margin"> </param>
-		internal override void DrawElement(Graphics g, Tile tile, Rectangle rect, Padding margin)
+		internal override void ArrangeElement(Graphics g, Tile tile, Rectangle rect, Padding margin)
 		{
 			// An empty target rect gives the element zero size, and its position is left as it
 			// was.

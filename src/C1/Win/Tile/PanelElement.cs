@@ -682,7 +682,7 @@ namespace C1.Win.Tile
         /// fixed size stretches to rect minus margins, and then shrinks to the content, the same
         /// way ArrangeDocked does.
         /// </summary>
-        internal override void DrawElement(Graphics graphics, Tile tile, Rectangle rect, Padding parentMargin)
+        internal override void ArrangeElement(Graphics graphics, Tile tile, Rectangle rect, Padding parentMargin)
         {
             if (rect.Width <= 0 || rect.Height <= 0 || !IsVisible(tile))
             {
@@ -943,7 +943,7 @@ namespace C1.Win.Tile
                             child.SetAlignment(ContentAlignment.BottomLeft);
                             break;
                     }
-                    child.DrawElement(graphics, tile, rect, Padding.Empty);
+                    child.ArrangeElement(graphics, tile, rect, Padding.Empty);
                     child.SetAlignment(origAlignment);
                     // A child that drew at zero size takes no room, so the spacing reserved for it
                     // is given back. Otherwise an empty child would leave a gap.
@@ -1008,7 +1008,7 @@ namespace C1.Win.Tile
                         child.SetAlignment(ContentAlignment.TopRight);
                         break;
                 }
-                child.DrawElement(graphics, tile, rect, Padding.Empty);
+                child.ArrangeElement(graphics, tile, rect, Padding.Empty);
                 child.SetAlignment(origAlignment);
                 if (child.LayoutWidth <= 0 || child.LayoutHeight <= 0)
                 {
@@ -1058,10 +1058,10 @@ namespace C1.Win.Tile
                     if (childPanel.Dock != DockStyle.None)
                         childPanel.ArrangeDocked(graphics, tile, ref rectInner);
                     else
-                        child.DrawElement(graphics, tile, rect, tileMargin);
+                        child.ArrangeElement(graphics, tile, rect, tileMargin);
                 }
                 else
-                    child.DrawElement(graphics, tile, rect, tileMargin);
+                    child.ArrangeElement(graphics, tile, rect, tileMargin);
             }
         }
 

@@ -302,7 +302,7 @@ namespace C1.Win.Tile
 				if (panel != null && panel.Dock != DockStyle.None)
 					panel.ArrangeDocked(g, tile, ref rest);
 				else
-					element.DrawElement(g, tile, bounds, Padding.Empty);
+					element.ArrangeElement(g, tile, bounds, Padding.Empty);
 			}
 			for (int n = 0; n < elements.Count; n++)
 			{

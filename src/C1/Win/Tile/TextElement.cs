@@ -748,7 +748,7 @@ namespace C1.Win.Tile
 
         internal override void PaintElement(Graphics graphics, Tile tile)
         {
-            // _displayText is set only by DrawElement, so paint must follow a layout pass. An
+            // _displayText is set only by ArrangeElement, so paint must follow a layout pass. An
             // empty fore color means the text is not drawn.
             if (_displayText != null)
             {
@@ -808,7 +808,7 @@ namespace C1.Win.Tile
         /// Lays the element out inside bounds and sets _displayText, which PaintElement draws. Any
         /// early return leaves _displayText null, so nothing is painted.
         /// </summary>
-        internal override void DrawElement(Graphics graphics, Tile tile, Rectangle bounds, Padding parentContentPadding)
+        internal override void ArrangeElement(Graphics graphics, Tile tile, Rectangle bounds, Padding parentContentPadding)
         {
             // Cleared first so a layout that ends early draws nothing instead of the text from an
             // earlier pass.
@@ -933,7 +933,7 @@ namespace C1.Win.Tile
                         if ((growsInWidth && (sz.Width > LayoutWidth)) ||
                             (!growsInWidth && (sz.Height > LayoutHeight)))
                         {
-                            // Set when the tile's own text does not fit. DrawElement clears the
+                            // Set when the tile's own text does not fit. ArrangeElement clears the
                             // flag first, so after a layout pass it reports whether that text had
                             // to be trimmed.
                             if (_textSelector == TextSelector.Default)
