@@ -3,7 +3,7 @@
 /// </summary>
 internal class GestureArgs
 {
-    private ManipulationStartDetector snapshot;
+    private ManipulationStartDetector settings;
     private TransformMatrix transform;
     private TouchHandler.GestureFlags flags;
     private float originX;
@@ -12,18 +12,18 @@ internal class GestureArgs
     private float offsetY;
     private bool dirty;
 
-    internal GestureArgs(ManipulationStartDetector snapshot, TransformMatrix transform, TouchHandler.GestureFlags flags, float originX, float originY)
+    internal GestureArgs(ManipulationStartDetector settings, TransformMatrix transform, TouchHandler.GestureFlags flags, float originX, float originY)
     {
-        this.snapshot = snapshot;
+        this.settings = settings;
         this.transform = transform;
         this.flags = flags;
         this.originX = originX;
         this.originY = originY;
     }
 
-    public ManipulationStartDetector Snapshot
+    public ManipulationStartDetector Settings
     {
-        get { return this.snapshot; }
+        get { return this.settings; }
     }
 
     public TransformMatrix Transform

@@ -6,7 +6,7 @@
 /// </summary>
 internal interface HitArea
 {
-    /// <summary>A gesture starts on the area; the area chooses through args.Snapshot which motions it takes.</summary>
+    /// <summary>A gesture starts on the area; the area chooses through args.Settings which motions it takes.</summary>
     void OnGestureStart(GestureArgs args);
 
     /// <summary>A step of the gesture, or of its glide after release; the area may report overpan in args.OffsetX and OffsetY.</summary>

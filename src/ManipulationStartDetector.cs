@@ -6,7 +6,7 @@
 /// </summary>
 internal class ManipulationStartDetector
 {
-    private GestureTracker _manipulationDevice;
+    private GestureTracker _tracker;
 
     /// <summary>
     /// NaN until a caller records a starting centroid, so an unset start can be told apart from a
@@ -15,33 +15,33 @@ internal class ManipulationStartDetector
     private float _initialManipulatorsCentroidX = float.NaN;
     private float _initialManipulatorsCentroidY = float.NaN;
 
-    internal ManipulationStartDetector(GestureTracker manipulationDevice)
+    internal ManipulationStartDetector(GestureTracker tracker)
     {
-        _manipulationDevice = manipulationDevice;
+        _tracker = tracker;
     }
 
     public GestureMode Mode
     {
-        get => (GestureMode)_manipulationDevice.GetStateFlags();
-        set => _manipulationDevice.SetStateFlags((int)value);
+        get => (GestureMode)_tracker.GetStateFlags();
+        set => _tracker.SetStateFlags((int)value);
     }
 
     public bool ConstrainToAxis
     {
-        get => _manipulationDevice.ConstrainToAxis;
-        set => _manipulationDevice.ConstrainToAxis = value;
+        get => _tracker.ConstrainToAxis;
+        set => _tracker.ConstrainToAxis = value;
     }
 
     public float ManipulatorsCentroidX
     {
-        get => _manipulationDevice.PivotX;
-        set => _manipulationDevice.PivotX = value;
+        get => _tracker.PivotX;
+        set => _tracker.PivotX = value;
     }
 
     public float ManipulatorsCentroidY
     {
-        get => _manipulationDevice.PivotY;
-        set => _manipulationDevice.PivotY = value;
+        get => _tracker.PivotY;
+        set => _tracker.PivotY = value;
     }
 
     public float InitialManipulatorsCentroidX

@@ -110,7 +110,7 @@ namespace C1.Win.Tile
 
 			public void OnGestureStart(GestureArgs args)
 			{
-				args.Snapshot.Mode = _owner.IsHorizontalScroll ? GestureMode.TranslateX : GestureMode.TranslateY;
+				args.Settings.Mode = _owner.IsHorizontalScroll ? GestureMode.TranslateX : GestureMode.TranslateY;
 				_startOffset = _owner.ScrollOffset;
 			}
 
