@@ -2741,7 +2741,7 @@ namespace C1.Win.Tile
 
 			if (IsHot && tileControl.HotBackColor.IsEmpty)
 			{
-				TileHelper.DrawBorder(g, borderRectangle, tileControl.HotBorderColor, TileHelper.ScaleInt(4), tileControl.TileRoundedCorners);
+				TileHelper.DrawBorder(g, borderRectangle, tileControl.HotBorderColor, TileHelper.ScaleInt(LayoutDefaults.BorderWidth), tileControl.TileRoundedCorners);
 			}
 
 			if (HasFocus)
@@ -2957,7 +2957,7 @@ namespace C1.Win.Tile
 				{
 					if (!isCheckColorSet)
 					{
-						int w = TileHelper.ScaleInt(4);
+						int w = TileHelper.ScaleInt(LayoutDefaults.BorderWidth);
 						DrawTileBorder(g, tileControl.TileRoundedCorners, tileControl.CheckBorderColor, new Rectangle(0, 0, this.Width, this.Height), w);
 					}
 					if (!IsCheckInverted)
