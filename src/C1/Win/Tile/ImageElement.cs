@@ -247,21 +247,21 @@ namespace C1.Win.Tile
 			// This throws InvalidCastException unless the source is an ImageElement. Fields are
 			// copied directly, so no notification or cache clearing happens, and the cut cells are
 			// not copied.
-			ImageElement element1 = (ImageElement)element;
+			ImageElement source = (ImageElement)element;
 			// The copy shares the source's Image object.
-			_image = element1._image;
-			_symbol = element1._symbol;
-			_symbolSize = element1._symbolSize;
-			_imageSelector = element1._imageSelector;
-			_imageLayout = element1._imageLayout;
-			_compoundImageRows = element1._compoundImageRows;
-			_compoundImageColumns = element1._compoundImageColumns;
-			_rowIndex = element1._rowIndex;
-			_rowIndexSelector = element1._rowIndexSelector;
-			_columnIndex = element1._columnIndex;
-			_columnIndexSelector = element1._columnIndexSelector;
-			_foreColor = element1._foreColor;
-			_foreColorSelector = element1._foreColorSelector;
+			_image = source._image;
+			_symbol = source._symbol;
+			_symbolSize = source._symbolSize;
+			_imageSelector = source._imageSelector;
+			_imageLayout = source._imageLayout;
+			_compoundImageRows = source._compoundImageRows;
+			_compoundImageColumns = source._compoundImageColumns;
+			_rowIndex = source._rowIndex;
+			_rowIndexSelector = source._rowIndexSelector;
+			_columnIndex = source._columnIndex;
+			_columnIndexSelector = source._columnIndexSelector;
+			_foreColor = source._foreColor;
+			_foreColorSelector = source._foreColorSelector;
 		}
 
 		#endregion Copying
